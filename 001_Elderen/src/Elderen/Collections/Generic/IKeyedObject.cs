@@ -1,0 +1,10 @@
+namespace Elderen.Collections.Generic
+{
+    public interface IKeyedObject<TKey>
+    {
+        /// <summary>
+        /// Key that identifies the object within a keyed collection.
+        /// </summary>
+        TKey KeyValue { get; }
+    }
+}
