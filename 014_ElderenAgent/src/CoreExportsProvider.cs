@@ -10,6 +10,9 @@ using Zendedex.Utils;
 using Zendedex.Xml;
 using Elderen.Agent.Security.Cryptography.Algorithms;
 using Zendedex.Security.Cryptography.Algorithms;
+using HashAlgorithmFactory = Elderen.Agent.Security.Cryptography.Algorithms.HashAlgorithmFactory;
+using SignatureAlgorithmProvider = Elderen.Agent.Security.Cryptography.Algorithms.SignatureAlgorithmProvider;
+using SignatureVerifierProvider = Elderen.Agent.Security.Cryptography.Algorithms.SignatureVerifierProvider;
 
 
 namespace Elderen.Agent

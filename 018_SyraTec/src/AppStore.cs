@@ -1,5 +1,6 @@
 using Elderen.Diagnostics;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Microsoft.WindowsAPICodePack.Shell;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,6 @@
 using Elderen.Diagnostics;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Microsoft.Win32;
 using System;
 using System.Drawing;

@@ -28,6 +28,7 @@ using Elderen.Data.Contracts.Agent.ClientItems;
 
 using Elderen.Diagnostics;
 using Elderen.Serialization;
+using OperationContext = System.ServiceModel.OperationContext;
 
 namespace Elderen.Agent.ClientItems
 {

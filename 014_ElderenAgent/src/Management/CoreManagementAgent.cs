@@ -20,6 +20,7 @@ using Zendedex.Security;
 using Zendedex.Security.Cryptography.Algorithms;
 using Elderen.Diagnostics;
 using Elderen.HttpConfig;
+using BaseEvent = Elderen.Data.Contracts.Agent.Events.BaseEvent;
 
 namespace Elderen.Agent.Management
 {

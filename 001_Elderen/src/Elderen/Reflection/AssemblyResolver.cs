@@ -268,6 +268,8 @@ namespace Elderen.Reflection
         {
             AppDomain.CurrentDomain.AssemblyResolve -= CurrentDomain_AssemblyResolve;
             AppDomain.CurrentDomain.ReflectionOnlyAssemblyResolve -= CurrentDomain_ReflectionOnlyAssemblyResolve;
+            AppDomain.CurrentDomain.TypeResolve -= CurrentDomain_TypeResolve;
+            AppDomain.CurrentDomain.AssemblyLoad -= CurrentDomain_AssemblyLoad;
         }
 
         /// <summary>

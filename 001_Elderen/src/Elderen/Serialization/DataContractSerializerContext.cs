@@ -7,8 +7,6 @@ using System.Security.Principal;
 
 namespace Elderen.Serialization
 {
-    public enum SerializationScope {None, ToStorage, FromStorage,Export}
-
     /// <summary>
     /// Factory and Scope are read from the wrapped context when one exists, so nested contexts
     /// share the outer factory and scope.

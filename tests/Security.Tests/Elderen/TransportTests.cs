@@ -1,0 +1,20 @@
+using System.Security.Cryptography;
+using Elderen.Cryptography;
+using Xunit;
+
+namespace Security.Tests.Elderen
+{
+	/// <summary>J34: the shared-secret transport encryption.</summary>
+	public class TransportTests
+	{
+		[Fact]
+		public void EncryptedStringDecryptsWithTheSameSecretOnly()
+		{
+			string cipher = Transport.Encrypt("pässword 42", "secret");
+
+			Assert.NotEqual("pässword 42", cipher);
+			Assert.Equal("pässword 42", Transport.Decrypt(cipher, "secret"));
+			Assert.Throws<CryptographicException>(() => Transport.Decrypt(cipher, "other"));
+		}
+	}
+}
