@@ -1,0 +1,15 @@
+namespace Zendedex.Attributes
+{
+    /// <summary>
+    /// The lifetime of an exported class.
+    /// </summary>
+    public enum ExportClassFactoryType
+    {
+        /// <summary>A new instance for every resolution.</summary>
+        Transient,
+        /// <summary>One instance for the process.</summary>
+        Singleton,
+        /// <summary>One instance for each container (scope).</summary>
+        PerContainer,
+    }
+}

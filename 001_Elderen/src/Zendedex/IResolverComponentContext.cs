@@ -1,0 +1,61 @@
+using System;
+using System.Collections.Generic;
+
+namespace Zendedex
+{
+    /// <summary>
+    /// Resolves components; handed to factories and overrides while a component is built.
+    /// </summary>
+    public interface IResolverComponentContext
+    {
+        T Resolve<T>();
+
+        T Resolve<T>(string name);
+
+        T Resolve<T>(Type type);
+
+        T Resolve<T>(Type type, string name);
+
+        object Resolve2(Type type);
+
+        object Resolve2(Type type, string name);
+
+        IEnumerable<T> ResolveAll<T>();
+
+        IEnumerable<T> ResolveAll<T>(Type type);
+
+        IEnumerable<object> ResolveAll2(Type type);
+
+        Elderen.SafeLazy<IEnumerable<T>> ResolveAllLazy<T>();
+
+        Elderen.SafeLazy<IEnumerable<T>> ResolveAllLazy<T>(Type type);
+
+        Elderen.SafeLazy<T> ResolveLazy<T>();
+
+        Elderen.SafeLazy<T> ResolveLazy<T>(Type type);
+
+        Elderen.SafeLazy<T> ResolveLazy<T>(string name);
+
+        Elderen.SafeLazy<T> ResolveLazy<T>(Type type, string name);
+
+        IResolutionResult<T> TryResolve<T>();
+
+        IResolutionResult<T> TryResolve<T>(Type t);
+
+        IResolutionResult<T> TryResolve<T>(string name);
+
+        IResolutionResult<T> TryResolve<T>(Type t, string name);
+
+        IResolutionResult<object> TryResolve2(Type t);
+
+        IResolutionResult<object> TryResolve2(Type t, string name);
+
+        IResolutionResult<IEnumerable<object>> TryResolveAll2(Type t);
+
+        /// <summary>
+        /// Calls the method <paramref name="name"/> of <paramref name="type"/> on <paramref name="obj"/>;
+        /// the given values fill the leading parameters and the rest are resolved.
+        /// </summary>
+        T Invoke<T>(object obj, Type type, string name, object[] nonInjectedParameterValues);
+    }
+}
