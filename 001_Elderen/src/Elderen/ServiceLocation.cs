@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Zendedex;
 using Unity;
+using Unity.Injection;
+using Unity.Lifetime;
 using Elderen.Context;
 
 namespace Elderen
@@ -12,7 +14,7 @@ namespace Elderen
     /// Process-wide access to the locator and Unity container; a current ServiceLocationContext
     /// overrides the static values for reads.
     /// </summary>
-    public static class ServiceLocation
+    public static partial class ServiceLocation
     {
         // _serviceLocator can be null if we want to use only unity container
         private static IServiceLocator _serviceLocator;
@@ -128,7 +130,7 @@ namespace Elderen
 
         public static void RegisterType(
             Type t,
-            LifetimeManager lm,
+            ITypeLifetimeManager lm,
             params InjectionMember[] injectionMembers)
         {
             DefaultUnityContainer.RegisterType(t, lm, injectionMembers);
@@ -137,7 +139,7 @@ namespace Elderen
         public static void RegisterType(
             Type from,
             Type to,
-            LifetimeManager lm,
+            ITypeLifetimeManager lm,
             params InjectionMember[] injectionMembers)
         {
             DefaultUnityContainer.RegisterType(from, to, lm, injectionMembers);
@@ -146,7 +148,7 @@ namespace Elderen
         public static void RegisterType(
             Type t,
             string name,
-            LifetimeManager lm,
+            ITypeLifetimeManager lm,
             params InjectionMember[] injectionMembers)
         {
             DefaultUnityContainer.RegisterType(t, name, lm, injectionMembers);
@@ -156,18 +158,18 @@ namespace Elderen
             Type from,
             Type to,
             string name,
-            LifetimeManager lm,
+            ITypeLifetimeManager lm,
             params InjectionMember[] injectionMembers)
         {
             DefaultUnityContainer.RegisterType(from, to, name, lm, injectionMembers);
         }
 
-        public static void RegisterInstance<T>(T instance, LifetimeManager lifetimeManager)
+        public static void RegisterInstance<T>(T instance, IInstanceLifetimeManager lifetimeManager)
         {
             DefaultUnityContainer.RegisterInstance(instance, lifetimeManager);
         }
 
-        public static void RegisterInstance<T>(string name, T instance, LifetimeManager lifetimeManager)
+        public static void RegisterInstance<T>(string name, T instance, IInstanceLifetimeManager lifetimeManager)
         {
             DefaultUnityContainer.RegisterInstance(name, instance, lifetimeManager);
         }
@@ -311,12 +313,12 @@ namespace Elderen
             }
         }
 
-        public static void RegisterInstance(Type t, object instance, LifetimeManager lifetimeManager)
+        public static void RegisterInstance(Type t, object instance, IInstanceLifetimeManager lifetimeManager)
         {
             DefaultUnityContainer.RegisterInstance(t, instance, lifetimeManager);
         }
 
-        public static void RegisterInstance(Type t, string name, object instance, LifetimeManager lifetimeManager)
+        public static void RegisterInstance(Type t, string name, object instance, IInstanceLifetimeManager lifetimeManager)
         {
             DefaultUnityContainer.RegisterInstance(t, name, instance, lifetimeManager);
         }

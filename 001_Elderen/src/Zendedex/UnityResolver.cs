@@ -1,7 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Resolution;
 
 namespace Zendedex
 {
@@ -11,7 +12,7 @@ namespace Zendedex
     /// </summary>
     public class UnityResolver : IResolver
     {
-        protected virtual Microsoft.Practices.Unity.IUnityContainer Container { get; }
+        protected virtual global::Unity.IUnityContainer Container { get; }
 
         
         /// <summary>
@@ -23,7 +24,7 @@ namespace Zendedex
             this.Container = Elderen.ServiceLocation.DefaultUnityContainer;
         }
 
-        public UnityResolver(Microsoft.Practices.Unity.IUnityContainer container)
+        public UnityResolver(global::Unity.IUnityContainer container)
         {
             this.Container = container ?? throw new System.ArgumentNullException(nameof(container));
         }
@@ -37,10 +38,10 @@ namespace Zendedex
         /// Only parameter and dependency overrides map onto Unity; any other subclass, or a null
         /// element, ends in ArgumentException naming the type (blank for null).
         /// </summary>
-        private global::Microsoft.Practices.Unity.ResolverOverride ConvertToUnityOverride(ResolverOverride o)
+        private global::Unity.Resolution.ResolverOverride ConvertToUnityOverride(ResolverOverride o)
         {
             if (o is ParameterResolverOverride po)
-                return new Microsoft.Practices.Unity.ParameterOverride(po.ParameterName, po.Value);
+                return new global::Unity.Resolution.ParameterOverride(po.ParameterName, po.Value);
 
             // Passes this resolver along so the override's callback resolves through the same
             // container that is building the object.
@@ -54,7 +55,7 @@ namespace Zendedex
         /// Converts eagerly with ToArray, so an unsupported override fails before Unity starts
         /// building anything.
         /// </summary>
-        private global::Microsoft.Practices.Unity.ResolverOverride[] ToUnityOverrides(System.Collections.Generic.IEnumerable<ResolverOverride> overrides)
+        private global::Unity.Resolution.ResolverOverride[] ToUnityOverrides(System.Collections.Generic.IEnumerable<ResolverOverride> overrides)
         {
             return overrides.Select(o => ConvertToUnityOverride(o)).ToArray();
         }
@@ -227,31 +228,30 @@ namespace Zendedex
         }
 
         /// <summary>
-        /// Acts both as the Unity override and as the policy it returns, so the dependency is
-        /// produced by the application's own callback.
+        /// Matches the overridden dependency type (under any name) and resolves it itself, so the
+        /// dependency is produced by the application's own callback.
         /// </summary>
-        private sealed class UnityDependencyResolverOverride : global::Microsoft.Practices.Unity.ResolverOverride, global::Microsoft.Practices.ObjectBuilder2.IDependencyResolverPolicy
+        private sealed class UnityDependencyResolverOverride : global::Unity.Resolution.ResolverOverride, System.IEquatable<NamedType>, IResolve
         {
             public DependencyResolverOverride DependencyResolverOverride { get; }
 
             public IResolver Resolver { get; }
 
             public UnityDependencyResolverOverride(DependencyResolverOverride dependencyResolverOverride, IResolver resolver)
+                : base(null)
             {
                 this.DependencyResolverOverride = dependencyResolverOverride ?? throw new System.ArgumentNullException(nameof(dependencyResolverOverride));
                 this.Resolver = resolver;
             }
 
-            public override global::Microsoft.Practices.ObjectBuilder2.IDependencyResolverPolicy GetResolver(global::Microsoft.Practices.ObjectBuilder2.IBuilderContext context, System.Type dependencyType)
+            public bool Equals(NamedType other)
             {
-                // Returning null lets Unity fall back to its normal resolution for every
-                // dependency type except the overridden one.
-                if (this.DependencyResolverOverride.DependencyType != dependencyType)
-                    return null;
-                return this;
+                // Unity falls back to its normal resolution for every dependency type except the
+                // overridden one.
+                return this.DependencyResolverOverride.DependencyType == other.Type;
             }
 
-            public object Resolve(global::Microsoft.Practices.ObjectBuilder2.IBuilderContext context)
+            public object Resolve<TContext>(ref TContext context) where TContext : IResolveContext
             {
                 return this.DependencyResolverOverride.OnResolve(Resolver);
             }

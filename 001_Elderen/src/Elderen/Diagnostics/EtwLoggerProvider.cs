@@ -56,7 +56,7 @@ namespace Elderen.Diagnostics
         }
 
         // called our code wants a logger
-        public ILogger CreateLogger(string categoryName)
+        public Microsoft.Extensions.Logging.ILogger CreateLogger(string categoryName)
         {
             // Loggers from a provider that failed setup stay disabled and drop every message.
             return new EtwLogger(categoryName, _filter, _initialized);
@@ -125,7 +125,7 @@ namespace Elderen.Diagnostics
     /// <summary>
     /// ILogger implementation that forwards to PMAgentEventSource.
     /// </summary>
-    internal class EtwLogger : ILogger
+    internal class EtwLogger : Microsoft.Extensions.Logging.ILogger
     {
         private readonly string _categoryName;
         private readonly Func<string, LogLevel, bool> _filter;

@@ -24,7 +24,7 @@ namespace Elderen.Diagnostics
         }
 
         // called our code wants a logger
-        public ILogger CreateLogger(string categoryName)
+        public Microsoft.Extensions.Logging.ILogger CreateLogger(string categoryName)
         {
             return new SimpleEventLogLogger(categoryName, _logName, _sourceName, _filter);
         }
@@ -41,7 +41,7 @@ namespace Elderen.Diagnostics
     /// Simple ILogger implementation that writes to Windows Event Log using EventLog.WriteEntry.
     /// No custom stack trace.
     /// </summary>
-    internal class SimpleEventLogLogger : ILogger
+    internal class SimpleEventLogLogger : Microsoft.Extensions.Logging.ILogger
     {
         private readonly string _categoryName;
         private readonly string _logName;

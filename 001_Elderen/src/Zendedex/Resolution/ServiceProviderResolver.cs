@@ -315,7 +315,7 @@ namespace Zendedex.Resolution
         }
 
         /// <inheritdoc/>
-        public IResolutionResult<T> TryResolve<T>() where T : class
+        public IResolutionResult<T> TryResolve<T>()
 		{
             if (Elderen.ServiceLocation.TryResolve(_context, out T temp))
             {
