@@ -86,7 +86,7 @@ namespace Elderen.Win32
         /// Matches by exact, case-sensitive comparison with each hive's Name. Any other name throws
         /// ArgumentOutOfRangeException.
         /// </summary>
-        private static RegistryKey GetRootKey(string rootName)
+        internal static RegistryKey GetRootKey(string rootName)
         {
             if (string.Equals(rootName, Registry.LocalMachine.Name))
                 return Registry.LocalMachine;
