@@ -45,8 +45,13 @@ namespace Elderen.Win32
                 if (value)
                 {
                     _stop = new ManualResetEvent(false);
-                    _thread = new Thread(Watch) { IsBackground = true, Name = "RegistryWatcher " + _subKeyName };
-                    _thread.Start();
+                    // Returns once the watch is in place, so every later change is reported.
+                    using (var armed = new ManualResetEventSlim(false))
+                    {
+                        _thread = new Thread(() => Watch(armed)) { IsBackground = true, Name = "RegistryWatcher " + _subKeyName };
+                        _thread.Start();
+                        armed.Wait();
+                    }
                 }
                 else
                 {
@@ -60,13 +65,13 @@ namespace Elderen.Win32
             }
         }
 
-        private void Watch()
+        private void Watch(ManualResetEventSlim armed)
         {
             var stop = _stop;
             RegistryKey key = Type.GetType("Mono.Runtime") == null ? _hive.OpenSubKey(_subKeyName, RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.ReadKey) : null;
             if (key == null)
             {
-                Poll(stop);
+                Poll(stop, armed);
                 return;
             }
             using (key)
@@ -77,9 +82,11 @@ namespace Elderen.Win32
                     int error = RegNotifyChangeKeyValue(key.Handle, false, NotifyFilter, changed.SafeWaitHandle, true);
                     if (error != 0)
                     {
-                        Poll(stop);
+                        Poll(stop, armed);
                         return;
                     }
+                    armed?.Set();
+                    armed = null;
                     if (WaitHandle.WaitAny(new WaitHandle[] { stop, changed }) == 0)
                         return;
                     RegChanged?.Invoke(this, EventArgs.Empty);
@@ -87,9 +94,10 @@ namespace Elderen.Win32
             }
         }
 
-        private void Poll(ManualResetEvent stop)
+        private void Poll(ManualResetEvent stop, ManualResetEventSlim armed)
         {
             string last = ReadState();
+            armed?.Set();
             while (!stop.WaitOne(PollIntervalMilliseconds))
             {
                 string current = ReadState();
