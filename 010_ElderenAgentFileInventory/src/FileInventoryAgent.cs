@@ -4,7 +4,7 @@ using Elderen;
 using Elderen.Agent;
 using Elderen.Agent.FileInventory.Managers;
 using Elderen.Agent.Management;
-using Microsoft.Practices.Unity;
+using Unity;
 using Elderen.Diagnostics;
 
 namespace Elderen.Agent.FileInventory

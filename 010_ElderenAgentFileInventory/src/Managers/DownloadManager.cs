@@ -3,7 +3,7 @@ using Elderen.Diagnostics;
 using Elderen.ObjectModel;
 using Elderen.SubsystemManagement;
 using Elderen.Threading;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections.Generic;
 

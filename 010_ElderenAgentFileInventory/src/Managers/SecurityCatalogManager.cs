@@ -6,7 +6,7 @@ using Elderen;
 using Elderen.Agent.FileInventory;
 using Elderen.Diagnostics;
 using Elderen.Agent.FileInventory.Interop;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Elderen.Agent.FileInventory.Managers
 {

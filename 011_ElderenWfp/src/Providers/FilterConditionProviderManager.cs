@@ -8,7 +8,7 @@ using Elderen.Data.Contracts.Wfp.Conditions;
 using Elderen.Diagnostics;
 using Elderen.EntLib;
 using Elderen.Extensions;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Elderen.Wfp.Providers
 {
