@@ -24,31 +24,31 @@ namespace Elderen.Agent.FileInventory
             get
             {
                 // Each entry maps a concrete type to the interface it is resolved by. A null
-                // contractName means the interface alone identifies the service, and Singleton
+                // name means the interface alone identifies the service, and Singleton
                 // makes every consumer share one instance.
                 yield return new ExportedTypeInfo(
                     typeof(DownloadManagerRegistryStorage),
                     typeof(IDownloadManagerStorage),
-                    contractName: null,
-                    factoryType: ExportClassFactoryType.Singleton);
+                    name: null,
+                    exportClassFactoryType: ExportClassFactoryType.Singleton);
 
                 yield return new ExportedTypeInfo(
                     typeof(SecurityCatalogManagerRegistryStorage),
                     typeof(ISecurityCatalogManagerStorage),
-                    contractName: null,
-                    factoryType: ExportClassFactoryType.Singleton);
+                    name: null,
+                    exportClassFactoryType: ExportClassFactoryType.Singleton);
 
                 yield return new ExportedTypeInfo(
                     typeof(SecurityCatalogManager),
                     typeof(ISecurityCatalogManager),
-                    contractName: null,
-                    factoryType: ExportClassFactoryType.Singleton);
+                    name: null,
+                    exportClassFactoryType: ExportClassFactoryType.Singleton);
 
                 yield return new ExportedTypeInfo(
                     typeof(DownloadManager),
                     typeof(IDownloadManager),
-                    contractName: null,
-                    factoryType: ExportClassFactoryType.Singleton);
+                    name: null,
+                    exportClassFactoryType: ExportClassFactoryType.Singleton);
             }
         }
     }
