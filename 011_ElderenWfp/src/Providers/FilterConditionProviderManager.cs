@@ -83,7 +83,7 @@ namespace Elderen.Wfp.Providers
          Type providerInterface = typeof(IFilterConditionProvider<>).MakeGenericType(new Type[] { type });
 
          // Check that the created type is registered
-         IUnityContainer container = Elderen.EntLib.ServiceLocation.DefaultUnityContainer;
+         IUnityContainer container = Elderen.ServiceLocation.DefaultUnityContainer;
          // The lookup key is the closed generic built from the runtime type of the rule, so a
          // provider registered only for a base rule type is not found for a derived one.
          if (!container.IsRegistered(providerInterface))
