@@ -51,11 +51,5 @@ namespace Zendedex
         IResolutionResult<object> TryResolve2(Type t, string name);
 
         IResolutionResult<IEnumerable<object>> TryResolveAll2(Type t);
-
-        /// <summary>
-        /// Calls the method <paramref name="name"/> of <paramref name="type"/> on <paramref name="obj"/>;
-        /// the given values fill the leading parameters and the rest are resolved.
-        /// </summary>
-        T Invoke<T>(object obj, Type type, string name, object[] nonInjectedParameterValues);
     }
 }
