@@ -1,0 +1,9 @@
+using System.Xml;
+
+namespace Zendedex.Xml
+{
+    public interface IXmlDocumentFactory
+    {
+        XmlDocument Create();
+    }
+}
