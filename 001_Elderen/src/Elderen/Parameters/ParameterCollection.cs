@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 using Elderen.Collections.ObjectModel;
 
