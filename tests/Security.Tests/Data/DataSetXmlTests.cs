@@ -1,0 +1,28 @@
+using System.Data;
+using Elderen.Data;
+using Xunit;
+
+namespace Security.Tests.Data
+{
+	/// <summary>J38: a DataSet written as XML with its schema and read back.</summary>
+	public class DataSetXmlTests
+	{
+		[Fact]
+		public void DataSetRoundTripsWithItsColumnTypes()
+		{
+			var table = new DataTable("Files");
+			table.Columns.Add("Id", typeof(int));
+			table.Columns.Add("Name", typeof(string));
+			table.Rows.Add(7, "a.exe");
+			var dataSet = new DataSet();
+			dataSet.Tables.Add(table);
+
+			DataSet read = DataSetXmlReader.DataSetFromXml(dataSet.ToXmlElement(true));
+
+			DataTable readTable = read.Tables["Files"];
+			Assert.Equal(typeof(int), readTable.Columns["Id"].DataType);
+			Assert.Equal(7, readTable.Rows[0]["Id"]);
+			Assert.Equal("a.exe", readTable.Rows[0]["Name"]);
+		}
+	}
+}
