@@ -35,7 +35,7 @@ namespace Elderen.TaskScheduler.Providers
 
         protected override ICalendar GetCalendar(ICalendarTrigger trigger, TimeZoneInfo timeZoneInfo)
         {
-            return trigger.GetDailyCalendar(timeZoneInfo);
+            return ((DailyTrigger)trigger).GetDailyCalendar(timeZoneInfo);
         }
     }
 }
