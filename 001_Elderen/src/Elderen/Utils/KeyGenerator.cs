@@ -30,7 +30,26 @@ namespace Elderen.Utils
                 throw new ArgumentException("length must be less than 32768", "length");
             }
             return new string(Enumerable.Repeat(characterSet, length)
-                .Select(s => s[RandomNumberGenerator.GetInt32(s.Length)]).ToArray());
+                .Select(s => s[GetInt32(s.Length)]).ToArray());
+        }
+
+        /// <summary>
+        /// A uniform random integer from 0 to toExclusive - 1 (RandomNumberGenerator.GetInt32 is not in .NET Framework).
+        /// </summary>
+        private static int GetInt32(int toExclusive)
+        {
+            var bytes = new byte[4];
+            uint limit = uint.MaxValue - uint.MaxValue % (uint)toExclusive;
+            uint value;
+            using (var rng = RandomNumberGenerator.Create())
+            {
+                do
+                {
+                    rng.GetBytes(bytes);
+                    value = BitConverter.ToUInt32(bytes, 0);
+                } while (value >= limit);
+            }
+            return (int)(value % (uint)toExclusive);
         }
 
         public static string SecureAlphaNumericRandomString(int maxSize)

@@ -1,4 +1,5 @@
 using System;
+using System.Security.Cryptography.Pkcs;
 using Zendedex.Annotations;
 
 namespace Zendedex.Security.Cryptography.Algorithms
@@ -47,6 +48,14 @@ namespace Zendedex.Security.Cryptography.Algorithms
                 // not valid.
                 return Signature != null && !string.IsNullOrEmpty(Name);
             }
+        }
+
+        /// <summary>
+        /// A CMS result: the signer found (null when none), the algorithm and any verification failure.
+        /// </summary>
+        public SignatureVerificationResult(SignerInfo signerInfo, string algorithmName, Guid algorithmId, Exception verificationException = null)
+            : this((object)signerInfo, algorithmName, algorithmId, verificationException)
+        {
         }
 
         public SignatureVerificationResult(object signature, string name, Guid id, Exception verificationException)
