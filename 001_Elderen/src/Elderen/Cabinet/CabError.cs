@@ -1,0 +1,19 @@
+namespace Elderen.Cabinet
+{
+	using System;
+	using System.Runtime.InteropServices;
+
+	/// <summary>
+	/// Error information of FCI and FDI (ERF).
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential)]
+	public struct CabError
+	{
+		/// <summary>FCIERROR or FDIERROR code (erfOper).</summary>
+		public int ErrorCode;
+		/// <summary>C run-time or callback error value (erfType).</summary>
+		public int ErrorType;
+		/// <summary>Set when an error occurred; the callbacks here put a Win32 error code in it.</summary>
+		public int fError;
+	}
+}
