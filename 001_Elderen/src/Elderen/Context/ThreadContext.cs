@@ -3,8 +3,8 @@ using System.Runtime.Remoting.Messaging;
 namespace Elderen.Context
 {
     /// <summary>
-    /// Wraps the CallContext slots that stay with the current call on this thread (unlike
-    /// Zendedex.Context.LogicalThreadContext, whose slots flow with the logical call).
+    /// Wraps the CallContext slots of the current thread; unlike the logical slots they do not flow
+    /// to other threads or calls.
     /// </summary>
     public static class ThreadContext
     {
@@ -13,13 +13,18 @@ namespace Elderen.Context
             return CallContext.GetData(name);
         }
 
+        /// <summary>
+        /// Setting null frees the slot.
+        /// </summary>
         public static void SetData(string name, object value)
         {
-            CallContext.SetData(name, value);
-
             if (value == null)
             {
                 CallContext.FreeNamedDataSlot(name);
+            }
+            else
+            {
+                CallContext.SetData(name, value);
             }
         }
     }
