@@ -105,7 +105,7 @@ namespace Elderen.Reflection
         /// reference chain is walked. Dynamic and GAC assemblies are skipped, and versions are not
         /// compared here.
         /// </summary>
-        private void CurrentDomain_AssemblyLoad(object sender, AssemblyLoadEventArgs args)
+        private void CurrentDomain_AssemblyLoad(object sender, System.AssemblyLoadEventArgs args)
         {
             var assembly = args.LoadedAssembly;
             if (assembly.IsDynamic) return;
