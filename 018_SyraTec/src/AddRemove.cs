@@ -694,8 +694,9 @@ namespace SyraTec
             var largeicon = Helper.GetIconAtIndex("%systemroot%\\System32\\imageres.dll", 11, false);
             var smallicon = Helper.GetIconAtIndex("%systemroot%\\System32\\imageres.dll", 11, true);
 
-            smallicons.Images.Add(largeicon);
-            largeicons.Images.Add(smallicon);
+            // Null where imageres.dll is missing (GetIconAtIndex logs it); the rows then show no icon.
+            if (largeicon != null) smallicons.Images.Add(largeicon);
+            if (smallicon != null) largeicons.Images.Add(smallicon);
 
             foreach (DataRow row in this.productTable.Rows)
             {
