@@ -1,10 +1,8 @@
 namespace Elderen.Data.Contracts.GroupPolicy.Presentation
 {
 	using Elderen.Attributes;
-	using Elderen.Base;
 	using Elderen.Collections;
 	using Elderen.Data;
-	using Elderen.Data.Contracts.Base;
 	using System.Xml.Serialization;
 	using System.Runtime.Serialization;
 

@@ -1,20 +1,14 @@
 using System;
 using System.Xml.Serialization;
-using Elderen.Data.Contracts.Core;
 using Elderen.Serialization;
 using System.Runtime.Serialization;
 using System.CodeDom.Compiler;
 using System.Windows.Input;
 using System.ServiceModel;
 using System.Xml;
-using Elderen.WebServices.Proxy;
-using Elderen.WebServices.Proxy.ServiceModel;
-using Elderen.Serialization.Administration;
 using System.IO;
 using Elderen.Security.Cryptography.XmlSigning;
-using Elderen.Security.Cryptography.X509Certificates;
 using System.Xml.Schema;
-using Elderen.Net.Mail;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using System.ServiceModel.Dispatcher;
@@ -23,9 +17,7 @@ using System.Security.Principal;
 using Elderen.Collections.ObjectModel;
 using System.Collections.ObjectModel;
 using System.Xml.XPath;
-using Elderen.Xml.Serialization;
 using Elderen.Xml;
-using Elderen.Net;
 
 namespace Elderen.Data.Contracts.Agent
 {
@@ -979,7 +971,7 @@ namespace Elderen.Data.Contracts.Agent
         /// </summary>
         [DataContract(Namespace = "http://schemas.vendor.example/dc/Agent/ClientItems/"), System.Runtime.InteropServices.GuidAttribute("05aee414-99b7-4463-ad50-8529fa6f362f")]
         [Serializable]
-        public class BaseClientItemContract : BaseContract, IClientItemContract
+        public class BaseClientItemContract : BaseContract, IClientItemContract, IKeyedByGuid
         {
             #region xml serialization namespaces
 

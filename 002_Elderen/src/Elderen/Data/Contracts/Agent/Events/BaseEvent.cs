@@ -20,6 +20,7 @@ namespace Elderen.Data.Contracts.Agent.Events
 	    private Guid _agentId;
 	    private Guid _eventId;
 	    private Guid _platformId;
+	    private Guid _policyId;
 	    private XmlWrapper _signature;
 	    /// <summary>
 	    /// Kept out of runtime field serialization. The data contract serializer fills and rewrites
@@ -61,6 +62,21 @@ namespace Elderen.Data.Contracts.Agent.Events
 			{
 				_platformId = value;
 				NotifyPropertyChanged("PlatformId");
+			}
+
+		}
+
+        /// <summary>
+        /// The policy (or data-loading default) the event was raised for.
+        /// </summary>
+        [System.Runtime.Serialization.DataMember]
+        public Guid PolicyId
+		{
+			get { return _policyId; }
+			set
+			{
+				_policyId = value;
+				NotifyPropertyChanged("PolicyId");
 			}
 
 		}

@@ -5,11 +5,9 @@ using System.Xml;
 using System.Runtime.Serialization;
 
 using Elderen.Utils;
-using Elderen.Interop;
 using Elderen.Serialization;
 using Elderen.Data.Contracts.Agent;
 using Elderen.Data.Contracts.Agent.ClientItems;
-using Elderen.Data.Contracts.Agent.Interop;
 
 namespace Elderen.Data.Contracts.Agent.ApplicationControl.Actions
 {

@@ -5,8 +5,6 @@ using System.Xml;
 
 using Elderen.Utils;
 using Elderen.Serialization;
-using Elderen.Import;
-using Elderen.Import.Internal;
 using Elderen.Data.Contracts.Agent;
 
 namespace Elderen.Data.Contracts.Agent.ApplicationControl.Actions

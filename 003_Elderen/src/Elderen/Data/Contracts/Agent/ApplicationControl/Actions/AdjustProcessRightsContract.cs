@@ -5,8 +5,6 @@ using System.Runtime.Serialization;
 using System.Xml;
 
 using Elderen.Utils;
-using Elderen.Import;
-using Elderen.Import.Internal;
 using Elderen.Serialization;
 using Elderen.Data.Contracts.Agent;
 using Elderen.Data.Contracts.Agent.Principals;

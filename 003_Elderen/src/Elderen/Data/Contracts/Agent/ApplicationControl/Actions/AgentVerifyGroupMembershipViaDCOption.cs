@@ -1,7 +1,7 @@
-using Serialization = System.Runtime.Serialization;	
 
 namespace Elderen.Data.Contracts.Agent.ApplicationControl.Actions
 {
+    using Serialization = System.Runtime.Serialization;
     /// <summary>
     /// This is an enum of what to do if no domain controllers can be reached
     /// </summary>

@@ -6,8 +6,6 @@ using System.IO;
 
 using Elderen.Utils;
 using Elderen.Serialization;
-using Elderen.Import;
-using Elderen.Import.Internal;
 using Elderen.Data.Contracts.Agent;
 
 namespace Elderen.Data.Contracts.Agent.ApplicationControl.Actions

@@ -7,7 +7,6 @@ using Elderen.Data.Contracts.Agent;
 using Elderen.Data.Contracts.Agent.ClientItems;
 using Elderen.Serialization;
 using Elderen.Utils;
-using Elderen.Import;
 
 namespace Elderen.Data.Contracts.Agent.ApplicationControl.Actions
 {

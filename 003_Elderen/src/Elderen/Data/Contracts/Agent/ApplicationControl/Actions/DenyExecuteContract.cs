@@ -4,8 +4,6 @@ using System.Runtime.InteropServices;
 using System.Xml;
 
 using Elderen.Utils;
-using Elderen.Import;
-using Elderen.Import.Internal;
 using Elderen.Serialization;
 using Elderen.Data.Contracts.Agent;
 

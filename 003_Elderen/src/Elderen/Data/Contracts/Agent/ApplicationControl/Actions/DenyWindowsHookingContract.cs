@@ -4,8 +4,6 @@ using System.Xml;
 using System.Runtime.InteropServices;
 
 using Elderen.Utils;
-using Elderen.Import;
-using Elderen.Import.Internal;
 using Elderen.Serialization;
 using Elderen.Data.Contracts.Agent;
 

@@ -4,13 +4,14 @@ using System.Xml;
 using System.Xml.Schema;
 using System.Collections.ObjectModel;
 using System.Runtime.InteropServices;
+using Elderen.Data.Contracts;
 using Elderen.Data.Contracts.Agent;
 using Elderen.Data.Contracts.Agent.ApplicationControl.Actions;
 
-using Serialization = System.Runtime.Serialization;
 
 namespace Zendedex.Data.Contracts.Agent.ApplicationControl.Actions
 {
+    using Serialization = System.Runtime.Serialization;
     #region ControlWin32ApiAgentActionContract
 
     /// <summary>

@@ -3,10 +3,10 @@ using System;
 using System.Runtime.InteropServices;
 using System.Xml;
 
-using Serialization = System.Runtime.Serialization;
 
 namespace Zendedex.Data.Contracts.Agent.ApplicationControl.Filters
 {
+    using Serialization = System.Runtime.Serialization;
     /// <summary>
     /// A filter that filters on users being in JIT mode for injection.
     /// </summary>

@@ -1,7 +1,7 @@
-using Serialization = System.Runtime.Serialization;
 
 namespace Zendedex.Data.Contracts.Agent.ApplicationControl.Filters
 {
+    using Serialization = System.Runtime.Serialization;
     /// <summary>
     /// A plain pair carried only through the data contract.
     /// </summary>

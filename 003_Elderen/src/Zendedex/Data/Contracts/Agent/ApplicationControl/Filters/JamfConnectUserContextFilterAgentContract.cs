@@ -4,10 +4,10 @@ using System.Collections.ObjectModel;
 using System.Runtime.InteropServices;
 using System.Xml;
 
-using Serialization = System.Runtime.Serialization;
 
 namespace Zendedex.Data.Contracts.Agent.ApplicationControl.Filters
 {
+    using Serialization = System.Runtime.Serialization;
     [Serialization.DataContract(Namespace = ApplicationControlFiltersNamespace.Namespace)]
     [Guid("974d55a3-9149-4a0d-96f2-c14f70698ea4")]
     public sealed class JamfConnectUserContextFilterAgentContract : ApplicationFilterBaseContract

@@ -1,0 +1,12 @@
+using System.Runtime.Serialization;
+
+namespace Elderen.Data.Contracts.Agent
+{
+    /// <summary>
+    /// A task instance the server has queued for this agent (OnClientTaskQueued).
+    /// </summary>
+    [DataContract(Namespace = "http://schemas.elderen.com/dc/Agent/")]
+    public class PendingTaskExecutionInstance
+    {
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+using System.Runtime.Serialization;
+using System.Xml.Serialization;
+
+namespace Elderen.Data.Contracts.GroupPolicy
+{
+    /// <summary>
+    /// Holds one unsigned 32-bit number (a DWORD), written as the "value" XML attribute.
+    /// </summary>
+    [Serializable]
+    [XmlTypeAttribute(AnonymousType = true, Namespace = "http://schemas.microsoft.com/GroupPolicy/2006/07/PolicyDefinitions")]
+    [DataContractAttribute(Namespace = "http://schemas.elderen.example/dc/GroupPolicy/")]
+    public class ValueDecimal : BaseGroupPolicyContract
+    {
+        private uint valueField;
+
+        [XmlAttributeAttribute(AttributeName = "value")]
+        [DataMemberAttribute]
+        public uint Value
+        {
+            get
+            {
+                return valueField;
+            }
+            set
+            {
+                valueField = value;
+                RaisePropertyChanged("Value");
+            }
+        }
+    }
+}
