@@ -4,6 +4,7 @@ using System.Runtime.Serialization;
 using System.Xml.Serialization;
 
 using Elderen.Data.Contracts.GroupPolicy.Elements;
+using Elderen.Serialization;
 
 namespace Elderen.Data.Contracts.GroupPolicy
 {
@@ -158,6 +159,7 @@ namespace Elderen.Data.Contracts.GroupPolicy
         [XmlArrayItemAttribute("longDecimal", typeof(LongDecimalElement))]
         [XmlArrayItemAttribute("multiText", typeof(MultiTextElement))]
         [DataMemberAttribute]
+        [DynamicKnownType]
         public List<Element> Elements
         {
             get
