@@ -1,0 +1,122 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Elderen.Diagnostics;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
+using Zendedex;
+using Zendedex.Attributes;
+using Zendedex.ComponentModel.Composition;
+using Zendedex.Resolution;
+
+namespace Elderen.Agent
+{
+    /// <summary>
+    /// Builds the agent's container: the MEF [Export]ed classes of the agent assemblies and the
+    /// ExportedTypeInfos of their IExportProviders (e.g. CoreExportsProvider) are registered on a
+    /// hosting builder. The agent assemblies are Elderen.Agent, those given, and every loaded
+    /// assembly that references Elderen.Agent.
+    /// </summary>
+    public static class AgentEnvironment
+    {
+        private static int _initialized;
+
+        public static HostApplicationBuilder Initialize()
+        {
+            var builder = Host.CreateApplicationBuilder();
+            Initialize(builder, null, null, out _);
+            return builder;
+        }
+
+        /// <param name="exportProviders">Extra providers whose exports are registered; may be null.</param>
+        /// <param name="assemblies">Extra assemblies whose exports are registered; may be null.</param>
+        /// <param name="alreadyInitialized">True when the environment was initialised before in this process.</param>
+        public static void Initialize(HostApplicationBuilder builder, IEnumerable<IExportProvider> exportProviders, IEnumerable<Assembly> assemblies, out bool alreadyInitialized)
+        {
+            alreadyInitialized = Interlocked.Exchange(ref _initialized, 1) == 1;
+
+            var services = builder.Services;
+            services.AddTransient<IResolver>(sp => new AgentResolver(sp));
+
+            var agentAssembly = typeof(AgentEnvironment).Assembly;
+            var agentAssemblyName = agentAssembly.GetName().Name;
+            var all = new[] { agentAssembly }
+                .Concat(assemblies ?? Enumerable.Empty<Assembly>())
+                .Concat(AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetReferencedAssemblies().Any(r => r.Name == agentAssemblyName)))
+                .Distinct();
+
+            var providers = new List<IExportProvider>(exportProviders ?? Enumerable.Empty<IExportProvider>());
+            foreach (var assembly in all)
+            {
+                foreach (var type in GetTypes(assembly).Where(t => t.IsClass && !t.IsAbstract))
+                {
+                    var lifetime = ToLifetime(type.GetCustomAttribute<ExportClassFactoryTypeAttribute>(false)?.ClassFactoryType ?? ExportClassFactoryType.Transient);
+                    foreach (var export in type.GetCustomAttributes<ExportAttribute>(false))
+                    {
+                        var serviceType = export.ContractType ?? type;
+                        services.Add(new ServiceDescriptor(serviceType, string.IsNullOrEmpty(export.ContractName) ? null : export.ContractName, type, lifetime));
+
+                        if (serviceType == typeof(IExportProvider))
+                        {
+                            try
+                            {
+                                providers.Add((IExportProvider)Activator.CreateInstance(type));
+                            }
+                            catch (Exception ex)
+                            {
+                                Logger.Exception(ex, "Failed to create export provider {0}", type.FullName);
+                            }
+                        }
+                    }
+                }
+            }
+
+            foreach (var provider in providers)
+            {
+                foreach (var info in provider.Exports)
+                {
+                    var lifetime = ToLifetime(info.ExportClassFactoryType);
+                    foreach (var service in info.Services)
+                    {
+                        var implementation = info.Implementation;
+                        services.Add(implementation == null
+                            ? new ServiceDescriptor(service.ServiceType, service.Name, info.ImplementationType, lifetime)
+                            : new ServiceDescriptor(service.ServiceType, service.Name, (sp, key) => implementation(new ServiceProviderResolver(sp)), lifetime));
+                    }
+                }
+            }
+        }
+
+        private static ServiceLifetime ToLifetime(ExportClassFactoryType factoryType)
+        {
+            switch (factoryType)
+            {
+                case ExportClassFactoryType.Singleton:
+                    return ServiceLifetime.Singleton;
+                case ExportClassFactoryType.PerContainer:
+                    return ServiceLifetime.Scoped;
+                default:
+                    return ServiceLifetime.Transient;
+            }
+        }
+
+        /// <summary>
+        /// The types that load; an assembly whose other types need a missing assembly still gives
+        /// the rest.
+        /// </summary>
+        private static IEnumerable<Type> GetTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException ex)
+            {
+                return ex.Types.Where(t => t != null);
+            }
+        }
+    }
+}
