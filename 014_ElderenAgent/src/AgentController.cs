@@ -1,0 +1,70 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using System.Linq;
+using Elderen.Data.Contracts.Agent.ClientItems;
+using Elderen.Data.Contracts.Agent.Constants;
+using Elderen.Diagnostics;
+using Zendedex.Attributes;
+
+namespace Elderen.Agent
+{
+    /// <summary>
+    /// Serves the agents the applicable policies: the agent-policy client items of the client-item
+    /// cache. Every change to them raises ApplicablePoliciesChanged with all policies known.
+    /// </summary>
+    [Export(typeof(IAgentController))]
+    [ExportClassFactoryType(ExportClassFactoryType.Singleton)]
+    public class AgentController : IAgentController
+    {
+        private readonly IClientItemsManager _clientItems;
+        private readonly ConcurrentDictionary<Guid, ApplicablePolicy> _policies = new ConcurrentDictionary<Guid, ApplicablePolicy>();
+
+        public event ApplicablePoliciesChangedEventHandler ApplicablePoliciesChanged;
+
+        public AgentController(IClientItemsManager clientItems)
+        {
+            _clientItems = clientItems ?? throw new ArgumentNullException(nameof(clientItems));
+            _clientItems.ClientItemsChanged += OnClientItemsChanged;
+        }
+
+        public IEnumerable<T> GetApplicablePoliciesOfType<T>()
+        {
+            return _policies.Values.Select(p => p.ClientItem.InnerContract).OfType<T>().ToList();
+        }
+
+        /// <summary>
+        /// Asks the cache to bring the agent policies up to date; those that changed come back
+        /// through ClientItemsChanged. Failures (e.g. no server) are logged.
+        /// </summary>
+        public void RefreshApplicablePolicies()
+        {
+            try
+            {
+                _clientItems.RefreshClientItems(ClientItemTypes.AgentPolicyId);
+            }
+            catch (Exception ex)
+            {
+                Logger.Exception(ex, "Failed to refresh the applicable policies");
+            }
+        }
+
+        private void OnClientItemsChanged(ClientItemsChangedEventArgs args)
+        {
+            var changed = args.ClientItems.Where(ci => ci.TypeId == ClientItemTypes.AgentPolicyId).ToList();
+            if (changed.Count == 0)
+            {
+                return;
+            }
+
+            foreach (var clientItem in changed)
+            {
+                _policies[clientItem.ItemId] = new ApplicablePolicy { PolicyId = clientItem.ItemId, ClientItem = clientItem };
+            }
+
+            Logger.Info("{0} applicable policies changed", changed.Count);
+            ApplicablePoliciesChanged?.Invoke(new ApplicablePoliciesChangedEventArgs(_policies.Values));
+        }
+    }
+}
