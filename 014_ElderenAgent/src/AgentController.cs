@@ -3,6 +3,8 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
+using System.ServiceModel;
+using Elderen.Agent.Services;
 using Elderen.Data.Contracts.Agent.ClientItems;
 using Elderen.Data.Contracts.Agent.Constants;
 using Elderen.Diagnostics;
@@ -21,7 +23,20 @@ namespace Elderen.Agent
         private readonly IClientItemsManager _clientItems;
         private readonly ConcurrentDictionary<Guid, ApplicablePolicy> _policies = new ConcurrentDictionary<Guid, ApplicablePolicy>();
 
+        /// <summary>
+        /// The named-pipe address at which the agent service serves ILocalControl on this machine.
+        /// </summary>
+        public const string LocalControlAddress = "net.pipe://localhost/Elderen/Agent/LocalControl";
+
         public event ApplicablePoliciesChangedEventHandler ApplicablePoliciesChanged;
+
+        /// <summary>
+        /// A client of the local agent service's ILocalControl.
+        /// </summary>
+        public static ILocalControl GetLocalControl()
+        {
+            return new ChannelFactory<ILocalControl>(new NetNamedPipeBinding(), new EndpointAddress(LocalControlAddress)).CreateChannel();
+        }
 
         public AgentController(IClientItemsManager clientItems)
         {
