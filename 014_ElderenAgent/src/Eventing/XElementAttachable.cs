@@ -1,4 +1,5 @@
 using System.Xml.Linq;
+using Elderen.ServiceBus.XElementDispatch;
 
 namespace Elderen.Agent.Eventing
 {

@@ -406,7 +406,7 @@ namespace Elderen.Agent.TaskScheduler
 				{
 					if (srcSet.AllowDemandStart != null) destSet.AllowDemandStart = srcSet.AllowDemandStart.Value;
 					if (srcSet.AllowHardTerminate != null) destSet.AllowHardTerminate = srcSet.AllowHardTerminate.Value;
-					if (srcSet.MultipleInstances != null) destSet.MultipleInstances = srcSet.MultipleInstances.Value;
+					if (srcSet.MultipleInstances != null) destSet.MultipleInstances = (TaskInstancesPolicy)srcSet.MultipleInstances.Value;
 					if (srcSet.RestartCount != null) destSet.RestartCount = srcSet.RestartCount.Value;
 					if (srcSet.RestartInterval != null) destSet.RestartInterval = srcSet.RestartInterval.Value;
 					if (srcSet.StartWhenAvailable != null) destSet.StartWhenAvailable = srcSet.StartWhenAvailable.Value;
@@ -584,7 +584,7 @@ namespace Elderen.Agent.TaskScheduler
 			var trg = new WeeklyTrigger(DaysOfTheWeek.Sunday, 1)
 			{
 				WeeksInterval = (_this.WeeksInterval == 0 ? (short)1 : _this.WeeksInterval), // Valid from 1 to 52. Default is 1
-				DaysOfWeek = _this.DaysOfWeek
+				DaysOfWeek = (DaysOfTheWeek)_this.DaysOfWeek
 			};
 			if (_this.RandomDelay != null)
 				trg.RandomDelay = _this.RandomDelay.Value;
@@ -598,7 +598,7 @@ namespace Elderen.Agent.TaskScheduler
 			var trg = new MonthlyTrigger(1, MonthsOfTheYear.AllMonths)
 			{
 				DaysOfMonth = _this.DaysOfMonth,
-				MonthsOfYear = _this.MonthsOfYear,
+				MonthsOfYear = (MonthsOfTheYear)_this.MonthsOfYear,
 				RunOnLastDayOfMonth = _this.RunOnLastDayOfMonth
 			};
 			if (_this.RandomDelay != null)
@@ -612,9 +612,9 @@ namespace Elderen.Agent.TaskScheduler
 			// The constructor arguments are placeholders that the initializer replaces.
 			var trg = new MonthlyDOWTrigger(DaysOfTheWeek.Sunday, MonthsOfTheYear.AllMonths, WhichWeek.FirstWeek)
 			{
-				DaysOfWeek = _this.DaysOfWeek,
-				WeeksOfMonth = _this.WeeksOfMonth,
-				MonthsOfYear = _this.MonthsOfYear
+				DaysOfWeek = (DaysOfTheWeek)_this.DaysOfWeek,
+				WeeksOfMonth = (WhichWeek)_this.WeeksOfMonth,
+				MonthsOfYear = (MonthsOfTheYear)_this.MonthsOfYear
 			};
 			if (_this.RandomDelay != null)
 				trg.RandomDelay = _this.RandomDelay.Value;
@@ -689,7 +689,7 @@ namespace Elderen.Agent.TaskScheduler
 			if (_this.Delay != null)
 				trg.Delay = _this.Delay.Value;
 
-			trg.StateChange = _this.StateChange;
+			trg.StateChange = (TaskSessionStateChangeType)_this.StateChange;
 			// With no SID, the library's default user for the trigger is left unchanged.
 			if (!string.IsNullOrEmpty(_this.UserSid))
 			{
