@@ -53,8 +53,21 @@ namespace Elderen.Agent
             {
                 foreach (var type in GetTypes(assembly).Where(t => t.IsClass && !t.IsAbstract))
                 {
-                    var lifetime = ToLifetime(type.GetCustomAttribute<ExportClassFactoryTypeAttribute>(false)?.ClassFactoryType ?? ExportClassFactoryType.Transient);
-                    foreach (var export in type.GetCustomAttributes<ExportAttribute>(false))
+                    ExportAttribute[] exports;
+                    ServiceLifetime lifetime;
+                    try
+                    {
+                        exports = type.GetCustomAttributes<ExportAttribute>(false).ToArray();
+                        lifetime = ToLifetime(type.GetCustomAttribute<ExportClassFactoryTypeAttribute>(false)?.ClassFactoryType ?? ExportClassFactoryType.Transient);
+                    }
+                    catch (TypeLoadException)
+                    {
+                        // An attribute of the type is missing from this runtime (e.g. Mono has no
+                        // System.Management.Instrumentation); such a type is no export.
+                        continue;
+                    }
+
+                    foreach (var export in exports)
                     {
                         var serviceType = export.ContractType ?? type;
                         services.Add(new ServiceDescriptor(serviceType, string.IsNullOrEmpty(export.ContractName) ? null : export.ContractName, type, lifetime));
