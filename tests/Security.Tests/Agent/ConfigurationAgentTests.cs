@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Elderen.Agent;
+using Elderen.Agent.Configuration;
+using Elderen.Agent.Logging;
+using Elderen.Agent.Security.Cryptography.Algorithms;
+using Elderen.Data.Contracts.Agent.ClientItems;
+using Elderen.Data.Contracts.Agent.Constants;
+using Microsoft.Win32;
+using Xunit;
+using Zendedex.Data.Contracts.Agent.Configuration.Windows;
+
+namespace Security.Tests.Agent
+{
+	/// <summary>J14: the configuration agent applies the agent-configuration policy the controller serves.</summary>
+	public class ConfigurationAgentTests
+	{
+		private sealed class PolicyItem : ClientItem
+		{
+			private readonly IClientItemContract _contract;
+
+			public PolicyItem(Guid typeId, IClientItemContract contract)
+			{
+				_itemId = Guid.NewGuid();
+				_typeId = typeId;
+				_contract = contract;
+			}
+
+			public override IClientItemContract InnerContract => _contract;
+		}
+
+		private sealed class ClientItems : IClientItemsManager
+		{
+			public event ClientItemsChangedEventHandler ClientItemsChanged;
+			public void Raise(params ClientItem[] items) => ClientItemsChanged?.Invoke(new ClientItemsChangedEventArgs(items));
+			public IClientItem GetComClientItem(Guid itemId) => throw new NotSupportedException();
+			public IClientItem GetComClientItem(Guid itemId, bool allowUpdate) => throw new NotSupportedException();
+			public ClientItem GetRawClientItem(Guid itemId) => throw new NotSupportedException();
+			public ClientItem GetRawClientItem(Guid itemId, bool allowUpdate) => throw new NotSupportedException();
+			public bool RegisterInterest(Guid itemId) => throw new NotSupportedException();
+			public bool RegisterInterest(Guid itemId, Guid typeId, string serverHash) => throw new NotSupportedException();
+			public ICollection<ClientItem> RefreshClientItems() => throw new NotSupportedException();
+			public ICollection<ClientItem> RefreshClientItems(Guid categoryId) => throw new NotSupportedException();
+			public ICollection<ClientItem> RefreshClientItems(Guid categoryId, Guid subCategoryId) => throw new NotSupportedException();
+			public ICollection<ClientItem> UpdateNeededClientItems() => throw new NotSupportedException();
+			public bool SetEncryptedClientPassword(Guid userId, string passwordHash, string encryptedPassword) => throw new NotSupportedException();
+			public string GetClientPasswordHash(Guid userId) => throw new NotSupportedException();
+			public string GetEncryptedClientPassword(Guid userId) => throw new NotSupportedException();
+		}
+
+		private sealed class Verifier : IClientItemSignatureVerifier
+		{
+			public readonly ManualResetEventSlim Reloaded = new ManualResetEventSlim();
+			public void Reload() => Reloaded.Set();
+			public bool IsValidClientItem(Guid itemId, string strXml, string detachedSignaturesXml = null) => throw new NotSupportedException();
+		}
+
+		[Fact]
+		public void AppliesTheAllowedAlgorithmsOfAnAgentPolicy()
+		{
+			var log = new ApplicationLog();
+			var storage = new AgentConfigurationStorage(log);
+			var clientItems = new ClientItems();
+			var verifier = new Verifier();
+			var allowed = new[] { Guid.NewGuid(), Guid.NewGuid() };
+			var policy = new PolicyItem(ClientItemTypes.AgentPolicyId, new WindowsAgentConfigurationContract { AllowedClientItemSignatureAlgorithmIds = allowed });
+			var other = new PolicyItem(ClientItemTypes.FileFilter, new WindowsAgentConfigurationContract { AllowedClientItemSignatureAlgorithmIds = new[] { Guid.NewGuid() } });
+
+			using (var cancellation = new CancellationTokenSource())
+			{
+				new ConfigurationAgent(log, storage, verifier).Run(new AgentController(clientItems), cancellation.Token);
+				try
+				{
+					// The agent subscribes on its own thread, so the change is repeated until seen.
+					for (int i = 0; i < 50 && !verifier.Reloaded.Wait(200); i++)
+					{
+						clientItems.Raise(policy);
+					}
+					Assert.True(verifier.Reloaded.IsSet);
+					Assert.Equal(allowed.OrderBy(id => id), new AgentConfiguration(storage).AllowedClientItemSignatureAlgorithmIds.OrderBy(id => id));
+
+					// Only an agent-policy item is a policy: a changed file filter raises nothing.
+					verifier.Reloaded.Reset();
+					clientItems.Raise(other);
+					Assert.False(verifier.Reloaded.Wait(500));
+				}
+				finally
+				{
+					cancellation.Cancel();
+					using (var key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Elderen\Agent\Configuration", true))
+					{
+						key?.DeleteValue(AgentConfiguration.AllowedClientItemSignatureAlgorithmIdsName, false);
+						key?.DeleteValue(AgentConfiguration.EventSignatureAlgorithmIdName, false);
+						key?.DeleteValue(AgentConfiguration.InventoryHashAlgorithmIdsName, false);
+					}
+				}
+			}
+		}
+	}
+}
