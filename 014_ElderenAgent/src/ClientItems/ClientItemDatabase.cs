@@ -863,7 +863,7 @@ VALUES
                     sqlCon = null;
                     return returnCon;
                 }
-                else if (sqle.ErrorCode == (int)SQLiteErrorCode.Corrupt || sqle.ErrorCode == (int)SQLiteErrorCode.NotADatabase)
+                else if (sqle.ErrorCode == (int)SQLiteErrorCode.Corrupt || sqle.ErrorCode == (int)SQLiteErrorCode.NotADb)
                 {
                     // If the move fails, DealWithCorruption returns early and this reopen is
                     // likely to throw again.

@@ -221,7 +221,7 @@ namespace Elderen.Agent.ClientItems
             return GetComClientItem(clientItem, allowUpdate);
         }
 
-        private IClientItem GetComClientItem(ClientItem clientItem, bool allowUpdate = true)
+        internal IClientItem GetComClientItem(ClientItem clientItem, bool allowUpdate = true)
         {
             IClientItem clItem = null;
             if (clientItem != null)

@@ -21,7 +21,7 @@ namespace Elderen.Agent.Security
                      throw new ArgumentNullException(nameof(agent));
         }
 
-        public Guid EncryptionProviderItemId => Constants.EncryptionProviders.AgentCertificateEncryptionProviderId;
+        public Guid EncryptionProviderItemId => Zendedex.Data.Contracts.Agent.Constants.EncryptionProviders.AgentCertificateEncryptionProviderId;
 
         public bool CanEncrypt => false;
 

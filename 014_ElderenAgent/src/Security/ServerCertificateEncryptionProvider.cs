@@ -23,7 +23,7 @@ namespace Elderen.Agent.Security
                 throw new ArgumentNullException(nameof(agent));
         }
 
-        public Guid EncryptionProviderItemId => Constants.EncryptionProviders.WebEncryptionProviderItemId;
+        public Guid EncryptionProviderItemId => Zendedex.Data.Contracts.Agent.Constants.EncryptionProviders.WebEncryptionProviderItemId;
 
         public bool CanEncrypt => true;
 

@@ -11,5 +11,7 @@ namespace Zendedex.Attributes
         Singleton,
         /// <summary>One instance for each container (scope).</summary>
         PerContainer,
+        /// <summary>One instance for each user: the COM class factory of a per-user COM server.</summary>
+        PerUser,
     }
 }

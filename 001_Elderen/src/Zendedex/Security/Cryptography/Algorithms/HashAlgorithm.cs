@@ -32,6 +32,14 @@ namespace Zendedex.Security.Cryptography.Algorithms
         /// <see cref="http://en.wikipedia.org/wiki/Hash_function"/>
         /// </summary>
         Identification = 0x4,
+
+        /// <summary>
+        /// The agent's names for the purposes above: server commands are signed, socket ids
+        /// detect modification, client item hashes identify content (inventory).
+        /// </summary>
+        ServerCommand = Signing,
+        SocketIdentifier = ModificationDetection,
+        ClientItemIdentifier = Identification,
     }
 
     /// <summary>
