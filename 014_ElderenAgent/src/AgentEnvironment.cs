@@ -98,6 +98,14 @@ namespace Elderen.Agent
                         services.Add(implementation == null
                             ? new ServiceDescriptor(service.ServiceType, service.Name, info.ImplementationType, lifetime)
                             : new ServiceDescriptor(service.ServiceType, service.Name, (sp, key) => implementation(new ServiceProviderResolver(sp)), lifetime));
+                        if (service.Name != null)
+                        {
+                            // Named exports (the hash factories, signature algorithms and verifiers) are
+                            // also listed unnamed, so GetServices/ResolveAll<T> enumerate all of them.
+                            services.Add(implementation == null
+                                ? new ServiceDescriptor(service.ServiceType, info.ImplementationType, lifetime)
+                                : new ServiceDescriptor(service.ServiceType, sp => implementation(new ServiceProviderResolver(sp)), lifetime));
+                        }
                     }
                 }
             }

@@ -1,0 +1,40 @@
+using System;
+using Elderen.Agent;
+using Elderen.Agent.Security.Cryptography.Algorithms;
+using Microsoft.Win32;
+using Zendedex.Security.Cryptography.Algorithms;
+using Zendedex.Security.Cryptography.Algorithms.Hashes;
+using Xunit;
+
+namespace Security.Tests.ClientItems
+{
+	/// <summary>J34: the crypto services of CoreExportsProvider as the agent's container serves them.</summary>
+	public class CoreExportsTests
+	{
+		[Fact]
+		public void ConfiguredEventSigningAlgorithmAndHashPurposesAreServed()
+		{
+			AgentHostFixture.EnsureInitialized();
+			using (var key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Elderen\Agent\Configuration"))
+			{
+				var prior = key.GetValue("eventSignatureAlgorithmId");
+				key.SetValue("eventSignatureAlgorithmId", SignatureAlgorithms.XmlRsaSha256Id.ToString());
+				try
+				{
+					var signing = AgentResolver.Current.Resolve<ISignatureAlgorithmProvider>().GetDefaultSigningAlgorithm();
+
+					Assert.Equal(SignatureAlgorithms.XmlRsaSha256Id, signing.Id);
+				}
+				finally
+				{
+					if (prior == null) key.DeleteValue("eventSignatureAlgorithmId", false); else key.SetValue("eventSignatureAlgorithmId", prior);
+				}
+			}
+
+			using (var hash = AgentResolver.Current.Resolve<IHashAlgorithmFactory>().Create2(HashAlgorithmPurposes.ServerCommand))
+			{
+				Assert.Equal(HashAlgorithms.SHA256Id, hash.Id);
+			}
+		}
+	}
+}
