@@ -11,6 +11,8 @@ namespace Elderen.Agent.GroupPolicy.Handlers
     /// </summary>
     public abstract class BaseElementHandler<TElement> : IElementHandler<TElement>, IElementHandler where TElement : Element
     {
+        public IList<IGroupPolicyAction> ProcessElement(Element element, PolicyDefinition policyDefinition, RegistryKey policyKey, object value) => OnProcessElement((TElement)element, policyDefinition, policyKey, value);
+
         protected abstract IList<IGroupPolicyAction> OnProcessElement(TElement element, PolicyDefinition policyDefinition, RegistryKey policyKey, object value);
     }
 }

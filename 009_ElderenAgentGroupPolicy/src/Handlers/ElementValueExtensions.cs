@@ -30,7 +30,7 @@ namespace Elderen.Agent.GroupPolicy.Handlers
 	    /// Returns null when the helper produces no action for the value. Any value that is not a
 	    /// delete, DWord, QWord or string throws NotImplementedException.
 	    /// </summary>
-	    public static IList<IGroupPolicyAction> ApplyToRegistry(this GroupPolicyValue _this, RegistryKey policyKey, String elementKey, string elementName, bool? isSoft)
+	    public static IList<IGroupPolicyAction> ApplyToRegistry(this GroupPolicyValue _this, RegistryKey policyKey, String elementKey, string elementName, bool? isSoft = null)
 		{
 		    // A delete must be checked before the kind mapping, which has no delete kind and would
 		    // otherwise throw.
