@@ -42,7 +42,7 @@ namespace Elderen.Agent.GroupPolicy.Handlers
             var regKey = GetEffectiveKey(policyKey, elementKey);
             if (isSoft.HasValue && isSoft.Value && !string.IsNullOrEmpty(elementName) && regKey.GetValueKind(elementName) != RegistryValueKind.Unknown)
             {
-                return new DeleteRegistryAction() { Key = policyKey, ValueName = elementName };
+                return new DeleteRegistryAction() { Key = regKey, ValueName = elementName };
             }
             else
             {
@@ -53,7 +53,7 @@ namespace Elderen.Agent.GroupPolicy.Handlers
         public static IGroupPolicyAction ApplyDeleteValue(RegistryKey policyKey, string elementKey, string elementName)
         {
             var regKey = GetEffectiveKey(policyKey, elementKey);
-            return new DeleteRegistryAction() { Key = policyKey, ValueName = elementName };
+            return new DeleteRegistryAction() { Key = regKey, ValueName = elementName };
         }
     }
 }
