@@ -35,6 +35,14 @@ namespace Elderen
             return Found((sp as IKeyedServiceProvider)?.GetKeyedService(t, name), out resolved);
         }
 
+        /// <summary>
+        /// Whether the provider serves <paramref name="t"/>; an unregistered service gives false.
+        /// </summary>
+        public static bool IsRegisteredSafe(this IServiceProvider sp, Type t)
+        {
+            return sp.GetService(t) != null;
+        }
+
         private static bool Found<T>(object service, out T resolved)
         {
             if (service is T value)
