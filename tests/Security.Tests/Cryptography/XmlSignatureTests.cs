@@ -12,7 +12,7 @@ namespace Security.Tests.Cryptography
 	public class XmlSignatureTests
 	{
 		// A self-signed RSA-1024 test certificate (CN=Test Signer) with its key, as PKCS#12 with password "p".
-		private const string TestPfx =
+		internal const string TestPfx =
 				"MIIGAQIBAzCCBccGCSqGSIb3DQEHAaCCBbgEggW0MIIFsDCCAq8GCSqGSIb3DQEHBqCCAqAwggKcAgEAMIIClQYJKoZIhvcNAQcB" +
 				"MBwGCiqGSIb3DQEMAQMwDgQIJp6HHVe1XpcCAggAgIICaBypkcJ7BSyku/89AniokIyd4d1eNTSClL6+2VmTEHUd6V+90tZlKLXs" +
 				"/P7b9ctwg6z9v08nvH3jYuDVR4OTjBkpikVJN1IITW5gjxreSi2B4B3kH8g05RaEABkN5Hf56QEHyCA2xjfZ0QvYq5UvncSYclDH" +

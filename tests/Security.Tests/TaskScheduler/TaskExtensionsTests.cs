@@ -1,0 +1,24 @@
+using System;
+using Elderen.Agent.TaskScheduler;
+using Elderen.Data.Contracts.Agent.ClientItems;
+using Xunit;
+
+namespace Security.Tests.TaskScheduler
+{
+	/// <summary>
+	/// J32: the Windows task a scheduled command is registered as. (The package's TaskService cannot
+	/// be created without the Windows Task Scheduler, so triggers are not converted here.)
+	/// </summary>
+	public class TaskExtensionsTests
+	{
+		[Fact]
+		public void TaskNameDropsPathCharactersAndDescriptionCarriesItemAndHash()
+		{
+			var command = new RemoteScheduledClientCommandContract { ItemId = Guid.NewGuid(), Name = @"Daily\scan: C:/x*?" };
+			var item = new ClientItem(command.ItemId, Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), "<x/>", "abc123");
+
+			Assert.Equal("Daily scan  C  x   (" + command.ItemId + ")", command.BuildTaskName());
+			Assert.Equal("Privilege Manager." + command.ItemId + ".abc123", item.BuildTaskDescription());
+		}
+	}
+}
