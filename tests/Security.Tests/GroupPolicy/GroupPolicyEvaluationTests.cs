@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
+using Elderen.Agent;
 using Elderen.Agent.GroupPolicy;
 using Elderen.Agent.GroupPolicy.Handlers;
 using Elderen.Agent.GroupPolicy.Handlers.Actions;
@@ -61,7 +62,9 @@ namespace Security.Tests.GroupPolicy
 				}),
 			};
 
-			GroupPolicyAgent.EnsureInitialised();
+			// The agent's container as the service builds it, once the agent assembly is loaded.
+			var builder = AgentEnvironment.Initialize();
+			AgentResolver.Initialize(builder.Build().Services, builder.Services);
 			var actions = GroupPolicyAgent.EvaluateGroupPolicySettings(definition, settings);
 
 			// Planned only (what -WhatIf prints): the policy's DWORD 1, the boolean's DWORD 1, the stale
