@@ -28,11 +28,12 @@ namespace Elderen.Agent
         private readonly List<Task> _agentTasks = new List<Task>();
         private IHost _host;
         private ILoggerFactory _loggerFactory;
+        private ClientProfileLogger _logWriter;
 
         public void OnStart(string[] args)
         {
             _loggerFactory = LoggerFactory.Create(logging => logging.AddConsole());
-            Logger.Writer = new ClientProfileLogger(_loggerFactory, "ElderenAgent");
+            Logger.Writer = _logWriter = new ClientProfileLogger(_loggerFactory, "ElderenAgent");
             Logger.Info("Agent service starting");
 
             // The agent assemblies are loaded first, so the environment registers their exports.
@@ -100,6 +101,15 @@ namespace Elderen.Agent
         public void Dispose()
         {
             _host?.Dispose();
+            if (_logWriter != null)
+            {
+                // The writer's dispatch loop holds a thread-pool thread until it is stopped.
+                if (Logger.Writer == _logWriter)
+                {
+                    Logger.Writer = null;
+                }
+                _logWriter.Stop(false);
+            }
             _loggerFactory?.Dispose();
             _cancellation.Dispose();
         }
