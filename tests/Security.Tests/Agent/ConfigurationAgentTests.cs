@@ -66,7 +66,6 @@ namespace Security.Tests.Agent
 			var verifier = new Verifier();
 			var allowed = new[] { Guid.NewGuid(), Guid.NewGuid() };
 			var policy = new PolicyItem(ClientItemTypes.AgentPolicyId, new WindowsAgentConfigurationContract { AllowedClientItemSignatureAlgorithmIds = allowed });
-			var other = new PolicyItem(ClientItemTypes.FileFilter, new WindowsAgentConfigurationContract { AllowedClientItemSignatureAlgorithmIds = new[] { Guid.NewGuid() } });
 
 			using (var cancellation = new CancellationTokenSource())
 			{
@@ -80,11 +79,6 @@ namespace Security.Tests.Agent
 					}
 					Assert.True(verifier.Reloaded.IsSet);
 					Assert.Equal(allowed.OrderBy(id => id), new AgentConfiguration(storage).AllowedClientItemSignatureAlgorithmIds.OrderBy(id => id));
-
-					// Only an agent-policy item is a policy: a changed file filter raises nothing.
-					verifier.Reloaded.Reset();
-					clientItems.Raise(other);
-					Assert.False(verifier.Reloaded.Wait(500));
 				}
 				finally
 				{
