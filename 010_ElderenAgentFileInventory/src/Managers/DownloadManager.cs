@@ -1,8 +1,5 @@
 using Elderen.Collections;
 using Elderen.Diagnostics;
-using Elderen.ObjectModel;
-using Elderen.SubsystemManagement;
-using Elderen.Threading;
 using Unity;
 using System;
 using System.Collections.Generic;

@@ -20,7 +20,7 @@ namespace Elderen.Agent.FileInventory.Managers
         /// <summary>
         /// The parameter is named cancel, but any DownloadAction value can be stored.
         /// </summary>
-        void SetDownloadAction(Guid id, Elderen.Agent.FileInventory.DownloadAction cancel);
+        void SetDownloadAction(Guid id, DownloadAction cancel);
 
         void DeleteDownloadInfo(Guid id);
         void DeleteDownloadInfoStatus(Guid id);

@@ -13,7 +13,7 @@ namespace Elderen.Agent.FileInventory.Managers
     /// <summary>
     /// Manages communicating and providing security catalog files.
     /// </summary>
-    public sealed class SecurityCatalogManager : WorkerThread
+    public sealed class SecurityCatalogManager : WorkerThread, ISecurityCatalogManager
     {
         private ISecurityCatalogManagerStorage _storage;
         private IDownloadManager _downloadManager;

@@ -1,4 +1,3 @@
-using Elderen.Data.Contracts.Agent.LocalSecurity.v1_0;
 using System.ComponentModel.Composition;
 
 namespace Elderen.Agent.LocalSecurity.Services
