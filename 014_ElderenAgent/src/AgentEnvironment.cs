@@ -7,6 +7,7 @@ using System.Threading;
 using Elderen.Diagnostics;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
+using Unity;
 using Zendedex;
 using Zendedex.Attributes;
 using Zendedex.ComponentModel.Composition;
@@ -37,6 +38,15 @@ namespace Elderen.Agent
         public static void Initialize(HostApplicationBuilder builder, IEnumerable<IExportProvider> exportProviders, IEnumerable<Assembly> assemblies, out bool alreadyInitialized)
         {
             alreadyInitialized = Interlocked.Exchange(ref _initialized, 1) == 1;
+
+            // Code that locates services through ServiceLocation (Unity), such as the file
+            // inventory managers, gets one container for the process.
+            if (!alreadyInitialized && !ServiceLocation.IsInitialized)
+            {
+                var container = new UnityContainer();
+                ServiceLocation.DefaultUnityContainer = container;
+                ServiceLocation.DefaultServiceLocator = new UnityServiceLocator(container);
+            }
 
             var services = builder.Services;
             services.AddTransient<IResolver>(sp => new AgentResolver(sp));
