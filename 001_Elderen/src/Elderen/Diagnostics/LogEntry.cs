@@ -59,7 +59,16 @@ namespace Elderen.Diagnostics
                 }
                 if (Exception != null)
                 {
-                    message += Environment.NewLine + Exception;
+                    try
+                    {
+                        message += Environment.NewLine + Exception;
+                    }
+                    catch (TypeLoadException)
+                    {
+                        // Mono cannot format a stack trace through a method whose type carries an
+                        // attribute it lacks (System.Management.Instrumentation); the type and message remain.
+                        message += Environment.NewLine + Exception.GetType().FullName + ": " + Exception.Message;
+                    }
                 }
                 return message;
             }
