@@ -1,5 +1,4 @@
 using Elderen.Agent.ApplicationControl.Models;
-using Elderen.Common.Contracts.Agent.ApplicationControl.V1.AcsCoordination;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;

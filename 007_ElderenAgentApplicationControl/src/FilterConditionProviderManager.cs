@@ -1,7 +1,7 @@
 using Elderen.Data.Contracts.Wfp.Conditions;
 using Elderen.Diagnostics;
 using Elderen.Wfp;
-using Elderen.Wfp.Layers;
+using static Elderen.Wfp.Layers;
 using Elderen.Wfp.Providers;
 using System;
 

@@ -5,7 +5,6 @@ using Elderen.Data.Contracts.Agent.ApplicationControl.Policies;
 using Microsoft.Win32;
 using Elderen.Agent.ApplicationControl.Helpers;
 using Elderen.Agent.ApplicationControl.Utils;
-using Elderen.Data.Contracts.Agent.ApplicationControl.Configuration;
 
 namespace Elderen.Agent.ApplicationControl.Configurators
 {
@@ -85,7 +84,7 @@ namespace Elderen.Agent.ApplicationControl.Configurators
             }
         }
 
-        void Configure(bool allowJITElevation)
+        public void Configure(bool allowJITElevation)
         {
             Elderen.Diagnostics.Logger.Info("ApplicationControl - JITElevation - Configuration:{0}", allowJITElevation);
             if (allowJITElevation)

@@ -3,7 +3,6 @@ using System.Security.Principal;
 using System.ServiceModel.Security;
 using System.Threading;
 using Elderen.Agent.ApplicationControl.Interop;
-using Elderen.Agent.ApplicationControl.Interop.TcpIpc;
 using Elderen.Agent.ApplicationControl.Models;
 
 namespace Elderen.Agent.ApplicationControl.Services

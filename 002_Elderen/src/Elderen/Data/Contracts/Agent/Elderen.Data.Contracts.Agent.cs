@@ -213,6 +213,14 @@ namespace Elderen.Data.Contracts.Agent
                 {
                     get { return new Guid(ApplicationControlConfigPolicy); }
                 }
+
+                // The Guid that NetworkFilterPolicyContract carries.
+                public const string ApplicationControlNetworkFilter = "329015de-161e-4e1a-8155-297ac207edd4";
+
+                public static Guid ApplicationControlNetworkFilterId
+                {
+                    get { return new Guid(ApplicationControlNetworkFilter); }
+                }
             }
 
             [Obsolete("Who uses this? mailto:developer@vendor.example")]
