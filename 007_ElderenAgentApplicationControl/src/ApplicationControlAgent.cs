@@ -202,7 +202,7 @@ namespace Elderen.Agent.ApplicationControl
                         // A timespan that is zero or negative, or DateTime.MaxValue far ahead, is
                         // handled by a 5-minute fallback wait so the loop keeps checking. A
                         // positive timeout is waited on directly.
-                        if (timeout.Ticks > 0)
+                        if (timeout.Ticks > 0 && _nextSendEvents != DateTime.MaxValue)
                         {
                             CancellationToken.WaitHandle.WaitOne(timeout);
                         }
