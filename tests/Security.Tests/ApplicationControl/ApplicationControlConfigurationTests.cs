@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Elderen.Agent;
+using Elderen.Agent.ApplicationControl;
+using Elderen.Agent.ClientItems;
+using Elderen.Agent.Security.Cryptography.Algorithms;
+using Elderen.Data.Contracts.Agent.ApplicationControl.Policies;
+using Elderen.Data.Contracts.Agent.ClientItems;
+using Elderen.Data.Contracts.Agent.Constants;
+using Elderen.Extensions;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Win32;
+using Xunit;
+
+namespace Security.Tests.ApplicationControl
+{
+	/// <summary>J09: the ACS configuration provider built from the config policies in the client-item cache.</summary>
+	[Collection("AgentResolver")]
+	public class ApplicationControlConfigurationTests
+	{
+		private const string PoliciesKey = @"SOFTWARE\Policies\Elderen\AMS\Policies";
+
+		[Fact]
+		public void ConfigurationServesTheConfigPolicyWithTheLowestPriority()
+		{
+			var manager = new ClientItemManager { Server = "i1-test-" + Guid.NewGuid().ToString("N") };
+			var path = manager.GetDatabaseLocation();
+			var builder = AgentEnvironment.Initialize();
+			builder.Services.AddSingleton<IClientItemsManager>(manager);
+			AgentResolver.Initialize(builder.Build().Services, builder.Services);
+			// An agent attached to a server that allows unsigned client items.
+			var priorUrl = Set(@"SOFTWARE\Policies\Elderen\AMS", "BaseUrl", "https://ams.example.test/ams/");
+			var prior = Set(@"SOFTWARE\Policies\Elderen\AMS", "RequireSignedClientItems", 0);
+			AgentResolver.Current.Resolve<IClientItemSignatureVerifier>().Reload();
+			var ids = new List<Guid>();
+			try
+			{
+				using (var policies = Registry.LocalMachine.CreateSubKey(PoliciesKey))
+				{
+					foreach (var contract in new[]
+					{
+						new ApplicationControlConfigPolicyContract { Priority = 5, QuarantinePath = "/q/low", MaxProcessingTime = 1 },
+						new ApplicationControlConfigPolicyContract { Priority = 2, QuarantinePath = "/q/high", MaxProcessingTime = 30, PathExclusions = new List<string> { "/a", "/b" } },
+					})
+					{
+						contract.ItemId = Guid.NewGuid();
+						var item = new ClientItem(contract.ItemId, Guid.NewGuid(), ClientItemSubTypes.Policy.ApplicationControlConfigPolicyId, Guid.NewGuid(), contract.DataContractSerialize(), "h");
+						Assert.True(manager.ClientDb.SetClientItems(new[] { item }, true));
+						policies.SetValue(contract.ItemId.ToString(), 1, RegistryValueKind.DWord);
+						ids.Add(contract.ItemId);
+					}
+					policies.SetValue("NotAGuid", 1, RegistryValueKind.DWord);
+				}
+
+				var configuration = new ApplicationControlConfiguration();
+
+				Assert.Equal("/q/high", configuration.DefaultQuarantinePath);
+				Assert.Equal(30u, configuration.MaxProcessing);
+				Assert.Equal("/a\n/b", configuration.PathExclusionString);
+				Assert.Empty((ApplicationControlPolicies)configuration.Policies);
+			}
+			finally
+			{
+				using (var policies = Registry.LocalMachine.CreateSubKey(PoliciesKey))
+				{
+					ids.ForEach(id => policies.DeleteValue(id.ToString(), false));
+					policies.DeleteValue("NotAGuid", false);
+				}
+				Set(@"SOFTWARE\Policies\Elderen\AMS", "RequireSignedClientItems", prior);
+				Set(@"SOFTWARE\Policies\Elderen\AMS", "BaseUrl", priorUrl);
+				foreach (var file in Directory.GetFiles(Path.GetDirectoryName(path), Path.GetFileName(path) + "*"))
+				{
+					File.Delete(file);
+				}
+			}
+		}
+
+		private static object Set(string keyPath, string name, object value)
+		{
+			using (var key = Registry.LocalMachine.CreateSubKey(keyPath))
+			{
+				var prior = key.GetValue(name);
+				if (value == null)
+				{
+					key.DeleteValue(name, false);
+				}
+				else
+				{
+					key.SetValue(name, value);
+				}
+				return prior;
+			}
+		}
+	}
+}
