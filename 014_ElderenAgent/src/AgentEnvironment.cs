@@ -111,6 +111,16 @@ namespace Elderen.Agent
             }
         }
 
+        /// <summary>
+        /// Disposes the services of the current resolver (the singletons the environment created)
+        /// and lets the environment be initialised again.
+        /// </summary>
+        public static void Shutdown()
+        {
+            (AgentResolver.Current?.GetServiceProvider() as IDisposable)?.Dispose();
+            Interlocked.Exchange(ref _initialized, 0);
+        }
+
         private static ServiceLifetime ToLifetime(ExportClassFactoryType factoryType)
         {
             switch (factoryType)

@@ -610,6 +610,57 @@ namespace Elderen.Agent.ClientItems
             }
         }
 
+        /// <summary>
+        /// The valid cached items of a type, by item id; read from the cache only.
+        /// </summary>
+        public IDictionary<Guid, ClientItem> GetItemsByType(Guid typeId)
+        {
+            var itemIds = new List<Guid>();
+            using (var conn = ClientDb.GetConnection2())
+            using (var reader = ClientDb.GetClientItems(typeId, conn))
+            {
+                while (reader.Read())
+                {
+                    itemIds.Add(reader.GetGuid(0));
+                }
+            }
+
+            return itemIds.Select(itemId => LookupClientItem(itemId, out _)).Where(ci => ci != null).ToDictionary(ci => ci.ItemId);
+        }
+
+        public IDictionary<Guid, ClientItemUpdateResult> UpdateApplicablePolicies()
+        {
+            return UpdateClientItems(Data.Contracts.Agent.Constants.ClientItemTypes.AgentPolicyId);
+        }
+
+        /// <summary>
+        /// Fetches the items the cache knows only by id; each one fetched is new to the cache.
+        /// </summary>
+        public IDictionary<Guid, ClientItemUpdateResult> UpdateUnknownClientItems()
+        {
+            return UpdateNeededClientItems().ToDictionary(ci => ci.ItemId, ci => new ClientItemUpdateResult(ci, ClientItemUpdateResultType.Added));
+        }
+
+        /// <summary>
+        /// Refreshes the items of a type from the server and tells, for each item of the type
+        /// before or after, whether it was added, updated, removed or left as it was.
+        /// </summary>
+        public IDictionary<Guid, ClientItemUpdateResult> UpdateClientItems(Guid typeId)
+        {
+            var before = GetItemsByType(typeId);
+            var changed = new HashSet<Guid>(RefreshClientItems(typeId).Select(ci => ci.ItemId));
+            var after = GetItemsByType(typeId);
+
+            var results = after.Values.ToDictionary(ci => ci.ItemId, ci => new ClientItemUpdateResult(ci,
+                !changed.Contains(ci.ItemId) ? ClientItemUpdateResultType.None
+                : before.ContainsKey(ci.ItemId) ? ClientItemUpdateResultType.Updated : ClientItemUpdateResultType.Added));
+            foreach (var removed in before.Values.Where(ci => !after.ContainsKey(ci.ItemId)))
+            {
+                results[removed.ItemId] = new ClientItemUpdateResult(removed, ClientItemUpdateResultType.Removed);
+            }
+            return results;
+        }
+
         public ICollection<ClientItem> UpdateNeededClientItems()
         {
             try

@@ -4,12 +4,12 @@ using Elderen.Diagnostics;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Zendedex.Agent.Common.ClientItems;
-using Zendedex.Agent.Common.Configuration;
-using Zendedex.Agent.Common.Runtime;
-using Zendedex.Agent.Common.Service;
-using Zendedex.Agent.Common.TaskScheduler;
-using Zendedex.Agent.Common.Agents;
+using System.Diagnostics;
+using Elderen.Agent;
+using Elderen.Agent.ClientItems;
+using Elderen.Agent.Configuration;
+using Elderen.Agent.TaskScheduler;
+using Microsoft.Win32;
 using Elderen.Data.Contracts.Agent.ClientItems;
 
 namespace AgentUtil
@@ -25,7 +25,8 @@ namespace AgentUtil
                     // Initialization sits inside the try whose finally calls Shutdown, so a partly
                     // completed startup is still shut down; failures from either call reach the
                     // outer catch.
-                    AgentEnvironment.Initialize(true, "agentutil");
+                    var builder = AgentEnvironment.Initialize();
+                    AgentResolver.Initialize(builder.Build().Services, builder.Services);
 
                     string command = GetCommand(args);
 
@@ -111,7 +112,7 @@ namespace AgentUtil
 
         static void ControlService(ServiceOperation operation)
         {
-            var serviceControl = ServiceLocation.Resolve<IServiceControl>();
+            var serviceControl = AgentResolver.Current.Resolve<IServiceControl>();
 
             switch (operation)
             {
@@ -185,13 +186,11 @@ namespace AgentUtil
 
             Logger.Info("Setting tmsBaseUrl to \"{0}\".", serverUri);
 
-            var configManager = ServiceLocation.Resolve<ILocalConfigurationManager>();
-
-            var agentConfig = configManager.GetConfiguration("agentconfig");
+            var agentConfig = (AgentConfigurationStorage)AgentResolver.Current.Resolve<IAgentConfigurationStorage>();
 
             // Only the local config is written; the running service is not restarted here, unlike
             // the logging commands.
-            agentConfig.SetValue<string>("tmsBaseUrl", serverUri);
+            agentConfig.SetValue("tmsBaseUrl", serverUri, RegistryValueKind.String);
         }
 
         /// <summary>
@@ -200,9 +199,7 @@ namespace AgentUtil
         /// </summary>
         static void EnableVerboseLogging()
         {
-            var configManager = ServiceLocation.Resolve<ILocalConfigurationManager>();
-
-            var agentConfig = configManager.GetConfiguration("agentconfig");
+            var agentConfig = (AgentConfigurationStorage)AgentResolver.Current.Resolve<IAgentConfigurationStorage>();
 
             var logIncludeMask =
                 TraceEventType.Critical |
@@ -211,7 +208,7 @@ namespace AgentUtil
                 TraceEventType.Information |
                 TraceEventType.Verbose;
 
-            agentConfig.SetValue("logIncludeTypeMask", logIncludeMask);
+            agentConfig.SetValue("logIncludeTypeMask", logIncludeMask, RegistryValueKind.DWord);
 
             Console.WriteLine("Enabled verbose logging in the agent config. Restarting agent...");
 
@@ -221,9 +218,7 @@ namespace AgentUtil
 
         static void DisableVerboseLogging()
         {
-            var configManager = ServiceLocation.Resolve<ILocalConfigurationManager>();
-
-            var agentConfig = configManager.GetConfiguration("agentconfig");
+            var agentConfig = (AgentConfigurationStorage)AgentResolver.Current.Resolve<IAgentConfigurationStorage>();
 
             var logIncludeMask =
                 TraceEventType.Critical |
@@ -233,7 +228,7 @@ namespace AgentUtil
 
             // Disabling writes the full mask without Verbose rather than clearing one bit, so any
             // other level previously set in the config is overwritten.
-            agentConfig.SetValue("logIncludeTypeMask", logIncludeMask);
+            agentConfig.SetValue("logIncludeTypeMask", logIncludeMask, RegistryValueKind.DWord);
 
             Console.WriteLine("Disabled verbose logging in the agent config. Restarting agent...");
 
@@ -248,7 +243,7 @@ namespace AgentUtil
         {
             try
             {
-                var agentController = ServiceLocation.Resolve<IAgentController>();
+                var agentController = AgentController.GetLocalControl();
 
                 agentController.Register();
 
@@ -268,7 +263,7 @@ namespace AgentUtil
         {
             try
             {
-                var clientItemManager = ServiceLocation.Resolve<IClientItemManager>();
+                var clientItemManager = (ClientItemManager)AgentResolver.Current.Resolve<IClientItemsManager>();
 
                 Console.WriteLine("Updating policy client items...");
 
@@ -346,7 +341,7 @@ namespace AgentUtil
         {
             try
             {
-                var clientItemManager = ServiceLocation.Resolve<IClientItemManager>();
+                var clientItemManager = (ClientItemManager)AgentResolver.Current.Resolve<IClientItemsManager>();
 
                 var clientCommands = clientItemManager.GetItemsByType(ClientItemTypes.ClientCommandId);
                 var agentPolicies = clientItemManager.GetItemsByType(ClientItemTypes.AgentPolicyId);
@@ -448,7 +443,7 @@ namespace AgentUtil
             if (!bool.TryParse(recordRunValue, out recordRun))
                 recordRun = false;
 
-            var scheduleProcessor = ServiceLocation.Resolve<IScheduleProcessor>();
+            var scheduleProcessor = AgentResolver.Current.Resolve<IScheduleProcessor>();
 
             scheduleProcessor.ProcessScheduleDue(scheduleId, recordRun);
 
