@@ -126,6 +126,7 @@ namespace Elderen.Agent
             switch (factoryType)
             {
                 case ExportClassFactoryType.Singleton:
+                case ExportClassFactoryType.ProcessReadWrite:
                     return ServiceLifetime.Singleton;
                 case ExportClassFactoryType.PerContainer:
                     return ServiceLifetime.Scoped;

@@ -13,5 +13,7 @@ namespace Zendedex.Attributes
         PerContainer,
         /// <summary>One instance for each user: the COM class factory of a per-user COM server.</summary>
         PerUser,
+        /// <summary>One instance for the process, read and written by all its callers.</summary>
+        ProcessReadWrite,
     }
 }

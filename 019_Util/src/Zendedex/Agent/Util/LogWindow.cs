@@ -1,4 +1,3 @@
-using Elderen.Agent.ClientItemManager.SettingHandlers;
 using Elderen.Agent.ClientItems;
 using Elderen.Diagnostics;
 using System;
@@ -18,7 +17,6 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml;
 using System.Diagnostics.Eventing.Reader;
-using Elderen.Agent.Forms;
 using System.ServiceProcess;
 using Microsoft.Win32;
 using Zendedex.Agent.Util.Helpers;
