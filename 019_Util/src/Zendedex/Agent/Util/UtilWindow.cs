@@ -51,13 +51,6 @@ namespace Zendedex.Agent.Util
         Button viewClientItemCacheButton;
         Button statusButton;
 
-        /// <summary>
-        /// Captured when the form is constructed, so the form must be created on the UI thread.
-        /// Later Invoke calls on this dispatcher run on that thread and block the calling
-        /// background task until they finish.
-        /// </summary>
-        readonly Dispatcher dispactcher = Dispatcher.CurrentDispatcher;
-
         public UtilWindow()
         {
             InitializeComponent();
@@ -185,6 +178,15 @@ namespace Zendedex.Agent.Util
             }));
         }
 
+        /// <summary>
+        /// Runs the action on the window's thread and waits for it, as the WindowsBase dispatcher's
+        /// Invoke did; Mono's dispatcher cannot invoke (it waits for ever or throws).
+        /// </summary>
+        private void InvokeOnUiThread(Action action)
+        {
+            if (InvokeRequired) Invoke(action); else action();
+        }
+
         private void DisableButtons()
         {
             ChangeButtonsEnabledState(false);
@@ -197,7 +199,7 @@ namespace Zendedex.Agent.Util
 
         private void ChangeButtonsEnabledState(bool enabled)
         {
-            dispactcher.Invoke(DispatcherPriority.Normal, (Action)(() =>
+            InvokeOnUiThread((Action)(() =>
             {
                 statusButton.Enabled = enabled;
                 registerButton.Enabled = enabled;
@@ -611,7 +613,7 @@ namespace Zendedex.Agent.Util
 
                 Thread.Sleep(10);
 
-                dispactcher.Invoke(DispatcherPriority.Normal, (Action)(() =>
+                InvokeOnUiThread((Action)(() =>
                 {
                     try
                     {
@@ -638,7 +640,7 @@ namespace Zendedex.Agent.Util
 
                 Thread.Sleep(10);
 
-                dispactcher.Invoke(DispatcherPriority.Normal, (Action)(() =>
+                InvokeOnUiThread((Action)(() =>
                 {
                     try
                     {
