@@ -1,0 +1,94 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Elderen.Agent.ClientItems;
+using Elderen.Agent.Management;
+using Elderen.Data.Contracts.Agent.ClientItems;
+using Elderen.Data.Contracts.Agent.Constants;
+using Microsoft.Win32;
+using Security.Tests.ClientItems;
+using Xunit;
+
+namespace Security.Tests.AgentUtil
+{
+	/// <summary>J05: AgentUtil.exe's command dispatch over the agent host's client-item cache.</summary>
+	public class AgentUtilTests
+	{
+		private const string AmsPolicyKey = @"SOFTWARE\Policies\Elderen\AMS";
+		private const string BaseUrl = "https://agentutil.example.test/ams/";
+
+		[Fact]
+		public void ClientItemSummaryCountsAndListsTheCachedItems()
+		{
+			var priorUrl = Set(AmsPolicyKey, "BaseUrl", BaseUrl);
+			var priorSigned = Set(AmsPolicyKey, "RequireSignedClientItems", 0);
+			string path = null;
+			try
+			{
+				AgentHostFixture.EnsureInitialized();
+				// The default cache is the one of the platform the agent is attached to.
+				CoreManagementAgent.AttachedPlatformId = Guid.NewGuid();
+				var manager = new ClientItemManager();
+				path = manager.GetDatabaseLocation();
+				var policy = new ClientItem(Guid.NewGuid(), ClientItemTypes.AgentPolicyId, Guid.Empty, Guid.Empty, "<Policy xmlns=\"urn:j05\" />", "hash-J05");
+				Assert.True(manager.ClientDb.SetClientItems(new[] { policy }, true));
+
+				var output = RunAgentUtil("clientitemsummary");
+
+				Assert.Contains("0 agent commands", output);
+				Assert.Contains("1 agent policies", output);
+				// An item whose contract does not read is listed under the name "unknown".
+				Assert.Contains($"Agent Policy\t{policy.ItemId}\tunknown", output);
+			}
+			finally
+			{
+				Set(AmsPolicyKey, "BaseUrl", priorUrl);
+				Set(AmsPolicyKey, "RequireSignedClientItems", priorSigned);
+				using (var servers = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Elderen\Agent\KnownServers", true))
+				{
+					servers?.DeleteValue(BaseUrl, false);
+				}
+				if (path != null)
+				{
+					foreach (var file in Directory.GetFiles(Path.GetDirectoryName(path), Path.GetFileName(path) + "*"))
+					{
+						File.Delete(file);
+					}
+				}
+			}
+		}
+
+		private static string RunAgentUtil(params string[] args)
+		{
+			var priorOut = Console.Out;
+			var output = new StringWriter();
+			Console.SetOut(output);
+			try
+			{
+				Type.GetType("AgentUtil.Program, AgentUtil", true).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { args });
+			}
+			finally
+			{
+				Console.SetOut(priorOut);
+			}
+			return output.ToString();
+		}
+
+		private static object Set(string keyPath, string name, object value)
+		{
+			using (var key = Registry.LocalMachine.CreateSubKey(keyPath))
+			{
+				var prior = key.GetValue(name);
+				if (value == null)
+				{
+					key.DeleteValue(name, false);
+				}
+				else
+				{
+					key.SetValue(name, value);
+				}
+				return prior;
+			}
+		}
+	}
+}

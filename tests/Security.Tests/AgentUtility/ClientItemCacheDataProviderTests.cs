@@ -1,0 +1,80 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using Elderen.Agent;
+using Elderen.Agent.ClientItems;
+using Elderen.Agent.Services;
+using Elderen.Data.Contracts.Agent.ClientItems;
+using Microsoft.Win32;
+using Security.Tests.ClientItems;
+using Xunit;
+using Zendedex.Agent.Util;
+
+namespace Security.Tests.AgentUtility
+{
+	/// <summary>J07: the Agent Utility's listing of the client-item cache.</summary>
+	public class ClientItemCacheDataProviderTests
+	{
+		private static readonly Guid AgentCommandsCategoryId = new Guid("B78345F7-E743-404B-AB73-C25B8D410FEE");
+
+		[Fact]
+		public void ListsCachedItemsByCategoryAndOnlyTheApplicablePolicies()
+		{
+			using (var key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Policies\Elderen\AMS"))
+			{
+				var priorSigned = key.GetValue("RequireSignedClientItems");
+				key.SetValue("RequireSignedClientItems", 0);
+				AgentHostFixture.EnsureInitialized();
+				var manager = new ClientItemManager { Server = "j07-test-" + Guid.NewGuid().ToString("N") };
+				var path = manager.GetDatabaseLocation();
+				try
+				{
+					var command = new ClientItem(Guid.NewGuid(), AgentCommandsCategoryId, Guid.Empty, Guid.Empty, "<Command xmlns=\"urn:j07\"><Name>J07 Command</Name></Command>", "hash-1");
+					var policy = new ClientItem(Guid.NewGuid(), UtilConstants.AgentPoliciesCategoryId, Guid.Empty, Guid.Empty, "<Policy xmlns=\"urn:j07\"><Name>J07 Policy</Name></Policy>", "hash-2");
+					Assert.True(manager.ClientDb.SetClientItems(new[] { command, policy }, true));
+
+					// The agent service applies no policy, so the cached policy is left out.
+					var provider = new ClientItemCacheDataProvider(new ManagerProvider { ClientItemManager = manager }, new LocalControlProvider());
+					var rows = provider.LoadClientItemData().Rows.Cast<DataRow>().ToList();
+
+					var row = Assert.Single(rows);
+					Assert.Equal("Agent Commands", row[ClientItemCacheDataProvider.GridColumnType]);
+					Assert.Equal("J07 Command", row[ClientItemCacheDataProvider.GridColumnName]);
+					Assert.Equal(ClientItemCacheDataProvider.UpdateRequiredFalse, row[ClientItemCacheDataProvider.GridColumnUpdateRequired]);
+					Assert.Equal(command.ItemId, row[ClientItemCacheDataProvider.GridColumnItemId]);
+				}
+				finally
+				{
+					if (priorSigned == null) key.DeleteValue("RequireSignedClientItems", false); else key.SetValue("RequireSignedClientItems", priorSigned);
+					foreach (var file in Directory.GetFiles(Path.GetDirectoryName(path), Path.GetFileName(path) + "*"))
+					{
+						File.Delete(file);
+					}
+				}
+			}
+		}
+
+		private sealed class ManagerProvider : IClientItemManagerProvider
+		{
+			public ClientItemManager ClientItemManager { get; set; }
+		}
+
+		/// <summary>A local agent service that applies no policy.</summary>
+		private sealed class LocalControlProvider : RealProxy, ILocalControlProvider
+		{
+			public LocalControlProvider() : base(typeof(ILocalControl)) { }
+
+			public ILocalControl LocalControl => (ILocalControl)GetTransparentProxy();
+
+			public override IMessage Invoke(IMessage msg)
+			{
+				var call = (IMethodCallMessage)msg;
+				Assert.Equal(nameof(ILocalControl.GetApplicablePolicies), call.MethodName);
+				return new ReturnMessage(new ApplicablePolicy[0], null, 0, call.LogicalCallContext, call);
+			}
+		}
+	}
+}
