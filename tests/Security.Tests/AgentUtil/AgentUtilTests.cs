@@ -20,8 +20,8 @@ namespace Security.Tests.AgentUtil
 		[Fact]
 		public void ClientItemSummaryCountsAndListsTheCachedItems()
 		{
-			var priorUrl = Set(AmsPolicyKey, "BaseUrl", BaseUrl);
-			var priorSigned = Set(AmsPolicyKey, "RequireSignedClientItems", 0);
+			var priorUrl = TestRegistry.Set(AmsPolicyKey, "BaseUrl", BaseUrl);
+			var priorSigned = TestRegistry.Set(AmsPolicyKey, "RequireSignedClientItems", 0);
 			string path = null;
 			try
 			{
@@ -42,8 +42,8 @@ namespace Security.Tests.AgentUtil
 			}
 			finally
 			{
-				Set(AmsPolicyKey, "BaseUrl", priorUrl);
-				Set(AmsPolicyKey, "RequireSignedClientItems", priorSigned);
+				TestRegistry.Set(AmsPolicyKey, "BaseUrl", priorUrl);
+				TestRegistry.Set(AmsPolicyKey, "RequireSignedClientItems", priorSigned);
 				using (var servers = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Elderen\Agent\KnownServers", true))
 				{
 					servers?.DeleteValue(BaseUrl, false);
@@ -72,23 +72,6 @@ namespace Security.Tests.AgentUtil
 				Console.SetOut(priorOut);
 			}
 			return output.ToString();
-		}
-
-		private static object Set(string keyPath, string name, object value)
-		{
-			using (var key = Registry.LocalMachine.CreateSubKey(keyPath))
-			{
-				var prior = key.GetValue(name);
-				if (value == null)
-				{
-					key.DeleteValue(name, false);
-				}
-				else
-				{
-					key.SetValue(name, value);
-				}
-				return prior;
-			}
 		}
 	}
 }

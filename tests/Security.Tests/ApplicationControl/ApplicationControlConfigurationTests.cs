@@ -30,8 +30,8 @@ namespace Security.Tests.ApplicationControl
 			builder.Services.AddSingleton<IClientItemsManager>(manager);
 			AgentResolver.Initialize(builder.Build().Services, builder.Services);
 			// An agent attached to a server that allows unsigned client items.
-			var priorUrl = Set(@"SOFTWARE\Policies\Elderen\AMS", "BaseUrl", "https://ams.example.test/ams/");
-			var prior = Set(@"SOFTWARE\Policies\Elderen\AMS", "RequireSignedClientItems", 0);
+			var priorUrl = TestRegistry.Set(@"SOFTWARE\Policies\Elderen\AMS", "BaseUrl", "https://ams.example.test/ams/");
+			var prior = TestRegistry.Set(@"SOFTWARE\Policies\Elderen\AMS", "RequireSignedClientItems", 0);
 			AgentResolver.Current.Resolve<IClientItemSignatureVerifier>().Reload();
 			var ids = new List<Guid>();
 			try
@@ -67,29 +67,12 @@ namespace Security.Tests.ApplicationControl
 					ids.ForEach(id => policies.DeleteValue(id.ToString(), false));
 					policies.DeleteValue("NotAGuid", false);
 				}
-				Set(@"SOFTWARE\Policies\Elderen\AMS", "RequireSignedClientItems", prior);
-				Set(@"SOFTWARE\Policies\Elderen\AMS", "BaseUrl", priorUrl);
+				TestRegistry.Set(@"SOFTWARE\Policies\Elderen\AMS", "RequireSignedClientItems", prior);
+				TestRegistry.Set(@"SOFTWARE\Policies\Elderen\AMS", "BaseUrl", priorUrl);
 				foreach (var file in Directory.GetFiles(Path.GetDirectoryName(path), Path.GetFileName(path) + "*"))
 				{
 					File.Delete(file);
 				}
-			}
-		}
-
-		private static object Set(string keyPath, string name, object value)
-		{
-			using (var key = Registry.LocalMachine.CreateSubKey(keyPath))
-			{
-				var prior = key.GetValue(name);
-				if (value == null)
-				{
-					key.DeleteValue(name, false);
-				}
-				else
-				{
-					key.SetValue(name, value);
-				}
-				return prior;
 			}
 		}
 	}

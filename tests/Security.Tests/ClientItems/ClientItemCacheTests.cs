@@ -38,7 +38,7 @@ namespace Security.Tests.ClientItems
 		{
 			for (var i = 0; i < Settings.Length; i++)
 			{
-				_prior[i] = Set(Settings[i].Key, Settings[i].Name, Settings[i].Value);
+				_prior[i] = TestRegistry.Set(Settings[i].Key, Settings[i].Name, Settings[i].Value);
 			}
 			AgentHostFixture.EnsureInitialized();
 			AgentResolver.Current.Resolve<IClientItemSignatureVerifier>().Reload();
@@ -51,28 +51,11 @@ namespace Security.Tests.ClientItems
 		{
 			for (var i = 0; i < Settings.Length; i++)
 			{
-				Set(Settings[i].Key, Settings[i].Name, _prior[i]);
+				TestRegistry.Set(Settings[i].Key, Settings[i].Name, _prior[i]);
 			}
 			foreach (var file in Directory.GetFiles(Path.GetDirectoryName(_path), Path.GetFileName(_path) + "*"))
 			{
 				File.Delete(file);
-			}
-		}
-
-		private static object Set(string keyPath, string name, object value)
-		{
-			using (var key = Registry.LocalMachine.CreateSubKey(keyPath))
-			{
-				var prior = key.GetValue(name);
-				if (value == null)
-				{
-					key.DeleteValue(name, false);
-				}
-				else
-				{
-					key.SetValue(name, value);
-				}
-				return prior;
 			}
 		}
 
