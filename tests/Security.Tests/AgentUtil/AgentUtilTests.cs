@@ -50,10 +50,7 @@ namespace Security.Tests.AgentUtil
 				}
 				if (path != null)
 				{
-					foreach (var file in Directory.GetFiles(Path.GetDirectoryName(path), Path.GetFileName(path) + "*"))
-					{
-						File.Delete(file);
-					}
+					TestFiles.DeleteDatabase(path);
 				}
 			}
 		}

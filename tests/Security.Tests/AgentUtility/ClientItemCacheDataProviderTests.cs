@@ -49,10 +49,7 @@ namespace Security.Tests.AgentUtility
 				finally
 				{
 					if (priorSigned == null) key.DeleteValue("RequireSignedClientItems", false); else key.SetValue("RequireSignedClientItems", priorSigned);
-					foreach (var file in Directory.GetFiles(Path.GetDirectoryName(path), Path.GetFileName(path) + "*"))
-					{
-						File.Delete(file);
-					}
+					TestFiles.DeleteDatabase(path);
 				}
 			}
 		}

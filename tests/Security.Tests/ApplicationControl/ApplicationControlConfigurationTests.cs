@@ -69,10 +69,7 @@ namespace Security.Tests.ApplicationControl
 				}
 				TestRegistry.Set(@"SOFTWARE\Policies\Elderen\AMS", "RequireSignedClientItems", prior);
 				TestRegistry.Set(@"SOFTWARE\Policies\Elderen\AMS", "BaseUrl", priorUrl);
-				foreach (var file in Directory.GetFiles(Path.GetDirectoryName(path), Path.GetFileName(path) + "*"))
-				{
-					File.Delete(file);
-				}
+				TestFiles.DeleteDatabase(path);
 			}
 		}
 	}

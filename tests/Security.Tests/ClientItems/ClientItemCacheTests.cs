@@ -53,10 +53,7 @@ namespace Security.Tests.ClientItems
 			{
 				TestRegistry.Set(Settings[i].Key, Settings[i].Name, _prior[i]);
 			}
-			foreach (var file in Directory.GetFiles(Path.GetDirectoryName(_path), Path.GetFileName(_path) + "*"))
-			{
-				File.Delete(file);
-			}
+			TestFiles.DeleteDatabase(_path);
 		}
 
 		private ClientItem Store(string xml, string hash)
