@@ -14,6 +14,21 @@ namespace Elderen.Data.Contracts.GroupPolicy
     {
         private uint valueField;
 
+        /// <summary>
+        /// Equal when the numbers match, as for <see cref="ValueLongDecimal"/>: the agent compares a
+        /// setting with the policy's enabled and disabled values this way.
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            var other = obj as ValueDecimal;
+            return !ReferenceEquals(other, null) && valueField == other.valueField;
+        }
+
+        public override int GetHashCode()
+        {
+            return valueField.GetHashCode();
+        }
+
         [XmlAttributeAttribute(AttributeName = "value")]
         [DataMemberAttribute]
         public uint Value

@@ -199,10 +199,10 @@ namespace Elderen.Agent.ApplicationControl
                     {
                         var timeout = _nextSendEvents - DateTime.Now;
 
-                        // A timespan that is zero or negative, or DateTime.MaxValue far ahead, is
-                        // handled by a 5-minute fallback wait so the loop keeps checking. A
+                        // A timespan that is zero or negative, or longer than WaitOne takes (DateTime.MaxValue
+                        // among them), is handled by a 5-minute fallback wait so the loop keeps checking. A
                         // positive timeout is waited on directly.
-                        if (timeout.Ticks > 0 && _nextSendEvents != DateTime.MaxValue)
+                        if (timeout.Ticks > 0 && timeout.TotalMilliseconds <= int.MaxValue)
                         {
                             CancellationToken.WaitHandle.WaitOne(timeout);
                         }

@@ -12,7 +12,7 @@ namespace Elderen.Agent.LocalSecurity
         /// </summary>
         public static void EnsureInitialised()
         {
-            AgentEnvironment.Initialize();
+            ElderenAgentBase.EnsureInitialised();
 
             try
             {

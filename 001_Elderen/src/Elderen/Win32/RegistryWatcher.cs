@@ -59,7 +59,8 @@ namespace Elderen.Win32
                     if (_thread != Thread.CurrentThread)
                         _thread.Join();
                     _thread = null;
-                    _stop.Dispose();
+                    // The watcher thread disposes the event when it ends: it may still be running here
+                    // when a RegChanged handler turns the watcher off.
                     _stop = null;
                 }
             }
@@ -67,7 +68,14 @@ namespace Elderen.Win32
 
         private void Watch(ManualResetEventSlim armed)
         {
-            var stop = _stop;
+            using (var stop = _stop)
+            {
+                Watch(stop, armed);
+            }
+        }
+
+        private void Watch(ManualResetEvent stop, ManualResetEventSlim armed)
+        {
             RegistryKey key = Type.GetType("Mono.Runtime") == null ? _hive.OpenSubKey(_subKeyName, RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.ReadKey) : null;
             if (key == null)
             {
