@@ -122,12 +122,12 @@ namespace Elderen.Agent
         }
 
         /// <summary>
-        /// Disposes the services of the current resolver (the singletons the environment created)
-        /// and lets the environment be initialised again.
+        /// Disposes the current resolver and so the services it holds (the singletons the
+        /// environment created); a later Initialize reports that it was not initialised before.
         /// </summary>
         public static void Shutdown()
         {
-            (AgentResolver.Current?.GetServiceProvider() as IDisposable)?.Dispose();
+            AgentResolver.Current?.Dispose();
             Interlocked.Exchange(ref _initialized, 0);
         }
 

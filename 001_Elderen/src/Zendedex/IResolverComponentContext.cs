@@ -24,20 +24,6 @@ namespace Zendedex
 
         IEnumerable<T> ResolveAll<T>(Type type);
 
-        IEnumerable<object> ResolveAll2(Type type);
-
-        Elderen.SafeLazy<IEnumerable<T>> ResolveAllLazy<T>();
-
-        Elderen.SafeLazy<IEnumerable<T>> ResolveAllLazy<T>(Type type);
-
-        Elderen.SafeLazy<T> ResolveLazy<T>();
-
-        Elderen.SafeLazy<T> ResolveLazy<T>(Type type);
-
-        Elderen.SafeLazy<T> ResolveLazy<T>(string name);
-
-        Elderen.SafeLazy<T> ResolveLazy<T>(Type type, string name);
-
         IResolutionResult<T> TryResolve<T>();
 
         IResolutionResult<T> TryResolve<T>(Type t);
@@ -45,11 +31,5 @@ namespace Zendedex
         IResolutionResult<T> TryResolve<T>(string name);
 
         IResolutionResult<T> TryResolve<T>(Type t, string name);
-
-        IResolutionResult<object> TryResolve2(Type t);
-
-        IResolutionResult<object> TryResolve2(Type t, string name);
-
-        IResolutionResult<IEnumerable<object>> TryResolveAll2(Type t);
     }
 }

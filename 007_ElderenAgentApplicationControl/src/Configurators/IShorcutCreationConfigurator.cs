@@ -1,11 +1,9 @@
 namespace Elderen.Agent.ApplicationControl.Configurators
 {
 	/// <summary>
-	/// A configurator that places a shortcut: where the .lnk goes and what it points at.
+	/// A configurator that places a shortcut.
 	/// </summary>
 	public interface IShorcutCreationConfigurator : IConfigurator
 	{
-		string FinalShortcutFileWithPath { get; }
-		string FinalShortcutTargetWithPath { get; }
 	}
 }

@@ -5,8 +5,7 @@ using System.Text;
 namespace Elderen.Agent.ApplicationControl.Utils
 {
 	/// <summary>
-	/// Shell link (.lnk) interface; the method order is fixed by the COM vtable, and only the
-	/// slots up to SetPath are declared.
+	/// Shell link (.lnk) interface: its whole vtable, whose method order COM fixes.
 	/// </summary>
 	[ComImport]
 	[Guid("000214F9-0000-0000-C000-000000000046")]

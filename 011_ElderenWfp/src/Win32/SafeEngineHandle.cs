@@ -8,10 +8,6 @@ namespace Elderen.Wfp.Win32
     /// </summary>
     internal sealed class SafeEngineHandle : SafeHandleZeroOrMinusOneIsInvalid
     {
-        private SafeEngineHandle() : base(true)
-        {
-        }
-
         internal SafeEngineHandle(IntPtr engineHandle) : base(true)
         {
             SetHandle(engineHandle);

@@ -634,7 +634,8 @@ namespace Elderen.Agent.ClientItems
         }
 
         /// <summary>
-        /// Fetches the items the cache knows only by id; each one fetched is new to the cache.
+        /// Fetches the items the cache lacks or holds out of date (their server hash differs); each
+        /// one fetched is reported as Added.
         /// </summary>
         public IDictionary<Guid, ClientItemUpdateResult> UpdateUnknownClientItems()
         {

@@ -13,7 +13,7 @@ namespace Elderen.Cabinet
 		public int ErrorCode;
 		/// <summary>C run-time or callback error value (erfType).</summary>
 		public int ErrorType;
-		/// <summary>Set when an error occurred; the callbacks here put a Win32 error code in it.</summary>
+		/// <summary>The BOOL that FCI and FDI set when an error occurred.</summary>
 		public int fError;
 	}
 }

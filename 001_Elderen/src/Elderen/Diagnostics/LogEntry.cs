@@ -18,8 +18,6 @@ namespace Elderen.Diagnostics
 
         public string Category { get; set; }
 
-        public string Title { get; set; }
-
         /// <summary>
         /// The message, or a composite format string when <see cref="Arguments"/> are given.
         /// </summary>
@@ -30,8 +28,6 @@ namespace Elderen.Diagnostics
         public Exception Exception { get; set; }
 
         public IDictionary<string, object> Properties { get; set; }
-
-        public DateTime TimeStamp { get; set; } = DateTime.UtcNow;
 
         /// <summary>
         /// The message with its arguments filled in, followed by the properties and the exception.

@@ -73,7 +73,6 @@ namespace Elderen.Diagnostics
                 Category = category,
                 EventId = eventId ?? 0,
                 Exception = exception,
-                Title = title,
                 Properties = properties == null ? null : new Dictionary<string, object>(properties),
             });
         }

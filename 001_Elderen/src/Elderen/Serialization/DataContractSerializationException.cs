@@ -10,8 +10,7 @@ namespace Elderen.Serialization
     /// </summary>
     public class DataContractSerializationException : SerializationException
     {
-        private XmlQualifiedName _qnRoot = new XmlQualifiedName();
-        private XmlQualifiedName _qnActual = new XmlQualifiedName();
+        private readonly XmlQualifiedName _qnRoot;
 
         public DataContractSerializationException(string rootName, string rootNamespace)
             : base(string.Format("Unable to resolve Data Contract {0} in Namespace {1}", rootName, rootNamespace))
@@ -20,7 +19,8 @@ namespace Elderen.Serialization
         }
 
         public XmlQualifiedName RootQualifiedName { get { return _qnRoot; } }
-        public XmlQualifiedName ActualQualifiedName { get { return _qnActual; } }
+        /// <summary>Nothing here knows the actual name; callers fall back to the root name.</summary>
+        public XmlQualifiedName ActualQualifiedName { get { return XmlQualifiedName.Empty; } }
         public Type ResolvedType { get; set; }
         public bool IsResolved { get { return ResolvedType != null; } }
     }

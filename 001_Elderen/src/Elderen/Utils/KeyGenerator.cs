@@ -41,16 +41,18 @@ namespace Elderen.Utils
             var bytes = new byte[4];
             uint limit = uint.MaxValue - uint.MaxValue % (uint)toExclusive;
             uint value;
-            using (var rng = RandomNumberGenerator.Create())
+            do
             {
-                do
-                {
-                    rng.GetBytes(bytes);
-                    value = BitConverter.ToUInt32(bytes, 0);
-                } while (value >= limit);
-            }
+                Rng.GetBytes(bytes);
+                value = BitConverter.ToUInt32(bytes, 0);
+            } while (value >= limit);
             return (int)(value % (uint)toExclusive);
         }
+
+        /// <summary>
+        /// One generator for every draw; its GetBytes is thread-safe.
+        /// </summary>
+        private static readonly RandomNumberGenerator Rng = RandomNumberGenerator.Create();
 
         public static string SecureAlphaNumericRandomString(int maxSize)
         {

@@ -25,7 +25,5 @@ namespace Zendedex.Security
         X509ExtensionCollection Extensions { get; }
 
         byte[] GetRawCertData();
-
-        byte[] Export(X509ContentType contentType, string password);
     }
 }

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
+using Elderen.Extensions;
 
 namespace Elderen.HttpConfig
 {
@@ -130,7 +131,7 @@ namespace Elderen.HttpConfig
 
         internal static void SetSslConfig(SslEntry entry)
         {
-            var hash = HexToBytes(entry.SslCertThumbprint);
+            var hash = entry.SslCertThumbprint.FromHexString();
             WithKey(entry.EndPoint, hash, (ref HTTP_SERVICE_CONFIG_SSL_SET set) =>
             {
                 set.ParamDesc.AppId = entry.AppId;
@@ -213,16 +214,6 @@ namespace Elderen.HttpConfig
             var address = new byte[family == 23 ? 16 : 4];
             Marshal.Copy(sockAddr + (family == 23 ? 8 : 4), address, 0, address.Length);
             return new IPEndPoint(new IPAddress(address), port);
-        }
-
-        private static byte[] HexToBytes(string hex)
-        {
-            var bytes = new byte[hex.Length / 2];
-            for (var i = 0; i < bytes.Length; i++)
-            {
-                bytes[i] = Convert.ToByte(hex.Substring(i * 2, 2), 16);
-            }
-            return bytes;
         }
     }
 }

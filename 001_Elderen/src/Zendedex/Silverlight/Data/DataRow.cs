@@ -94,11 +94,6 @@ namespace Zendedex.Silverlight.Data
 			}
 		}
 
-		public void BeginEdit()
-		{
-			InEditMode = true;
-		}
-
 		public void EndEdit()
 		{
 			InEditMode = false;
@@ -115,7 +110,7 @@ namespace Zendedex.Silverlight.Data
 
 		public void SetValue(string columnName, object value)
 		{
-			SetValue(GetField(Table.Columns[columnName]).Column.Ordinal, value);
+			SetValue(Table.Columns[columnName].Ordinal, value);
 		}
 
 		public void AcceptChanges()
@@ -143,7 +138,8 @@ namespace Zendedex.Silverlight.Data
 		}
 
 		/// <summary>
-		/// Adds a copy of this row, with the same values and state, to the given table.
+		/// Adds a copy of this row, with the same values, to the given table; an unchanged row stays
+		/// unchanged, any other is added as new.
 		/// </summary>
 		internal void Copy(DataTable dataTable)
 		{

@@ -7,8 +7,6 @@ namespace Zendedex.Agent.Util
     /// </summary>
     public interface IClientItemCacheDataProvider
     {
-        DataTable BuildSchemaTable();
-
         DataTable LoadClientItemData();
     }
 }
