@@ -8,7 +8,6 @@ using Elderen.Agent;
 using Elderen.Agent.ClientItems;
 using Elderen.Agent.Services;
 using Elderen.Data.Contracts.Agent.ClientItems;
-using Microsoft.Win32;
 using Security.Tests.ClientItems;
 using Xunit;
 using Zendedex.Agent.Util;
@@ -23,34 +22,30 @@ namespace Security.Tests.AgentUtility
 		[Fact]
 		public void ListsCachedItemsByCategoryAndOnlyTheApplicablePolicies()
 		{
-			using (var key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Policies\Elderen\AMS"))
+			var priorSigned = TestRegistry.Set(@"SOFTWARE\Policies\Elderen\AMS", "RequireSignedClientItems", 0);
+			AgentHostFixture.EnsureInitialized();
+			var manager = new ClientItemManager { Server = "j07-test-" + Guid.NewGuid().ToString("N") };
+			var path = manager.GetDatabaseLocation();
+			try
 			{
-				var priorSigned = key.GetValue("RequireSignedClientItems");
-				key.SetValue("RequireSignedClientItems", 0);
-				AgentHostFixture.EnsureInitialized();
-				var manager = new ClientItemManager { Server = "j07-test-" + Guid.NewGuid().ToString("N") };
-				var path = manager.GetDatabaseLocation();
-				try
-				{
-					var command = new ClientItem(Guid.NewGuid(), AgentCommandsCategoryId, Guid.Empty, Guid.Empty, "<Command xmlns=\"urn:j07\"><Name>J07 Command</Name></Command>", "hash-1");
-					var policy = new ClientItem(Guid.NewGuid(), UtilConstants.AgentPoliciesCategoryId, Guid.Empty, Guid.Empty, "<Policy xmlns=\"urn:j07\"><Name>J07 Policy</Name></Policy>", "hash-2");
-					Assert.True(manager.ClientDb.SetClientItems(new[] { command, policy }, true));
+				var command = new ClientItem(Guid.NewGuid(), AgentCommandsCategoryId, Guid.Empty, Guid.Empty, "<Command xmlns=\"urn:j07\"><Name>J07 Command</Name></Command>", "hash-1");
+				var policy = new ClientItem(Guid.NewGuid(), UtilConstants.AgentPoliciesCategoryId, Guid.Empty, Guid.Empty, "<Policy xmlns=\"urn:j07\"><Name>J07 Policy</Name></Policy>", "hash-2");
+				Assert.True(manager.ClientDb.SetClientItems(new[] { command, policy }, true));
 
-					// The agent service applies no policy, so the cached policy is left out.
-					var provider = new ClientItemCacheDataProvider(new ManagerProvider { ClientItemManager = manager }, new LocalControlProvider());
-					var rows = provider.LoadClientItemData().Rows.Cast<DataRow>().ToList();
+				// The agent service applies no policy, so the cached policy is left out.
+				var provider = new ClientItemCacheDataProvider(new ManagerProvider { ClientItemManager = manager }, new LocalControlProvider());
+				var rows = provider.LoadClientItemData().Rows.Cast<DataRow>().ToList();
 
-					var row = Assert.Single(rows);
-					Assert.Equal("Agent Commands", row[ClientItemCacheDataProvider.GridColumnType]);
-					Assert.Equal("J07 Command", row[ClientItemCacheDataProvider.GridColumnName]);
-					Assert.Equal(ClientItemCacheDataProvider.UpdateRequiredFalse, row[ClientItemCacheDataProvider.GridColumnUpdateRequired]);
-					Assert.Equal(command.ItemId, row[ClientItemCacheDataProvider.GridColumnItemId]);
-				}
-				finally
-				{
-					if (priorSigned == null) key.DeleteValue("RequireSignedClientItems", false); else key.SetValue("RequireSignedClientItems", priorSigned);
-					TestFiles.DeleteDatabase(path);
-				}
+				var row = Assert.Single(rows);
+				Assert.Equal("Agent Commands", row[ClientItemCacheDataProvider.GridColumnType]);
+				Assert.Equal("J07 Command", row[ClientItemCacheDataProvider.GridColumnName]);
+				Assert.Equal(ClientItemCacheDataProvider.UpdateRequiredFalse, row[ClientItemCacheDataProvider.GridColumnUpdateRequired]);
+				Assert.Equal(command.ItemId, row[ClientItemCacheDataProvider.GridColumnItemId]);
+			}
+			finally
+			{
+				TestRegistry.Set(@"SOFTWARE\Policies\Elderen\AMS", "RequireSignedClientItems", priorSigned);
+				TestFiles.DeleteDatabase(path);
 			}
 		}
 

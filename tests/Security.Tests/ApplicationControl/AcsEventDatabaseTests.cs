@@ -40,7 +40,7 @@ namespace Security.Tests.ApplicationControl
 		{
 			AgentHostFixture.EnsureInitialized();
 			var location = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"Elderen\Agent\ACEvents11.db");
-			File.Delete(location);
+			TestFiles.DeleteDatabase(location);
 			try
 			{
 				// As the event processor hands a feedback event from the ACS to its database handler.
@@ -60,7 +60,7 @@ namespace Security.Tests.ApplicationControl
 			}
 			finally
 			{
-				File.Delete(location);
+				TestFiles.DeleteDatabase(location);
 			}
 		}
 

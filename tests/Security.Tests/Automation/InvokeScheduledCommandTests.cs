@@ -7,7 +7,6 @@ using Elderen.Data.Contracts.Agent.ClientItems;
 using Elderen.Extensions;
 using Elderen.Parameters;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Win32;
 using Xunit;
 
 namespace Security.Tests.Automation
@@ -25,17 +24,14 @@ namespace Security.Tests.Automation
 			var items = new Items { [scheduled.ItemId] = scheduled, [command.ItemId] = command };
 			AgentResolver.Initialize(new ServiceCollection().AddSingleton<IClientItemsManager>(items).BuildServiceProvider(), null);
 
-			using (var settings = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Elderen\Agent"))
+			var prior = TestRegistry.Set(@"SOFTWARE\Elderen\Agent", "DisableTaskExecutorDelay", 1);
+			try
 			{
-				settings.SetValue("DisableTaskExecutorDelay", 1);
-				try
-				{
-					PowerShell.Create().AddCommand("Invoke-ScheduledCommand").AddParameter("ItemId", scheduled.ItemId).Invoke();
-				}
-				finally
-				{
-					settings.DeleteValue("DisableTaskExecutorDelay");
-				}
+				PowerShell.Create().AddCommand("Invoke-ScheduledCommand").AddParameter("ItemId", scheduled.ItemId).Invoke();
+			}
+			finally
+			{
+				TestRegistry.Set(@"SOFTWARE\Elderen\Agent", "DisableTaskExecutorDelay", prior);
 			}
 
 			Assert.Equal("hello", GetScheduledProbe.Text);

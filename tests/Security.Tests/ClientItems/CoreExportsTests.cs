@@ -1,7 +1,6 @@
 using System;
 using Elderen.Agent;
 using Elderen.Agent.Security.Cryptography.Algorithms;
-using Microsoft.Win32;
 using Zendedex.Security.Cryptography.Algorithms;
 using Zendedex.Security.Cryptography.Algorithms.Hashes;
 using Xunit;
@@ -15,20 +14,16 @@ namespace Security.Tests.ClientItems
 		public void ConfiguredEventSigningAlgorithmAndHashPurposesAreServed()
 		{
 			AgentHostFixture.EnsureInitialized();
-			using (var key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Elderen\Agent\Configuration"))
+			var prior = TestRegistry.Set(@"SOFTWARE\Elderen\Agent\Configuration", "eventSignatureAlgorithmId", SignatureAlgorithms.XmlRsaSha256Id.ToString());
+			try
 			{
-				var prior = key.GetValue("eventSignatureAlgorithmId");
-				key.SetValue("eventSignatureAlgorithmId", SignatureAlgorithms.XmlRsaSha256Id.ToString());
-				try
-				{
-					var signing = AgentResolver.Current.Resolve<ISignatureAlgorithmProvider>().GetDefaultSigningAlgorithm();
+				var signing = AgentResolver.Current.Resolve<ISignatureAlgorithmProvider>().GetDefaultSigningAlgorithm();
 
-					Assert.Equal(SignatureAlgorithms.XmlRsaSha256Id, signing.Id);
-				}
-				finally
-				{
-					if (prior == null) key.DeleteValue("eventSignatureAlgorithmId", false); else key.SetValue("eventSignatureAlgorithmId", prior);
-				}
+				Assert.Equal(SignatureAlgorithms.XmlRsaSha256Id, signing.Id);
+			}
+			finally
+			{
+				TestRegistry.Set(@"SOFTWARE\Elderen\Agent\Configuration", "eventSignatureAlgorithmId", prior);
 			}
 
 			using (var hash = AgentResolver.Current.Resolve<IHashAlgorithmFactory>().Create2(HashAlgorithmPurposes.ServerCommand))
