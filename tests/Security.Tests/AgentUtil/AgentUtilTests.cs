@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Reflection;
-using Elderen.Agent.ClientItems;
 using Elderen.Agent.Management;
 using Elderen.Data.Contracts.Agent.ClientItems;
 using Elderen.Data.Contracts.Agent.Constants;
@@ -14,24 +13,19 @@ namespace Security.Tests.AgentUtil
 	/// <summary>J05: AgentUtil.exe's command dispatch over the agent host's client-item cache.</summary>
 	public class AgentUtilTests
 	{
-		private const string AmsPolicyKey = @"SOFTWARE\Policies\Elderen\AMS";
 		private const string BaseUrl = "https://agentutil.example.test/ams/";
 
 		[Fact]
 		public void ClientItemSummaryCountsAndListsTheCachedItems()
 		{
-			var priorUrl = TestRegistry.Set(AmsPolicyKey, "BaseUrl", BaseUrl);
-			var priorSigned = TestRegistry.Set(AmsPolicyKey, "RequireSignedClientItems", 0);
-			string path = null;
+			// AgentUtil reads the default cache: the one named by the platform the agent is attached to.
+			var platformId = Guid.NewGuid();
+			var cache = new TestClientItemCache(platformId.ToString(), BaseUrl);
 			try
 			{
-				AgentHostFixture.EnsureInitialized();
-				// The default cache is the one of the platform the agent is attached to.
-				CoreManagementAgent.AttachedPlatformId = Guid.NewGuid();
-				var manager = new ClientItemManager();
-				path = manager.GetDatabaseLocation();
+				CoreManagementAgent.AttachedPlatformId = platformId;
 				var policy = new ClientItem(Guid.NewGuid(), ClientItemTypes.AgentPolicyId, Guid.Empty, Guid.Empty, "<Policy xmlns=\"urn:j05\" />", "hash-J05");
-				Assert.True(manager.ClientDb.SetClientItems(new[] { policy }, true));
+				Assert.True(cache.Manager.ClientDb.SetClientItems(new[] { policy }, true));
 
 				var output = RunAgentUtil("clientitemsummary");
 
@@ -42,16 +36,11 @@ namespace Security.Tests.AgentUtil
 			}
 			finally
 			{
-				TestRegistry.Set(AmsPolicyKey, "BaseUrl", priorUrl);
-				TestRegistry.Set(AmsPolicyKey, "RequireSignedClientItems", priorSigned);
 				using (var servers = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Elderen\Agent\KnownServers", true))
 				{
 					servers?.DeleteValue(BaseUrl, false);
 				}
-				if (path != null)
-				{
-					TestFiles.DeleteDatabase(path);
-				}
+				cache.Dispose();
 			}
 		}
 

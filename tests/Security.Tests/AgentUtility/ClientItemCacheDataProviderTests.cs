@@ -22,18 +22,14 @@ namespace Security.Tests.AgentUtility
 		[Fact]
 		public void ListsCachedItemsByCategoryAndOnlyTheApplicablePolicies()
 		{
-			var priorSigned = TestRegistry.Set(@"SOFTWARE\Policies\Elderen\AMS", "RequireSignedClientItems", 0);
-			AgentHostFixture.EnsureInitialized();
-			var manager = new ClientItemManager { Server = "j07-test-" + Guid.NewGuid().ToString("N") };
-			var path = manager.GetDatabaseLocation();
-			try
+			using (var cache = new TestClientItemCache("j07-test-" + Guid.NewGuid().ToString("N")))
 			{
 				var command = new ClientItem(Guid.NewGuid(), AgentCommandsCategoryId, Guid.Empty, Guid.Empty, "<Command xmlns=\"urn:j07\"><Name>J07 Command</Name></Command>", "hash-1");
 				var policy = new ClientItem(Guid.NewGuid(), UtilConstants.AgentPoliciesCategoryId, Guid.Empty, Guid.Empty, "<Policy xmlns=\"urn:j07\"><Name>J07 Policy</Name></Policy>", "hash-2");
-				Assert.True(manager.ClientDb.SetClientItems(new[] { command, policy }, true));
+				Assert.True(cache.Manager.ClientDb.SetClientItems(new[] { command, policy }, true));
 
 				// The agent service applies no policy, so the cached policy is left out.
-				var provider = new ClientItemCacheDataProvider(new ManagerProvider { ClientItemManager = manager }, new LocalControlProvider());
+				var provider = new ClientItemCacheDataProvider(new ManagerProvider { ClientItemManager = cache.Manager }, new LocalControlProvider());
 				var rows = provider.LoadClientItemData().Rows.Cast<DataRow>().ToList();
 
 				var row = Assert.Single(rows);
@@ -41,11 +37,6 @@ namespace Security.Tests.AgentUtility
 				Assert.Equal("J07 Command", row[ClientItemCacheDataProvider.GridColumnName]);
 				Assert.Equal(ClientItemCacheDataProvider.UpdateRequiredFalse, row[ClientItemCacheDataProvider.GridColumnUpdateRequired]);
 				Assert.Equal(command.ItemId, row[ClientItemCacheDataProvider.GridColumnItemId]);
-			}
-			finally
-			{
-				TestRegistry.Set(@"SOFTWARE\Policies\Elderen\AMS", "RequireSignedClientItems", priorSigned);
-				TestFiles.DeleteDatabase(path);
 			}
 		}
 

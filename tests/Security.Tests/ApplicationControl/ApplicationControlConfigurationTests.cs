@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using Elderen.Agent;
 using Elderen.Agent.ApplicationControl;
-using Elderen.Agent.ClientItems;
 using Elderen.Agent.Security.Cryptography.Algorithms;
 using Elderen.Data.Contracts.Agent.ApplicationControl.Policies;
 using Elderen.Data.Contracts.Agent.ClientItems;
@@ -11,6 +9,7 @@ using Elderen.Data.Contracts.Agent.Constants;
 using Elderen.Extensions;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Win32;
+using Security.Tests.ClientItems;
 using Xunit;
 
 namespace Security.Tests.ApplicationControl
@@ -24,14 +23,10 @@ namespace Security.Tests.ApplicationControl
 		[Fact]
 		public void ConfigurationServesTheConfigPolicyWithTheLowestPriority()
 		{
-			var manager = new ClientItemManager { Server = "i1-test-" + Guid.NewGuid().ToString("N") };
-			var path = manager.GetDatabaseLocation();
+			var cache = new TestClientItemCache("i1-test-" + Guid.NewGuid().ToString("N"));
 			var builder = AgentEnvironment.Initialize();
-			builder.Services.AddSingleton<IClientItemsManager>(manager);
+			builder.Services.AddSingleton<IClientItemsManager>(cache.Manager);
 			AgentResolver.Initialize(builder.Build().Services, builder.Services);
-			// An agent attached to a server that allows unsigned client items.
-			var priorUrl = TestRegistry.Set(@"SOFTWARE\Policies\Elderen\AMS", "BaseUrl", "https://ams.example.test/ams/");
-			var prior = TestRegistry.Set(@"SOFTWARE\Policies\Elderen\AMS", "RequireSignedClientItems", 0);
 			AgentResolver.Current.Resolve<IClientItemSignatureVerifier>().Reload();
 			var ids = new List<Guid>();
 			try
@@ -46,7 +41,7 @@ namespace Security.Tests.ApplicationControl
 					{
 						contract.ItemId = Guid.NewGuid();
 						var item = new ClientItem(contract.ItemId, Guid.NewGuid(), ClientItemSubTypes.Policy.ApplicationControlConfigPolicyId, Guid.NewGuid(), contract.DataContractSerialize(), "h");
-						Assert.True(manager.ClientDb.SetClientItems(new[] { item }, true));
+						Assert.True(cache.Manager.ClientDb.SetClientItems(new[] { item }, true));
 						policies.SetValue(contract.ItemId.ToString(), 1, RegistryValueKind.DWord);
 						ids.Add(contract.ItemId);
 					}
@@ -67,9 +62,7 @@ namespace Security.Tests.ApplicationControl
 					ids.ForEach(id => policies.DeleteValue(id.ToString(), false));
 					policies.DeleteValue("NotAGuid", false);
 				}
-				TestRegistry.Set(@"SOFTWARE\Policies\Elderen\AMS", "RequireSignedClientItems", prior);
-				TestRegistry.Set(@"SOFTWARE\Policies\Elderen\AMS", "BaseUrl", priorUrl);
-				TestFiles.DeleteDatabase(path);
+				cache.Dispose();
 			}
 		}
 	}
