@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Elderen.Agent;
@@ -9,6 +8,7 @@ using Elderen.Agent.Security.Cryptography.Algorithms;
 using Elderen.Data.Contracts.Agent.ClientItems;
 using Elderen.Data.Contracts.Agent.Constants;
 using Microsoft.Win32;
+using Security.Tests.ClientItems;
 using Xunit;
 using Zendedex.Data.Contracts.Agent.Configuration.Windows;
 
@@ -31,23 +31,10 @@ namespace Security.Tests.Agent
 			public override IClientItemContract InnerContract => _contract;
 		}
 
-		private sealed class ClientItems : IClientItemsManager
+		private sealed class ClientItems : TestClientItemsManager
 		{
-			public event ClientItemsChangedEventHandler ClientItemsChanged;
+			public override event ClientItemsChangedEventHandler ClientItemsChanged;
 			public void Raise(params ClientItem[] items) => ClientItemsChanged?.Invoke(new ClientItemsChangedEventArgs(items));
-			public IClientItem GetComClientItem(Guid itemId) => throw new NotSupportedException();
-			public IClientItem GetComClientItem(Guid itemId, bool allowUpdate) => throw new NotSupportedException();
-			public ClientItem GetRawClientItem(Guid itemId) => throw new NotSupportedException();
-			public ClientItem GetRawClientItem(Guid itemId, bool allowUpdate) => throw new NotSupportedException();
-			public bool RegisterInterest(Guid itemId) => throw new NotSupportedException();
-			public bool RegisterInterest(Guid itemId, Guid typeId, string serverHash) => throw new NotSupportedException();
-			public ICollection<ClientItem> RefreshClientItems() => throw new NotSupportedException();
-			public ICollection<ClientItem> RefreshClientItems(Guid categoryId) => throw new NotSupportedException();
-			public ICollection<ClientItem> RefreshClientItems(Guid categoryId, Guid subCategoryId) => throw new NotSupportedException();
-			public ICollection<ClientItem> UpdateNeededClientItems() => throw new NotSupportedException();
-			public bool SetEncryptedClientPassword(Guid userId, string passwordHash, string encryptedPassword) => throw new NotSupportedException();
-			public string GetClientPasswordHash(Guid userId) => throw new NotSupportedException();
-			public string GetEncryptedClientPassword(Guid userId) => throw new NotSupportedException();
 		}
 
 		private sealed class Verifier : IClientItemSignatureVerifier

@@ -7,6 +7,7 @@ using Elderen.Data.Contracts.Agent.ClientItems;
 using Elderen.Extensions;
 using Elderen.Parameters;
 using Microsoft.Extensions.DependencyInjection;
+using Security.Tests.ClientItems;
 using Xunit;
 
 namespace Security.Tests.Automation
@@ -39,22 +40,13 @@ namespace Security.Tests.Automation
 		}
 
 		/// <summary>The client-item cache: the contracts by item id.</summary>
-		private sealed class Items : Dictionary<Guid, IClientItemContract>, IClientItemsManager
+		private sealed class Items : TestClientItemsManager
 		{
-			public event ClientItemsChangedEventHandler ClientItemsChanged { add { } remove { } }
-			public ClientItem GetRawClientItem(Guid itemId) => new ClientItem(itemId, Guid.Empty, Guid.Empty, Guid.Empty, this[itemId].DataContractSerialize(), "h");
-			public ClientItem GetRawClientItem(Guid itemId, bool allowUpdate) => GetRawClientItem(itemId);
-			public bool RegisterInterest(Guid itemId) => true;
-			public IClientItem GetComClientItem(Guid itemId) => throw new NotSupportedException();
-			public IClientItem GetComClientItem(Guid itemId, bool allowUpdate) => throw new NotSupportedException();
-			public bool RegisterInterest(Guid itemId, Guid typeId, string serverHash) => throw new NotSupportedException();
-			public ICollection<ClientItem> RefreshClientItems() => throw new NotSupportedException();
-			public ICollection<ClientItem> RefreshClientItems(Guid categoryId) => throw new NotSupportedException();
-			public ICollection<ClientItem> RefreshClientItems(Guid categoryId, Guid subCategoryId) => throw new NotSupportedException();
-			public ICollection<ClientItem> UpdateNeededClientItems() => throw new NotSupportedException();
-			public bool SetEncryptedClientPassword(Guid userId, string passwordHash, string encryptedPassword) => throw new NotSupportedException();
-			public string GetClientPasswordHash(Guid userId) => throw new NotSupportedException();
-			public string GetEncryptedClientPassword(Guid userId) => throw new NotSupportedException();
+			private readonly Dictionary<Guid, IClientItemContract> _contracts = new Dictionary<Guid, IClientItemContract>();
+			public IClientItemContract this[Guid itemId] { set { _contracts[itemId] = value; } }
+			public override ClientItem GetRawClientItem(Guid itemId) => new ClientItem(itemId, Guid.Empty, Guid.Empty, Guid.Empty, _contracts[itemId].DataContractSerialize(), "h");
+			public override ClientItem GetRawClientItem(Guid itemId, bool allowUpdate) => GetRawClientItem(itemId);
+			public override bool RegisterInterest(Guid itemId) => true;
 		}
 	}
 
