@@ -5,8 +5,8 @@ using System.Management.Automation;
 using Elderen.Agent.ApplicationControl;
 using Elderen.Agent.ApplicationControl.Interop;
 using Elderen.Agent.ApplicationControl.Services;
+using Elderen.Agent.Logging;
 using Security.Tests.ClientItems;
-using Security.Tests.Cryptography;
 using Xunit;
 using Zendedex.Security.Cryptography.Algorithms;
 
@@ -44,7 +44,7 @@ namespace Security.Tests.ApplicationControl
 			try
 			{
 				// As the event processor hands a feedback event from the ACS to its database handler.
-				new AcsDatabaseEventProcessorHandler(new TestLog()).ProcessEvent(Event("/opt/blocked.exe"));
+				new AcsDatabaseEventProcessorHandler(new ApplicationLog()).ProcessEvent(Event("/opt/blocked.exe"));
 
 				// No agent certificate or platform here: SendEvent throws, so the claim is released.
 				var output = PowerShell.Create().AddCommand("Send-ApplicationControlEvents").Invoke();

@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using Elderen.Agent.Logging;
 using Zendedex.Security.Cryptography.Algorithms;
 using Zendedex.Security.Cryptography.Algorithms.Encryption;
 using Zendedex.Security.Cryptography.Algorithms.Hashes;
@@ -16,7 +17,7 @@ namespace Security.Tests.Cryptography
 			var factory = new HashAlgorithmFactory(
 				() => new IHashAlgorithmInstanceFactory[] { new SHA1ForNonSecurityHashAlgorithmInstanceFactory(), new SHA256HashAlgorithmInstanceFactory() },
 				() => new DefaultHashAlgorithmFactoryConfiguration(),
-				new TestLog());
+				new ApplicationLog());
 
 			using (IHashAlgorithm hash = factory.Create2(HashAlgorithmPurposes.Signing))
 			{

@@ -1,6 +1,7 @@
 using System;
 using System.Security.Cryptography.X509Certificates;
 using System.Xml;
+using Elderen.Agent.Logging;
 using Zendedex.Security;
 using Zendedex.Security.Cryptography.Algorithms;
 using Zendedex.Security.Cryptography.Algorithms.Signatures;
@@ -39,7 +40,7 @@ namespace Security.Tests.Cryptography
 		public void RsaSha256SignatureVerifiesAndTamperingIsRefused()
 		{
 			ICertificate2 cert = new Certificate2(new X509Certificate2(Convert.FromBase64String(TestPfx), "p", X509KeyStorageFlags.Exportable));
-			var log = new TestLog();
+			var log = new ApplicationLog();
 			var provider = new SignatureAlgorithmProvider(() => new ISignatureAlgorithm[] { new RsaSha1XmlSignatureAlgorithm(), new RsaSha256XmlSignatureAlgorithm() }, new DefaultSignatureAlgorithmProviderConfiguration(), log);
 			var verifier = new XmlSignatureVerifier(log, provider);
 

@@ -4,6 +4,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Xml;
 using Elderen.Agent;
 using Elderen.Agent.Configuration;
+using Elderen.Agent.Logging;
 using Elderen.Agent.Management;
 using Elderen.Data.Contracts.Agent.Events;
 using Microsoft.Extensions.DependencyInjection;
@@ -23,7 +24,7 @@ namespace Security.Tests.Management
 		public void SignedEventVerifiesWithTheConfiguredAlgorithm()
 		{
 			var cert = new Certificate2(new X509Certificate2(Convert.FromBase64String(XmlSignatureTests.TestPfx), "p", X509KeyStorageFlags.Exportable));
-			var log = new TestLog();
+			var log = new ApplicationLog();
 			var provider = new SignatureAlgorithmProvider(() => new ISignatureAlgorithm[] { new RsaSha1XmlSignatureAlgorithm(), new RsaSha256XmlSignatureAlgorithm() }, new DefaultSignatureAlgorithmProviderConfiguration(), log);
 			AgentResolver.Initialize(new ServiceCollection()
 				.AddSingleton<ISignatureAlgorithmProvider>(provider)
