@@ -13,7 +13,6 @@ using Zendedex.Security.Cryptography.Algorithms;
 namespace Security.Tests.ApplicationControl
 {
 	/// <summary>J16: ACS events stored in the SQLite event database and sent in claimed batches.</summary>
-	[Collection("AgentResolver")]
 	public class AcsEventDatabaseTests : IDisposable
 	{
 		private readonly string _folder = Path.Combine(Path.GetTempPath(), "i1-acs-" + Guid.NewGuid().ToString("N"));

@@ -15,7 +15,6 @@ using Xunit;
 namespace Security.Tests.ApplicationControl
 {
 	/// <summary>J09: the ACS configuration provider built from the config policies in the client-item cache.</summary>
-	[Collection("AgentResolver")]
 	public class ApplicationControlConfigurationTests
 	{
 		private const string PoliciesKey = @"SOFTWARE\Policies\Elderen\AMS\Policies";

@@ -7,7 +7,6 @@ using Xunit;
 namespace Security.Tests.ApplicationControl
 {
 	/// <summary>J17: Set-AcsConfigChanged signals the service's named refresh event.</summary>
-	[Collection("AgentResolver")]
 	public class SetAcsConfigChangedTests
 	{
 		[Fact]

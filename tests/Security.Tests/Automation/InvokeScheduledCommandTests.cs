@@ -13,7 +13,6 @@ using Xunit;
 namespace Security.Tests.Automation
 {
 	/// <summary>J22/J04: Invoke-ScheduledCommand runs the command a scheduled client item names.</summary>
-	[Collection("AgentResolver")]
 	public class InvokeScheduledCommandTests
 	{
 		[Fact]

@@ -17,7 +17,6 @@ using Zendedex.Security.Cryptography.Algorithms.Signatures;
 namespace Security.Tests.Management
 {
 	/// <summary>J31: an event is signed with the agent certificate before it is queued for the server.</summary>
-	[Collection("AgentResolver")]
 	public class SignEventTests
 	{
 		[Fact]
