@@ -6,8 +6,8 @@
 //   mono pshost.exe <module.dll> <Verb-Noun> [-Name value | -Name:value | -Switch | value]...
 //
 // Array parameters take comma-separated values. Output goes to stdout; WARNING:, ERROR: and (with
-// -Verbose) DETAIL: lines to stderr. Exit code 0; 1 on a terminating error; 2 on a usage, binding
-// or command-not-found error.
+// -Verbose) DETAIL: lines to stderr. Exit code 0; 1 on a terminating error; 2 on a usage, binding,
+// module-load or command-not-found error.
 
 using System;
 using System.Collections;
@@ -39,22 +39,19 @@ namespace PSHost
 			CommandProcessor processor;
 			try
 			{
-				var modulePath = Path.GetFullPath(args[0]);
-				if (!File.Exists(modulePath))
-				{
-					throw new FileNotFoundException("The module assembly " + modulePath + " does not exist.", modulePath);
-				}
-				var moduleFolder = Path.GetDirectoryName(modulePath);
+				var module = CommandDiscovery.LoadModule(args[0]);
+				var moduleFolder = Path.GetDirectoryName(module.Location);
 				AppDomain.CurrentDomain.AssemblyResolve += (sender, e) => ResolveFrom(moduleFolder, e.Name);
 
 				var runspace = RunspaceFactory.CreateRunspace(RunspaceConfiguration.Create());
 				runspace.Open();
-				runspace.Modules.Add(Assembly.LoadFrom(modulePath));
+				runspace.Modules.Add(module);
 
-				var cmdletType = CommandDiscovery.Find(runspace, args[1])
-					?? throw new CommandNotFoundException("The term '" + args[1] + "' is not recognized as the name of a cmdlet in " + modulePath + ".");
+				var cmdletType = CommandDiscovery.Find(runspace, args[1]);
 				var arguments = ParameterBinder.ParseCommandLine(cmdletType, args.Skip(2).ToList());
-				var verbose = arguments.Any(a => string.Equals(a.Name, "Verbose", StringComparison.OrdinalIgnoreCase));
+				// -Verbose (no value: on) or -Verbose:value.
+				var verbose = arguments.Any(a => string.Equals(a.Name, "Verbose", StringComparison.OrdinalIgnoreCase)
+					&& (a.Value == CommandArgument.NoValue || (bool)ParameterBinder.Convert(a.Value, typeof(bool))));
 				processor = new CommandProcessor(cmdletType, arguments, runspace, new ConsoleSink(verbose));
 			}
 			catch (Exception ex)
@@ -135,7 +132,7 @@ namespace PSHost
 				{
 					return;
 				}
-				if (obj is IEnumerable items && !(obj is string) && !(obj is IDictionary))
+				if (CommandProcessor.AsCollection(obj) is IEnumerable items)
 				{
 					// As PowerShell's formatter does, a collection is shown item by item.
 					foreach (var item in items)

@@ -54,7 +54,7 @@ namespace System.Management.Automation
 		/// <summary>With enumerateCollection, each item of a collection (not a string or dictionary) is written on its own.</summary>
 		public void WriteObject(object sendToPipeline, bool enumerateCollection)
 		{
-			if (enumerateCollection && sendToPipeline is IEnumerable items && !(sendToPipeline is string) && !(sendToPipeline is IDictionary))
+			if (enumerateCollection && CommandProcessor.AsCollection(sendToPipeline) is IEnumerable items)
 			{
 				foreach (var item in items)
 				{

@@ -14,7 +14,7 @@ namespace System.Management.Automation
 	{
 		private PSMemberInfoCollection<PSPropertyInfo> _properties;
 
-		public PSObject(object obj)
+		internal PSObject(object obj)
 		{
 			BaseObject = obj ?? throw new ArgumentNullException(nameof(obj));
 		}
@@ -75,8 +75,6 @@ namespace System.Management.Automation
 				}
 			}
 		}
-
-		public override string ToString() => Name + " = " + Value;
 	}
 
 	public class PSMemberInfoCollection<T> : IEnumerable<T>

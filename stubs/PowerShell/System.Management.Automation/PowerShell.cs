@@ -110,6 +110,7 @@ namespace System.Management.Automation
 		{
 			CommandProcessor processor;
 			AsyncResult pending;
+			PSInvocationStateInfo stopping;
 			lock (_sync)
 			{
 				if (_state.State != PSInvocationState.Running)
@@ -119,8 +120,10 @@ namespace System.Management.Automation
 				_stopRequested = true;
 				processor = _processor;
 				pending = _pending;
+				// Set here, so a completion after the lock is not overwritten by Stopping.
+				_state = stopping = new PSInvocationStateInfo(PSInvocationState.Stopping, null);
 			}
-			SetState(PSInvocationState.Stopping, null);
+			InvocationStateChanged?.Invoke(this, new PSInvocationStateChangedEventArgs(stopping));
 			processor?.Stop();
 			pending?.AsyncWaitHandle.WaitOne();
 		}
@@ -156,8 +159,7 @@ namespace System.Management.Automation
 					{
 						throw new NotSupportedException("The PowerShell stand-in runs no script language, so it cannot run the script \"" + command.Text + "\".");
 					}
-					types.Add(CommandDiscovery.Find(Runspace, command.Text)
-						?? throw new CommandNotFoundException("The term '" + command.Text + "' is not recognized as the name of a cmdlet in any imported module or loaded cmdlet assembly."));
+					types.Add(CommandDiscovery.Find(Runspace, command.Text));
 				}
 				if (commands.Count > 1)
 				{

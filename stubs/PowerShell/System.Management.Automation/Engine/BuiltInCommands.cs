@@ -14,9 +14,6 @@ namespace System.Management.Automation.StandIn
 		[Parameter(Position = 0, Mandatory = true)]
 		public string[] Name { get; set; }
 
-		[Parameter]
-		public SwitchParameter Force { get; set; }
-
 		protected override void ProcessRecord()
 		{
 			var modules = Processor.Runspace.Modules;

@@ -16,9 +16,16 @@ namespace System.Management.Automation.StandIn
 
 		/// <summary>
 		/// Searches the built-ins, then the runspace's imported modules in import order, then every
-		/// other assembly in the AppDomain that references this one. Null when none has it.
+		/// other assembly in the AppDomain that references this one. Throws CommandNotFoundException
+		/// when none has it.
 		/// </summary>
 		internal static Type Find(Runspace runspace, string name)
+		{
+			return FindOrNull(runspace, name)
+				?? throw new CommandNotFoundException("The term '" + name + "' is not recognized as the name of a cmdlet in any imported module or loaded cmdlet assembly.");
+		}
+
+		private static Type FindOrNull(Runspace runspace, string name)
 		{
 			var dash = name.IndexOf('-');
 			if (dash <= 0 || dash == name.Length - 1)

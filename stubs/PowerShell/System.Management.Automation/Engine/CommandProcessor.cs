@@ -2,6 +2,7 @@
 // cmdlet - create, bind, BeginProcessing/ProcessRecord/EndProcessing - for both PowerShell.Invoke
 // and the pshost program, sending what it writes to a sink.
 
+using System.Collections;
 using System.Collections.Generic;
 using System.Management.Automation.Runspaces;
 using System.Reflection;
@@ -108,6 +109,9 @@ namespace System.Management.Automation.StandIn
 			cmdlet.DoProcessRecord();
 			cmdlet.DoEndProcessing();
 		}
+
+		/// <summary>As PowerShell enumerates output: a collection other than a string or dictionary; else null.</summary>
+		internal static IEnumerable AsCollection(object obj) => obj is IEnumerable items && !(obj is string) && !(obj is IDictionary) ? items : null;
 
 		/// <summary>Calls the cmdlet's StopProcessing; its next write throws PipelineStoppedException.</summary>
 		internal void Stop()
