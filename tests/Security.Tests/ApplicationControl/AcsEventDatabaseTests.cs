@@ -5,15 +5,14 @@ using System.Management.Automation;
 using Elderen.Agent.ApplicationControl;
 using Elderen.Agent.ApplicationControl.Interop;
 using Elderen.Agent.ApplicationControl.Services;
+using Elderen.Agent.Logging;
 using Security.Tests.ClientItems;
-using Security.Tests.Cryptography;
 using Xunit;
 using Zendedex.Security.Cryptography.Algorithms;
 
 namespace Security.Tests.ApplicationControl
 {
 	/// <summary>J16: ACS events stored in the SQLite event database and sent in claimed batches.</summary>
-	[Collection("AgentResolver")]
 	public class AcsEventDatabaseTests : IDisposable
 	{
 		private readonly string _folder = Path.Combine(Path.GetTempPath(), "i1-acs-" + Guid.NewGuid().ToString("N"));
@@ -40,11 +39,11 @@ namespace Security.Tests.ApplicationControl
 		{
 			AgentHostFixture.EnsureInitialized();
 			var location = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"Elderen\Agent\ACEvents11.db");
-			File.Delete(location);
+			TestFiles.DeleteDatabase(location);
 			try
 			{
 				// As the event processor hands a feedback event from the ACS to its database handler.
-				new AcsDatabaseEventProcessorHandler(new TestLog()).ProcessEvent(Event("/opt/blocked.exe"));
+				new AcsDatabaseEventProcessorHandler(new ApplicationLog()).ProcessEvent(Event("/opt/blocked.exe"));
 
 				// No agent certificate or platform here: SendEvent throws, so the claim is released.
 				var output = PowerShell.Create().AddCommand("Send-ApplicationControlEvents").Invoke();
@@ -60,7 +59,7 @@ namespace Security.Tests.ApplicationControl
 			}
 			finally
 			{
-				File.Delete(location);
+				TestFiles.DeleteDatabase(location);
 			}
 		}
 

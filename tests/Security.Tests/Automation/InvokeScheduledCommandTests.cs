@@ -7,13 +7,12 @@ using Elderen.Data.Contracts.Agent.ClientItems;
 using Elderen.Extensions;
 using Elderen.Parameters;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Win32;
+using Security.Tests.ClientItems;
 using Xunit;
 
 namespace Security.Tests.Automation
 {
 	/// <summary>J22/J04: Invoke-ScheduledCommand runs the command a scheduled client item names.</summary>
-	[Collection("AgentResolver")]
 	public class InvokeScheduledCommandTests
 	{
 		[Fact]
@@ -25,17 +24,14 @@ namespace Security.Tests.Automation
 			var items = new Items { [scheduled.ItemId] = scheduled, [command.ItemId] = command };
 			AgentResolver.Initialize(new ServiceCollection().AddSingleton<IClientItemsManager>(items).BuildServiceProvider(), null);
 
-			using (var settings = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Elderen\Agent"))
+			var prior = TestRegistry.Set(@"SOFTWARE\Elderen\Agent", "DisableTaskExecutorDelay", 1);
+			try
 			{
-				settings.SetValue("DisableTaskExecutorDelay", 1);
-				try
-				{
-					PowerShell.Create().AddCommand("Invoke-ScheduledCommand").AddParameter("ItemId", scheduled.ItemId).Invoke();
-				}
-				finally
-				{
-					settings.DeleteValue("DisableTaskExecutorDelay");
-				}
+				PowerShell.Create().AddCommand("Invoke-ScheduledCommand").AddParameter("ItemId", scheduled.ItemId).Invoke();
+			}
+			finally
+			{
+				TestRegistry.Set(@"SOFTWARE\Elderen\Agent", "DisableTaskExecutorDelay", prior);
 			}
 
 			Assert.Equal("hello", GetScheduledProbe.Text);
@@ -43,22 +39,13 @@ namespace Security.Tests.Automation
 		}
 
 		/// <summary>The client-item cache: the contracts by item id.</summary>
-		private sealed class Items : Dictionary<Guid, IClientItemContract>, IClientItemsManager
+		private sealed class Items : TestClientItemsManager
 		{
-			public event ClientItemsChangedEventHandler ClientItemsChanged { add { } remove { } }
-			public ClientItem GetRawClientItem(Guid itemId) => new ClientItem(itemId, Guid.Empty, Guid.Empty, Guid.Empty, this[itemId].DataContractSerialize(), "h");
-			public ClientItem GetRawClientItem(Guid itemId, bool allowUpdate) => GetRawClientItem(itemId);
-			public bool RegisterInterest(Guid itemId) => true;
-			public IClientItem GetComClientItem(Guid itemId) => throw new NotSupportedException();
-			public IClientItem GetComClientItem(Guid itemId, bool allowUpdate) => throw new NotSupportedException();
-			public bool RegisterInterest(Guid itemId, Guid typeId, string serverHash) => throw new NotSupportedException();
-			public ICollection<ClientItem> RefreshClientItems() => throw new NotSupportedException();
-			public ICollection<ClientItem> RefreshClientItems(Guid categoryId) => throw new NotSupportedException();
-			public ICollection<ClientItem> RefreshClientItems(Guid categoryId, Guid subCategoryId) => throw new NotSupportedException();
-			public ICollection<ClientItem> UpdateNeededClientItems() => throw new NotSupportedException();
-			public bool SetEncryptedClientPassword(Guid userId, string passwordHash, string encryptedPassword) => throw new NotSupportedException();
-			public string GetClientPasswordHash(Guid userId) => throw new NotSupportedException();
-			public string GetEncryptedClientPassword(Guid userId) => throw new NotSupportedException();
+			private readonly Dictionary<Guid, IClientItemContract> _contracts = new Dictionary<Guid, IClientItemContract>();
+			public IClientItemContract this[Guid itemId] { set { _contracts[itemId] = value; } }
+			public override ClientItem GetRawClientItem(Guid itemId) => new ClientItem(itemId, Guid.Empty, Guid.Empty, Guid.Empty, _contracts[itemId].DataContractSerialize(), "h");
+			public override ClientItem GetRawClientItem(Guid itemId, bool allowUpdate) => GetRawClientItem(itemId);
+			public override bool RegisterInterest(Guid itemId) => true;
 		}
 	}
 
