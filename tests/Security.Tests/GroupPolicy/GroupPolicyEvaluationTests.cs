@@ -84,6 +84,26 @@ namespace Security.Tests.GroupPolicy
 		}
 
 		[Fact]
+		public void ADecimalSettingEqualToTheEnabledValueEnablesThePolicy()
+		{
+			const string admx = @"<policyDefinitions xmlns='http://schemas.microsoft.com/GroupPolicy/2006/07/PolicyDefinitions'>
+  <policies>
+    <policy name='Q' class='Machine' key='SOFTWARE\SecurityTests\GroupPolicy' valueName='Q'>
+      <enabledValue><decimal value='7' /></enabledValue>
+      <disabledValue><decimal value='0' /></disabledValue>
+    </policy>
+  </policies>
+</policyDefinitions>";
+			var definition = new GroupPolicyDefinitionContract { PolicyDefinitions = (PolicyDefinitions)new XmlSerializer(typeof(PolicyDefinitions)).Deserialize(new StringReader(admx)) };
+			var settings = new GroupPolicySettingsContract { Settings = new ParameterValueCollection(new[] { new ParameterValue("Q", new ValueDecimal { Value = 7 }) }) };
+
+			var builder = AgentEnvironment.Initialize();
+			AgentResolver.Initialize(builder.Build().Services, builder.Services);
+
+			Assert.Equal(new[] { "Set Q DWord 7" }, GroupPolicyAgent.EvaluateGroupPolicySettings(definition, settings).Select(Describe));
+		}
+
+		[Fact]
 		public void ValuesTheElementCannotHoldAreRefused()
 		{
 			var policyKey = Registry.LocalMachine.CreateSubKey(TestKey);
