@@ -94,6 +94,7 @@ namespace Elderen.Wfp
         {
             filter.filterKey = _filterKey;
             filter.displayData.name = Name;
+            filter.displayData.description = Description;
             filter.flags = (uint) _flags;
             if (_providerKey.HasValue)
             {
