@@ -897,7 +897,7 @@ namespace Elderen.Agent.ApplicationControl
         {
             var wfpFilterConditions = new List<FilterCondition>();
 
-            foreach (var networkFilterCondition in networkFilterConditions)
+            foreach (var networkFilterCondition in networkFilterConditions ?? Enumerable.Empty<NetworkFilterCondition>())
             {
                 if (FilterConditionProviderManager.TryBuildFilterCondition(layerId, networkFilterCondition, out var wfpFilterCondition))
                 {

@@ -31,7 +31,7 @@ namespace Security.Tests.Agent
 			public override IClientItemContract InnerContract => _contract;
 		}
 
-		private sealed class ClientItems : TestClientItemsManager
+		internal sealed class ClientItems : TestClientItemsManager
 		{
 			public override event ClientItemsChangedEventHandler ClientItemsChanged;
 			public void Raise(params ClientItem[] items) => ClientItemsChanged?.Invoke(new ClientItemsChangedEventArgs(items));
