@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Elderen;
 using Elderen.Agent.FileInventory.Managers;
@@ -10,12 +11,14 @@ using Xunit;
 
 namespace Security.Tests.FileInventory
 {
-	/// <summary>J12: the security catalog manager's install action over its registry storage.</summary>
+	/// <summary>J12: the security catalog manager's install and uninstall actions over its registry storage.</summary>
 	public class SecurityCatalogManagerTests : IDisposable
 	{
 		private const string Root = @"SOFTWARE\Elderen\Agent\FileInventory\";
 
 		private readonly string _name = Guid.NewGuid().ToString("N") + ".cat";
+		// The wintrust stand-in's catalog folder (Windows' CatRoot) of the subsystem below.
+		private readonly string _catalog;
 		private readonly Downloads _downloads = new Downloads();
 		private readonly SecurityCatalogManagerRegistryStorage _storage = new SecurityCatalogManagerRegistryStorage();
 
@@ -25,6 +28,7 @@ namespace Security.Tests.FileInventory
 			container.RegisterInstance<ISecurityCatalogManagerStorage>(_storage);
 			container.RegisterInstance<IDownloadManager>(_downloads);
 			ServiceLocation.DefaultUnityContainer = container;
+			_catalog = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "CatRoot", "{F750E6C3-38EE-11D1-85E5-00C04FC295EE}", _name);
 
 			SetValue("CatalogInfos", "<securityCatalogInfo><name>" + _name + "</name><sha256>ab12</sha256><subsystemId>{F750E6C3-38EE-11D1-85E5-00C04FC295EE}</subsystemId></securityCatalogInfo>");
 			SetValue("CatalogActions", "Install");
@@ -39,10 +43,11 @@ namespace Security.Tests.FileInventory
 					k.DeleteValue(_name, false);
 				}
 			}
+			File.Delete(_catalog);
 		}
 
 		[Fact]
-		public void InstallDownloadsTheCatalogThenKeepsTheActionWhenInstallingFails()
+		public void InstallDownloadsAndInstallsTheCatalogThenUnInstallRemovesIt()
 		{
 			RunOnePass(() => _downloads.Requested.Count == 1);
 
@@ -52,12 +57,36 @@ namespace Security.Tests.FileInventory
 			Assert.Equal(download.Id, _storage.GetSecurityCatalogDownloadId(_name));
 			Assert.Equal(SecurityCatalogStatus.Downloading, _storage.GetSecurityCatalogStatus(_name));
 
-			// Downloaded: installing needs wintrust.dll, which is not here; the download is dropped
-			// (and its file deleted) so the next pass downloads again, and the action stays.
+			// Downloaded: the catalog goes into the wintrust stand-in's folder of its subsystem.
+			File.WriteAllText(download.Target, "catalog");
+			_downloads.Completed = true;
+			RunOnePass(() => _storage.GetSecurityCatalogStatus(_name) == SecurityCatalogStatus.Installed);
+
+			Assert.Equal("catalog", File.ReadAllText(_catalog));
+			Assert.False(File.Exists(download.Target));
+			Assert.Null(_storage.GetSecurityCatalogDownloadId(_name));
+			Assert.DoesNotContain(_storage.GetSecurityCatalogActions(), a => a.Name == _name);
+
+			SetValue("CatalogActions", "UnInstall");
+			RunOnePass(() => !_storage.GetSecurityCatalogInfoNames().Contains(_name));
+
+			Assert.False(File.Exists(_catalog));
+			Assert.Null(_storage.GetSecurityCatalogStatus(_name));
+			Assert.DoesNotContain(_storage.GetSecurityCatalogActions(), a => a.Name == _name);
+		}
+
+		[Fact]
+		public void InstallKeepsTheActionAndDownloadsAgainWhenTheCatalogCannotBeAdded()
+		{
+			RunOnePass(() => _downloads.Requested.Count == 1);
+
+			// The downloaded file is gone, so adding the catalog fails; the download is dropped so
+			// the next pass downloads again, and the action stays.
+			File.Delete(_downloads.Requested[0].Target);
 			_downloads.Completed = true;
 			RunOnePass(() => _storage.GetSecurityCatalogDownloadId(_name) == null);
 
-			Assert.False(File.Exists(download.Target));
+			Assert.False(File.Exists(_catalog));
 			Assert.Equal(SecurityCatalogStatus.Downloading, _storage.GetSecurityCatalogStatus(_name));
 			Assert.Contains(_storage.GetSecurityCatalogActions(), a => a.Name == _name && a.Action == SecurityCatalogAction.Install);
 		}
