@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Threading;
 using Elderen;
 using Elderen.Agent.FileInventory.Managers;
@@ -43,6 +42,10 @@ namespace Security.Tests.FileInventory
 					k.DeleteValue(_name, false);
 				}
 			}
+			if (Directory.Exists(_catalog))
+			{
+				Directory.Delete(_catalog);
+			}
 			File.Delete(_catalog);
 		}
 
@@ -60,17 +63,17 @@ namespace Security.Tests.FileInventory
 			// Downloaded: the catalog goes into the wintrust stand-in's folder of its subsystem.
 			File.WriteAllText(download.Target, "catalog");
 			_downloads.Completed = true;
-			RunOnePass(() => _storage.GetSecurityCatalogStatus(_name) == SecurityCatalogStatus.Installed);
+			RunOnePass(() => !File.Exists(download.Target));
 
+			Assert.Equal(SecurityCatalogStatus.Installed, _storage.GetSecurityCatalogStatus(_name));
 			Assert.Equal("catalog", File.ReadAllText(_catalog));
-			Assert.False(File.Exists(download.Target));
 			Assert.Null(_storage.GetSecurityCatalogDownloadId(_name));
 			Assert.DoesNotContain(_storage.GetSecurityCatalogActions(), a => a.Name == _name);
 
 			SetValue("CatalogActions", "UnInstall");
-			RunOnePass(() => !_storage.GetSecurityCatalogInfoNames().Contains(_name));
+			RunOnePass(() => !File.Exists(_catalog));
 
-			Assert.False(File.Exists(_catalog));
+			Assert.DoesNotContain(_name, _storage.GetSecurityCatalogInfoNames());
 			Assert.Null(_storage.GetSecurityCatalogStatus(_name));
 			Assert.DoesNotContain(_storage.GetSecurityCatalogActions(), a => a.Name == _name);
 		}
@@ -80,17 +83,21 @@ namespace Security.Tests.FileInventory
 		{
 			RunOnePass(() => _downloads.Requested.Count == 1);
 
-			// The downloaded file is gone, so adding the catalog fails; the download is dropped so
-			// the next pass downloads again, and the action stays.
-			File.Delete(_downloads.Requested[0].Target);
+			// A folder takes the catalog's place, so adding it fails; the download is dropped (and its
+			// file deleted) so the next pass downloads again, and the action stays.
+			Directory.CreateDirectory(_catalog);
 			_downloads.Completed = true;
-			RunOnePass(() => _storage.GetSecurityCatalogDownloadId(_name) == null);
+			RunOnePass(() => !File.Exists(_downloads.Requested[0].Target));
 
-			Assert.False(File.Exists(_catalog));
+			Assert.Null(_storage.GetSecurityCatalogDownloadId(_name));
 			Assert.Equal(SecurityCatalogStatus.Downloading, _storage.GetSecurityCatalogStatus(_name));
 			Assert.Contains(_storage.GetSecurityCatalogActions(), a => a.Name == _name && a.Action == SecurityCatalogAction.Install);
 		}
 
+		/// <summary>
+		/// Waits for a sign of the pass outside the registry: Mono's registry loses writes to a key
+		/// that two threads hold open at once, so it is read only after the worker has stopped.
+		/// </summary>
 		private static void RunOnePass(Func<bool> done)
 		{
 			using (var manager = new SecurityCatalogManager())
