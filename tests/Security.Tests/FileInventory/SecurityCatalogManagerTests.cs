@@ -10,12 +10,14 @@ using Xunit;
 
 namespace Security.Tests.FileInventory
 {
-	/// <summary>J12: the security catalog manager's install action over its registry storage.</summary>
+	/// <summary>J12: the security catalog manager's install and uninstall actions over its registry storage.</summary>
 	public class SecurityCatalogManagerTests : IDisposable
 	{
 		private const string Root = @"SOFTWARE\Elderen\Agent\FileInventory\";
 
 		private readonly string _name = Guid.NewGuid().ToString("N") + ".cat";
+		// The wintrust stand-in's catalog folder (Windows' CatRoot) of the subsystem below.
+		private readonly string _catalog;
 		private readonly Downloads _downloads = new Downloads();
 		private readonly SecurityCatalogManagerRegistryStorage _storage = new SecurityCatalogManagerRegistryStorage();
 
@@ -25,6 +27,7 @@ namespace Security.Tests.FileInventory
 			container.RegisterInstance<ISecurityCatalogManagerStorage>(_storage);
 			container.RegisterInstance<IDownloadManager>(_downloads);
 			ServiceLocation.DefaultUnityContainer = container;
+			_catalog = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "CatRoot", "{F750E6C3-38EE-11D1-85E5-00C04FC295EE}", _name);
 
 			SetValue("CatalogInfos", "<securityCatalogInfo><name>" + _name + "</name><sha256>ab12</sha256><subsystemId>{F750E6C3-38EE-11D1-85E5-00C04FC295EE}</subsystemId></securityCatalogInfo>");
 			SetValue("CatalogActions", "Install");
@@ -39,10 +42,15 @@ namespace Security.Tests.FileInventory
 					k.DeleteValue(_name, false);
 				}
 			}
+			if (Directory.Exists(_catalog))
+			{
+				Directory.Delete(_catalog);
+			}
+			File.Delete(_catalog);
 		}
 
 		[Fact]
-		public void InstallDownloadsTheCatalogThenKeepsTheActionWhenInstallingFails()
+		public void InstallDownloadsAndInstallsTheCatalogThenUnInstallRemovesIt()
 		{
 			RunOnePass(() => _downloads.Requested.Count == 1);
 
@@ -52,16 +60,44 @@ namespace Security.Tests.FileInventory
 			Assert.Equal(download.Id, _storage.GetSecurityCatalogDownloadId(_name));
 			Assert.Equal(SecurityCatalogStatus.Downloading, _storage.GetSecurityCatalogStatus(_name));
 
-			// Downloaded: installing needs wintrust.dll, which is not here; the download is dropped
-			// (and its file deleted) so the next pass downloads again, and the action stays.
+			// Downloaded: the catalog goes into the wintrust stand-in's folder of its subsystem.
+			File.WriteAllText(download.Target, "catalog");
 			_downloads.Completed = true;
-			RunOnePass(() => _storage.GetSecurityCatalogDownloadId(_name) == null);
+			RunOnePass(() => !File.Exists(download.Target));
 
-			Assert.False(File.Exists(download.Target));
+			Assert.Equal(SecurityCatalogStatus.Installed, _storage.GetSecurityCatalogStatus(_name));
+			Assert.Equal("catalog", File.ReadAllText(_catalog));
+			Assert.Null(_storage.GetSecurityCatalogDownloadId(_name));
+			Assert.DoesNotContain(_storage.GetSecurityCatalogActions(), a => a.Name == _name);
+
+			SetValue("CatalogActions", "UnInstall");
+			RunOnePass(() => !File.Exists(_catalog));
+
+			Assert.DoesNotContain(_name, _storage.GetSecurityCatalogInfoNames());
+			Assert.Null(_storage.GetSecurityCatalogStatus(_name));
+			Assert.DoesNotContain(_storage.GetSecurityCatalogActions(), a => a.Name == _name);
+		}
+
+		[Fact]
+		public void InstallKeepsTheActionAndDownloadsAgainWhenTheCatalogCannotBeAdded()
+		{
+			RunOnePass(() => _downloads.Requested.Count == 1);
+
+			// A folder takes the catalog's place, so adding it fails; the download is dropped (and its
+			// file deleted) so the next pass downloads again, and the action stays.
+			Directory.CreateDirectory(_catalog);
+			_downloads.Completed = true;
+			RunOnePass(() => !File.Exists(_downloads.Requested[0].Target));
+
+			Assert.Null(_storage.GetSecurityCatalogDownloadId(_name));
 			Assert.Equal(SecurityCatalogStatus.Downloading, _storage.GetSecurityCatalogStatus(_name));
 			Assert.Contains(_storage.GetSecurityCatalogActions(), a => a.Name == _name && a.Action == SecurityCatalogAction.Install);
 		}
 
+		/// <summary>
+		/// Waits for a sign of the pass outside the registry: Mono's registry loses writes to a key
+		/// that two threads hold open at once, so it is read only after the worker has stopped.
+		/// </summary>
 		private static void RunOnePass(Func<bool> done)
 		{
 			using (var manager = new SecurityCatalogManager())
