@@ -14,6 +14,7 @@ using System.Xml;
 using Elderen.Agent.Management;
 using Elderen.Agent.Security.Cryptography.Algorithms;
 using Elderen.Agent.Util;
+using Elderen.Data.Contracts.Agent;
 using Elderen.Data.Contracts.Agent.Events;
 using Microsoft.Win32;
 using Zendedex.Security;
@@ -853,6 +854,17 @@ namespace Elderen.Agent.Management
 
 
 
+        /// <summary>
+        /// Stores the platform a registration returned (or OnRegistrationComplete brought): its id,
+        /// the server certificate and the trusted publisher certificates (raw X.509 data).
+        /// </summary>
+        internal static void SetPlatformDetails(PlatformRegistration platform)
+        {
+            var serverCertificate = platform.ServerCertificate == null ? null : new Certificate2(new X509Certificate2(platform.ServerCertificate));
+            var trustedPublishers = (platform.TrustedPublisherCertificates ?? new List<byte[]>()).Select(raw => new X509Certificate2(raw)).ToList();
+            SetPlatformDetails(platform.PlatformId, serverCertificate, trustedPublishers);
+        }
+
         public static bool GetValidateServerCertificateChain()
         {
             //get registry value that determines whether the server cert chain should be validated or not
@@ -929,6 +941,18 @@ namespace Elderen.Agent.Management
                     Logger.Exception(ex, $"Failed to get Agent Id, returning {agentGuid}");
                 }
                 return agentGuid;
+            }
+        }
+
+        /// <summary>
+        /// Sets the agent id (the AgentIdOverride entry that GetAmsAgentId reads first), e.g. the new
+        /// id the server suggests after a bad registration.
+        /// </summary>
+        internal static void SetAmsAgentId(Guid agentId)
+        {
+            using (var amsSettingsKey = GetAmsSettingsKey(true))
+            {
+                amsSettingsKey.SetValue(AgentIdEntry, agentId.ToString());
             }
         }
 

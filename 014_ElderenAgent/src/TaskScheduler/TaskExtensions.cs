@@ -335,7 +335,22 @@ namespace Elderen.Agent.TaskScheduler
 			}
 
 			//Actions
-			var exec = (ExecAction)td.Actions.AddNew(TaskActionType.Execute);
+			td.Actions.Add(_this.BuildExecAction());
+
+			//Default to SYSTEM
+			td.Principal.LogonType = TaskLogonType.ServiceAccount;
+			// The task runs as SYSTEM through a service-account logon, so no password is stored
+			// with it.
+			td.Principal.UserId = "System";
+		}
+
+		/// <summary>
+		/// The action of a scheduled command's task: TaskExecutor.exe /ItemId:&lt;id&gt; (or the PowerShell
+		/// script that SchedulerScript names), run from its folder.
+		/// </summary>
+		public static ExecAction BuildExecAction(this RemoteScheduledClientCommandContract _this)
+		{
+			var exec = new ExecAction();
 			var schedulerScript = ResolveSchedulerScriptPath();
 			var workingDir = Path.GetDirectoryName(schedulerScript);
 			var scriptFileName = Path.GetFileName(schedulerScript);
@@ -355,12 +370,20 @@ namespace Elderen.Agent.TaskScheduler
 			// This is the folder of the resolved script, so both branches run relative to the
 			// agent's install location.
 			exec.WorkingDirectory = workingDir;
+			return exec;
+		}
 
-			//Default to SYSTEM
-			td.Principal.LogonType = TaskLogonType.ServiceAccount;
-			// The task runs as SYSTEM through a service-account logon, so no password is stored
-			// with it.
-			td.Principal.UserId = "System";
+		/// <summary>
+		/// Writes a scheduled command client item as a task of the agent's task folder, replacing the
+		/// task of the same name.
+		/// </summary>
+		public static Task RegisterElderenTask(this TaskService ts, ClientItem clientItem)
+		{
+			var command = (RemoteScheduledClientCommandContract)clientItem.InnerContract;
+			var td = ts.NewTask();
+			command.SetTaskDefinition(ts, td);
+			td.RegistrationInfo.Description = clientItem.BuildTaskDescription();
+			return ts.GetElderenFolder().RegisterTaskDefinition(command.BuildTaskName(), td);
 		}
 
 		private static void SetTaskSettings(this RemoteScheduledClientCommandContract _this, TaskService ts, TaskDefinition td)

@@ -1,3 +1,4 @@
+using System;
 using System.Runtime.Serialization;
 
 namespace Elderen.Data.Contracts.Agent
@@ -8,5 +9,11 @@ namespace Elderen.Data.Contracts.Agent
     [DataContract(Namespace = "http://schemas.elderen.com/dc/Agent/")]
     public class PendingTaskExecutionInstance
     {
+        /// <summary>
+        /// The item id of the scheduled command (a RemoteScheduledClientCommandContract client item)
+        /// to run.
+        /// </summary>
+        [DataMember]
+        public Guid ItemId { get; set; }
     }
 }
