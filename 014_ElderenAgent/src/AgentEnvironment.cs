@@ -51,12 +51,7 @@ namespace Elderen.Agent
             var services = builder.Services;
             services.AddTransient<IResolver>(sp => new AgentResolver(sp));
 
-            var agentAssembly = typeof(AgentEnvironment).Assembly;
-            var agentAssemblyName = agentAssembly.GetName().Name;
-            var all = new[] { agentAssembly }
-                .Concat(assemblies ?? Enumerable.Empty<Assembly>())
-                .Concat(AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetReferencedAssemblies().Any(r => r.Name == agentAssemblyName)))
-                .Distinct();
+            var all = GetAgentAssemblies(assemblies);
 
             var providers = new List<IExportProvider>(exportProviders ?? Enumerable.Empty<IExportProvider>());
             foreach (var assembly in all)
@@ -146,10 +141,23 @@ namespace Elderen.Agent
         }
 
         /// <summary>
+        /// Elderen.Agent, those given (may be null) and every loaded assembly that references it.
+        /// </summary>
+        internal static IEnumerable<Assembly> GetAgentAssemblies(IEnumerable<Assembly> assemblies = null)
+        {
+            var agentAssembly = typeof(AgentEnvironment).Assembly;
+            var agentAssemblyName = agentAssembly.GetName().Name;
+            return new[] { agentAssembly }
+                .Concat(assemblies ?? Enumerable.Empty<Assembly>())
+                .Concat(AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetReferencedAssemblies().Any(r => r.Name == agentAssemblyName)))
+                .Distinct();
+        }
+
+        /// <summary>
         /// The types that load; an assembly whose other types need a missing assembly still gives
         /// the rest.
         /// </summary>
-        private static IEnumerable<Type> GetTypes(Assembly assembly)
+        internal static IEnumerable<Type> GetTypes(Assembly assembly)
         {
             try
             {
