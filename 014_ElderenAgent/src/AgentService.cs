@@ -79,6 +79,10 @@ namespace Elderen.Agent
                 }
             }
 
+            Management.ManagementProviders.Register(typeof(Management.ManagementAgent).Assembly);
+            Interop.ComClassObjects.Register(AgentResolver.Current);
+            Services.AgentRegistration.AgentRegistrationCallbackHost.Start(AgentResolver.Current);
+
             foreach (var agent in agents)
             {
                 _agentTasks.Add(Task.Factory.StartNew(() => RunAgent(agent, controller), TaskCreationOptions.LongRunning));
@@ -90,6 +94,9 @@ namespace Elderen.Agent
         public void OnStop()
         {
             Logger.Info("Agent service stopping");
+            Services.AgentRegistration.AgentRegistrationCallbackHost.Stop();
+            Interop.ComClassObjects.Revoke();
+            Management.ManagementProviders.Unregister();
             _cancellation.Cancel();
             if (!Task.WaitAll(_agentTasks.ToArray(), StopTimeout))
             {

@@ -1,5 +1,6 @@
 using System;
 using System.Threading;
+using Elderen.Agent.Management;
 using Elderen.Diagnostics;
 
 namespace Elderen.Agent
@@ -33,10 +34,14 @@ namespace Elderen.Agent
             }
         }
 
+        /// <summary>
+        /// Sets the agent up (the WMI providers of its assembly) and runs OnRun.
+        /// </summary>
         public void Run(IAgentController controller, CancellationToken cancellationToken)
         {
             Controller = controller;
             CancellationToken = cancellationToken;
+            ManagementProviders.Register(GetType().Assembly);
             OnRun();
         }
 

@@ -5,11 +5,14 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Management.Instrumentation;
 
+[assembly: WmiConfiguration(ManagementAgent.WmiNamespace, HostingModel = ManagementHostingModel.Decoupled)]
+
 namespace Elderen.Agent.GroupPolicy.Management
 {
     /// <summary>
     /// Exposed through WMI. The enumerator always returns the one static instance.
     /// </summary>
+    [ManagementEntity(Name = "GroupPolicyAgent", Singleton = false)]
     public class GroupPolicyManagementAgent : ManagementAgent
     {
         [ManagementEnumerator]
@@ -19,7 +22,7 @@ namespace Elderen.Agent.GroupPolicy.Management
         }
 
         public GroupPolicyManagementAgent()
-            : base(typeof(GroupPolicyManagementAgent), false)
+            : base(typeof(GroupPolicyAgent), false)
         {
         }
 
@@ -28,7 +31,7 @@ namespace Elderen.Agent.GroupPolicy.Management
         /// default constructor.
         /// </summary>
         [ManagementBind]
-        public GroupPolicyManagementAgent(string agentName) : base(typeof(GroupPolicyManagementAgent), false)
+        public GroupPolicyManagementAgent(string agentName) : base(typeof(GroupPolicyAgent), false)
         {
         }
 

@@ -7,11 +7,14 @@ using Elderen;
 using Elderen.Agent;
 using Elderen.Agent.Management;
 
+[assembly: WmiConfiguration(ManagementAgent.WmiNamespace, HostingModel = ManagementHostingModel.Decoupled)]
+
 namespace Elderen.Agent.FileInventory.Management
 {
     /// <summary>
     /// And instnace of a management agent.
     /// </summary>
+	[ManagementEntity(Name = "FileInventoryAgent", Singleton = false)]
 	public class FileInventoryManagementAgent : ManagementAgent
 	{
         /// <summary>

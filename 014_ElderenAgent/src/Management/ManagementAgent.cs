@@ -5,6 +5,9 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Management.Instrumentation;
 using System.Reflection;
+using Elderen.Agent.Management;
+
+[assembly: WmiConfiguration(ManagementAgent.WmiNamespace, HostingModel = ManagementHostingModel.Decoupled)]
 
 namespace Elderen.Agent.Management
 {
@@ -14,6 +17,11 @@ namespace Elderen.Agent.Management
     [ManagementEntity(Singleton = false)]
     public class ManagementAgent
     {
+        /// <summary>
+        /// The WMI namespace of the agents' provider classes.
+        /// </summary>
+        public const string WmiNamespace = @"root\Elderen";
+
         private Version _version;
         private Type _type;
 

@@ -3,8 +3,11 @@ using System.Collections.Generic;
 using System.Management.Instrumentation;
 using Elderen.Agent.Management;
 
+[assembly: WmiConfiguration(ManagementAgent.WmiNamespace, HostingModel = ManagementHostingModel.Decoupled)]
+
 namespace Elderen.Agent.LocalSecurity.Management
 {
+    [ManagementEntity(Name = "LocalSecurityAgent", Singleton = false)]
     public class LocalSecurityManagementAgent : ManagementAgent
     {
         public LocalSecurityManagementAgent() : base(typeof (LocalSecurityAgent), false) { }
@@ -24,7 +27,7 @@ namespace Elderen.Agent.LocalSecurity.Management
         /// WMI bind constructor. agentName is not read.
         /// </summary>
         [ManagementBind]
-        public LocalSecurityManagementAgent(string agentName) : base(typeof(LocalSecurityManagementAgent), false) {}
+        public LocalSecurityManagementAgent(string agentName) : base(typeof(LocalSecurityAgent), false) {}
 
         [ManagementTask]
         public void DoSomething() { }
