@@ -74,7 +74,7 @@ namespace Elderen.Agent.Interop
         {
             return AgentEnvironment.GetAgentAssemblies()
                 .SelectMany(AgentEnvironment.GetTypes)
-                .Where(t => t.IsClass && t.IsPublic && !t.IsAbstract && IsComVisible(t))
+                .Where(t => t.IsClass && t.IsVisible && !t.IsAbstract && IsComVisible(t))
                 .Select(t => new ExportClassFactory(t, t.GetCustomAttribute<ExportClassFactoryTypeAttribute>(false)?.ClassFactoryType ?? ExportClassFactoryType.Transient, resolver))
                 .ToList();
         }

@@ -20,5 +20,24 @@ namespace Security.Tests.TaskScheduler
 			Assert.Equal("Daily scan  C  x   (" + command.ItemId + ")", command.BuildTaskName());
 			Assert.Equal("Privilege Manager." + command.ItemId + ".abc123", item.BuildTaskDescription());
 		}
+
+		[Fact]
+		public void AQueuedCommandsTaskRunsTaskExecutorWithItsItemIdFromItsFolder()
+		{
+			var command = new RemoteScheduledClientCommandContract { ItemId = Guid.NewGuid(), Name = "Nightly" };
+			var prior = TestRegistry.Set(@"SOFTWARE\Elderen\Agent", "SchedulerScript", "/opt/agent/TaskExecutor.exe");
+			try
+			{
+				var action = command.BuildExecAction();
+
+				Assert.Equal("/opt/agent/TaskExecutor.exe", action.Path);
+				Assert.Equal("/ItemId:" + command.ItemId, action.Arguments);
+				Assert.Equal("/opt/agent", action.WorkingDirectory);
+			}
+			finally
+			{
+				TestRegistry.Set(@"SOFTWARE\Elderen\Agent", "SchedulerScript", prior);
+			}
+		}
 	}
 }
