@@ -23,9 +23,10 @@ namespace Elderen.Agent.GroupPolicy
     public class GroupPolicyAgent : ElderenAgentBase
     {
         /// <summary>
-        /// Builds the host and the resolver only while AgentResolver.IsInitialized is false, so
-        /// later calls do nothing. Failures are logged and not thrown, so the resolver may still be
-        /// uninitialised afterwards.
+        /// Builds the host and the resolver while AgentResolver.IsInitialized is false. A resolver
+        /// built before this assembly loaded (TaskExecutor, AgentUtil, the cmdlet host) is rebuilt
+        /// from a copy of its registrations with this assembly's added. Failures are logged and not
+        /// thrown, so the resolver may still be uninitialised afterwards.
         /// </summary>
         public static void EnsureInitialised()
         {
@@ -40,6 +41,12 @@ namespace Elderen.Agent.GroupPolicy
                     var svc = builder.Build().Services;
                     AgentResolver.Initialize(svc, builder.Services);
                     return;
+                }
+                var services = AgentResolver.Current.GetNewServiceCollection();
+                if (services != null && !services.Any(d => d.ServiceType.Assembly == typeof(GroupPolicyAgent).Assembly))
+                {
+                    RegisterDataContracts(services);
+                    AgentResolver.Initialize(services.BuildServiceProvider(), services);
                 }
             }
             catch (Exception ex)
