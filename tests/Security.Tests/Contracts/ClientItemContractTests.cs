@@ -8,6 +8,7 @@ using Elderen.Data.Contracts.Agent.GroupPolicy;
 using Elderen.Data.Contracts.GroupPolicy;
 using Elderen.Data.Contracts.GroupPolicy.Elements;
 using Elderen.Extensions;
+using Elderen.Parameters;
 using Elderen.TaskScheduler;
 using Xunit;
 using Zendedex.Data.Contracts.Agent;
@@ -100,6 +101,25 @@ namespace Security.Tests.Contracts
 			Assert.Equal(1u, Assert.IsType<ValueDecimal>(policy.EnabledValue.Value).Value);
 			Assert.IsType<ValueDelete>(policy.DisabledValue.Value);
 			Assert.Equal(5u, Assert.IsType<DecimalElement>(Assert.Single(policy.Elements)).MaxValue);
+		}
+
+		[Fact]
+		public void GroupPolicySettingsKeepDecimalAndListValues()
+		{
+			var sent = new GroupPolicySettingsContract
+			{
+				ItemId = Guid.NewGuid(),
+				Settings = new ParameterValueCollection(new[]
+				{
+					new ParameterValue("P:Timeout", new ValueDecimal { Value = 30 }),
+					new ParameterValue("P:Apps", new[] { new ParameterValue("A", "1") }),
+				}),
+			};
+
+			var back = RoundTrip(sent).Settings;
+
+			Assert.Equal(30u, Assert.IsType<ValueDecimal>(back["P:Timeout"].Value).Value);
+			Assert.Equal("1", Assert.Single(Assert.IsType<ParameterValue[]>(back["P:Apps"].Value)).Value);
 		}
 	}
 }
