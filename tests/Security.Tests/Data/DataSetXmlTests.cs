@@ -24,5 +24,19 @@ namespace Security.Tests.Data
 			Assert.Equal(7, readTable.Rows[0]["Id"]);
 			Assert.Equal("a.exe", readTable.Rows[0]["Name"]);
 		}
+
+		[Fact]
+		public void DataSetWrittenAsAnXElementReadsBack()
+		{
+			var table = new DataTable("Files");
+			table.Columns.Add("Name", typeof(string));
+			table.Rows.Add("a.exe");
+			var dataSet = new DataSet();
+			dataSet.Tables.Add(table);
+
+			DataSet read = DataSetXmlReader.DataSetFromXml(dataSet.ToXElement(true));
+
+			Assert.Equal("a.exe", read.Tables["Files"].Rows[0]["Name"]);
+		}
 	}
 }

@@ -368,13 +368,13 @@ namespace Elderen.Data
         public static XElement ToXElement(this DataSet dataSet, bool IncludeSchema)
         {
             if (dataSet == null) throw new ArgumentNullException("dataSet");
-            XDocument document = new XDocument();
+            StringWriter sw = new StringWriter();
 
-            XmlWriter xw = document.CreateWriter();
+            XmlWriter xw = XmlWriter.Create(sw);
             RenderDataSet(dataSet, xw, IncludeSchema);
             xw.Flush();
             xw.Close();
-            return document.Root;
+            return XElement.Parse(sw.ToString());
         }
         public static XmlElement ToXmlElement(this DataSet dataSet, bool IncludeSchema)
         {
