@@ -1,10 +1,8 @@
 using System;
 using System.IO;
 using System.Reflection;
-using Elderen.Agent.Management;
 using Elderen.Data.Contracts.Agent.ClientItems;
 using Elderen.Data.Contracts.Agent.Constants;
-using Microsoft.Win32;
 using Security.Tests.ClientItems;
 using Xunit;
 
@@ -19,11 +17,8 @@ namespace Security.Tests.AgentUtil
 		public void ClientItemSummaryCountsAndListsTheCachedItems()
 		{
 			// AgentUtil reads the default cache: the one named by the platform the agent is attached to.
-			var platformId = Guid.NewGuid();
-			var cache = new TestClientItemCache(platformId.ToString(), BaseUrl);
-			try
+			using (var cache = TestClientItemCache.Attached(BaseUrl))
 			{
-				CoreManagementAgent.AttachedPlatformId = platformId;
 				var policy = new ClientItem(Guid.NewGuid(), ClientItemTypes.AgentPolicyId, Guid.Empty, Guid.Empty, "<Policy xmlns=\"urn:j05\" />", "hash-J05");
 				Assert.True(cache.Manager.ClientDb.SetClientItems(new[] { policy }, true));
 
@@ -33,14 +28,6 @@ namespace Security.Tests.AgentUtil
 				Assert.Contains("1 agent policies", output);
 				// An item whose contract does not read is listed under the name "unknown".
 				Assert.Contains($"Agent Policy\t{policy.ItemId}\tunknown", output);
-			}
-			finally
-			{
-				using (var servers = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Elderen\Agent\KnownServers", true))
-				{
-					servers?.DeleteValue(BaseUrl, false);
-				}
-				cache.Dispose();
 			}
 		}
 

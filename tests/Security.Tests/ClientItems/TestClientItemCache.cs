@@ -1,5 +1,7 @@
 using System;
 using Elderen.Agent.ClientItems;
+using Elderen.Agent.Management;
+using Microsoft.Win32;
 
 namespace Security.Tests.ClientItems
 {
@@ -31,12 +33,33 @@ namespace Security.Tests.ClientItems
 			}
 		}
 
+		/// <summary>
+		/// The cache of a new platform that the agent is attached to (the default cache of AgentUtil and the
+		/// cmdlets); Dispose also forgets the server under KnownServers.
+		/// </summary>
+		public static TestClientItemCache Attached(string baseUrl)
+		{
+			var platformId = Guid.NewGuid();
+			var cache = new TestClientItemCache(platformId.ToString(), baseUrl) { _attachedUrl = baseUrl };
+			CoreManagementAgent.AttachedPlatformId = platformId;
+			return cache;
+		}
+
+		private string _attachedUrl;
+
 		public ClientItemManager Manager { get; }
 
 		public string Path { get; }
 
 		public void Dispose()
 		{
+			if (_attachedUrl != null)
+			{
+				using (var servers = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Elderen\Agent\KnownServers", true))
+				{
+					servers?.DeleteValue(_attachedUrl, false);
+				}
+			}
 			TestRegistry.Set(AmsPolicyKey, "RequireSignedClientItems", _priorSigned);
 			TestRegistry.Set(AmsPolicyKey, "BaseUrl", _priorUrl);
 			TestFiles.DeleteDatabase(Path);

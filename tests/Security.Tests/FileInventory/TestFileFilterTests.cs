@@ -2,11 +2,9 @@ using System;
 using System.Management.Automation;
 using System.Threading;
 using Elderen.Agent.FileInventory.Automation;
-using Elderen.Agent.Management;
 using Elderen.Data.Contracts.Agent.ClientItems;
 using Elderen.Data.Contracts.Agent.FileInventory.Filters;
 using Elderen.Extensions;
-using Microsoft.Win32;
 using Security.Tests.ClientItems;
 using Xunit;
 
@@ -20,11 +18,8 @@ namespace Security.Tests.FileInventory
 		[Fact]
 		public void AFilterItemReachesTheNativeFilter()
 		{
-			var platformId = Guid.NewGuid();
-			var cache = new TestClientItemCache(platformId.ToString(), BaseUrl);
-			try
+			using (var cache = TestClientItemCache.Attached(BaseUrl))
 			{
-				CoreManagementAgent.AttachedPlatformId = platformId;
 				var filter = new FileHashFilterContract { ItemId = Guid.NewGuid() };
 				Assert.True(cache.Manager.ClientDb.SetClientItems(new[] { new ClientItem(filter.ItemId, Guid.Empty, Guid.Empty, Guid.Empty, filter.DataContractSerialize(), "hash-J20") }, true));
 				_ = typeof(TestFileFilter);
@@ -38,14 +33,6 @@ namespace Security.Tests.FileInventory
 				thread.Join();
 
 				Assert.IsType<DllNotFoundException>(Assert.IsType<CmdletInvocationException>(ex).InnerException);
-			}
-			finally
-			{
-				using (var servers = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Elderen\Agent\KnownServers", true))
-				{
-					servers?.DeleteValue(BaseUrl, false);
-				}
-				cache.Dispose();
 			}
 		}
 	}
