@@ -979,7 +979,7 @@ namespace Elderen.Data.Contracts.Agent
         /// </summary>
         [DataContract(Namespace = "http://schemas.vendor.example/dc/Agent/ClientItems/"), System.Runtime.InteropServices.GuidAttribute("05aee414-99b7-4463-ad50-8529fa6f362f")]
         [Serializable]
-        public class BaseClientItemContract : BaseContract, IClientItemContract, IComClientItemContract, IKeyedByGuid
+        public class BaseClientItemContract : BaseContract, IClientItemContract, IKeyedByGuid
         {
             #region xml serialization namespaces
 
