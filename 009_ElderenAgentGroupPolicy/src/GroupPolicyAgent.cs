@@ -78,7 +78,7 @@ namespace Elderen.Agent.GroupPolicy
                     var typesWithExports = new List<Type>();
                     // Only attributes declared directly on a type count (inherit false), so an
                     // Export placed on a base class does not register the subclass.
-                    typesWithExports.AddRange(agAssembly.GetTypes().Where(t => t.GetFirstCustomAttribute<System.ComponentModel.Composition.ExportAttribute>(false) != null));
+                    typesWithExports.AddRange(agAssembly.GetTypes().Where(HasExport));
 
                     foreach (var type in typesWithExports)
                     {
@@ -102,6 +102,23 @@ namespace Elderen.Agent.GroupPolicy
             catch (Exception ex)
             {
                 Logger.Exception(ex, "Failed to get Group Policy Agent contracts");
+            }
+        }
+
+        /// <summary>
+        /// Whether the type itself carries an Export attribute; a type whose attributes do not load
+        /// in this runtime (e.g. the WMI provider's, where System.Management.Instrumentation is
+        /// missing) is no export.
+        /// </summary>
+        private static bool HasExport(Type type)
+        {
+            try
+            {
+                return type.GetFirstCustomAttribute<System.ComponentModel.Composition.ExportAttribute>(false) != null;
+            }
+            catch (TypeLoadException)
+            {
+                return false;
             }
         }
 

@@ -53,6 +53,9 @@ namespace Elderen.Cabinet
 			{
                 if (!IsCabinetFile(cabinetFile, m_cabInfo))
 				{
+					// No caller gets this object to dispose, so its FDI context is destroyed here, not
+					// by the finalizer, which may run after the callbacks' delegates are gone.
+					Dispose();
 					throw new InvalidDataException(String.Format("{0} is not a cabinet file.", m_sCabinet));
 				}
 			}
