@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
 using System.ServiceModel;
+using Elderen.Agent.ClientItems;
 using Elderen.Agent.Services;
 using Elderen.Data.Contracts.Agent.ClientItems;
 using Elderen.Data.Contracts.Agent.Constants;
@@ -14,7 +15,8 @@ namespace Elderen.Agent
 {
     /// <summary>
     /// Serves the agents the applicable policies: the agent-policy client items of the client-item
-    /// cache. Every change to them raises ApplicablePoliciesChanged with all policies known.
+    /// cache, those already cached first. Every change to them raises ApplicablePoliciesChanged with
+    /// all policies known.
     /// </summary>
     [Export(typeof(IAgentController))]
     [ExportClassFactoryType(ExportClassFactoryType.Singleton)]
@@ -24,9 +26,14 @@ namespace Elderen.Agent
         private readonly ConcurrentDictionary<Guid, ApplicablePolicy> _policies = new ConcurrentDictionary<Guid, ApplicablePolicy>();
 
         /// <summary>
-        /// The named-pipe address at which the agent service serves ILocalControl on this machine.
+        /// The loopback TCP port at which the agent service serves ILocalControl.
         /// </summary>
-        public const string LocalControlAddress = "net.pipe://localhost/Elderen/Agent/LocalControl";
+        public const int LocalControlPort = 5594;
+
+        /// <summary>
+        /// The address at which the agent service serves ILocalControl on this machine.
+        /// </summary>
+        public static readonly string LocalControlAddress = $"net.tcp://127.0.0.1:{LocalControlPort}/Elderen/Agent/LocalControl";
 
         public event ApplicablePoliciesChangedEventHandler ApplicablePoliciesChanged;
 
@@ -35,13 +42,24 @@ namespace Elderen.Agent
         /// </summary>
         public static ILocalControl GetLocalControl()
         {
-            return new ChannelFactory<ILocalControl>(new NetNamedPipeBinding(), new EndpointAddress(LocalControlAddress)).CreateChannel();
+            return new ChannelFactory<ILocalControl>(new NetTcpBinding(), new EndpointAddress(LocalControlAddress)).CreateChannel();
         }
 
         public AgentController(IClientItemsManager clientItems)
         {
             _clientItems = clientItems ?? throw new ArgumentNullException(nameof(clientItems));
             _clientItems.ClientItemsChanged += OnClientItemsChanged;
+            LoadCachedPolicies();
+        }
+
+        /// <summary>
+        /// The message of the last refresh that failed; null after one that succeeded.
+        /// </summary>
+        public string LastApplicablePoliciesFailureMessage { get; private set; }
+
+        public ApplicablePolicy[] GetApplicablePolicies()
+        {
+            return _policies.Values.ToArray();
         }
 
         public IEnumerable<T> GetApplicablePoliciesOfType<T>()
@@ -58,10 +76,36 @@ namespace Elderen.Agent
             try
             {
                 _clientItems.RefreshClientItems(ClientItemTypes.AgentPolicyId);
+                LastApplicablePoliciesFailureMessage = null;
             }
             catch (Exception ex)
             {
                 Logger.Exception(ex, "Failed to refresh the applicable policies");
+                LastApplicablePoliciesFailureMessage = ex.Message;
+            }
+        }
+
+        /// <summary>
+        /// The agent policies already in the cache; a policy that a change brought in meanwhile is
+        /// kept. A cache that cannot be read (e.g. the agent is not attached) is logged.
+        /// </summary>
+        private void LoadCachedPolicies()
+        {
+            if (!(_clientItems is ClientItemManager manager))
+            {
+                return;
+            }
+            try
+            {
+                foreach (var clientItem in manager.GetItemsByType(ClientItemTypes.AgentPolicyId).Values)
+                {
+                    _policies.TryAdd(clientItem.ItemId, new ApplicablePolicy { PolicyId = clientItem.ItemId, ClientItem = clientItem });
+                }
+                Logger.Info("{0} applicable policies in the cache", _policies.Count);
+            }
+            catch (Exception ex)
+            {
+                Logger.Exception(ex, "Failed to read the cached applicable policies");
             }
         }
 

@@ -137,6 +137,8 @@ namespace Elderen.Agent
             {
                 case ExportClassFactoryType.Singleton:
                 case ExportClassFactoryType.ProcessReadWrite:
+                // A process runs as one user, so one instance per user is one for the process.
+                case ExportClassFactoryType.PerUser:
                     return ServiceLifetime.Singleton;
                 case ExportClassFactoryType.PerContainer:
                     return ServiceLifetime.Scoped;

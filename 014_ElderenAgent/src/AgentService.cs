@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using System.ServiceModel;
+using Elderen.Agent.Services;
 using Elderen.Diagnostics;
 using Elderen.ServiceProcess;
 using Microsoft.Extensions.DependencyInjection;
@@ -27,6 +29,7 @@ namespace Elderen.Agent
         private readonly CancellationTokenSource _cancellation = new CancellationTokenSource();
         private readonly List<Task> _agentTasks = new List<Task>();
         private IHost _host;
+        private ServiceHost _localControlHost;
         private ILoggerFactory _loggerFactory;
         private ClientProfileLogger _logWriter;
 
@@ -52,6 +55,8 @@ namespace Elderen.Agent
             {
                 Logger.Exception(ex, "Failed to create the agent controller");
             }
+
+            _localControlHost = LocalControl.Serve(AgentResolver.Current, controller as AgentController);
 
             var agents = new List<IElderenAgent>();
             foreach (var type in agentTypes)
@@ -95,11 +100,13 @@ namespace Elderen.Agent
             {
                 Logger.Warning("Not every agent stopped within {0}", StopTimeout);
             }
+            LocalControl.Close(_localControlHost);
             Logger.Info("Agent service stopped");
         }
 
         public void Dispose()
         {
+            _localControlHost?.Abort();
             _host?.Dispose();
             if (_logWriter != null)
             {

@@ -1280,7 +1280,7 @@ namespace Elderen.Agent.Management
 
                 var fileName = string.Format(@"{0}.evt.xml", xmlEvent.EventId);
 
-                var eventFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"Elderen\AmsAgent\Events");
+                var eventFolder = GetEventFolder();
                 if (!Directory.Exists(eventFolder))
                 {
                     Directory.CreateDirectory(eventFolder);
@@ -1383,6 +1383,27 @@ namespace Elderen.Agent.Management
 
 
         #region Queueing
+
+        private static string GetEventFolder()
+        {
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"Elderen\AmsAgent\Events");
+        }
+
+        /// <summary>
+        /// Sends the events still queued in the events folder again, plain and compressed.
+        /// </summary>
+        internal static void SendQueuedEvents()
+        {
+            var eventFolder = GetEventFolder();
+            if (!Directory.Exists(eventFolder))
+            {
+                return;
+            }
+            foreach (var eventFile in Directory.GetFiles(eventFolder, EventExtnFilter).Concat(Directory.GetFiles(eventFolder, EventGzExtnFilter)))
+            {
+                SendQueuedEvent(eventFile);
+            }
+        }
 
         private static void SendQueuedEvent(string eventFullFileName)
         {

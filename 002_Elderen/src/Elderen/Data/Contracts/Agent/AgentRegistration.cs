@@ -1,3 +1,4 @@
+using System;
 using System.Runtime.Serialization;
 
 namespace Elderen.Data.Contracts.Agent
@@ -8,5 +9,13 @@ namespace Elderen.Data.Contracts.Agent
     [DataContract(Namespace = "http://schemas.elderen.com/dc/Agent/")]
     public class AgentRegistration
     {
+        [DataMember]
+        public Guid AgentId { get; set; }
+
+        /// <summary>
+        /// The install code the agent was set up with, if any; it is cleared once registered.
+        /// </summary>
+        [DataMember]
+        public string InstallCode { get; set; }
     }
 }

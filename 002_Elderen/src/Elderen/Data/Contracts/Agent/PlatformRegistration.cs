@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Runtime.Serialization;
 
 namespace Elderen.Data.Contracts.Agent
@@ -8,5 +10,22 @@ namespace Elderen.Data.Contracts.Agent
     [DataContract(Namespace = "http://schemas.elderen.com/dc/Agent/")]
     public class PlatformRegistration
     {
+        /// <summary>
+        /// The platform the agent is now attached to.
+        /// </summary>
+        [DataMember]
+        public Guid PlatformId { get; set; }
+
+        /// <summary>
+        /// The server's certificate (raw X.509 data).
+        /// </summary>
+        [DataMember]
+        public byte[] ServerCertificate { get; set; }
+
+        /// <summary>
+        /// The certificates the agent trusts as publishers (raw X.509 data each).
+        /// </summary>
+        [DataMember]
+        public List<byte[]> TrustedPublisherCertificates { get; set; }
     }
 }
