@@ -42,7 +42,9 @@ namespace Elderen.Agent
         /// </summary>
         public static ILocalControl GetLocalControl()
         {
-            return new ChannelFactory<ILocalControl>(new NetTcpBinding(), new EndpointAddress(LocalControlAddress)).CreateChannel();
+            var factory = new ChannelFactory<ILocalControl>(new NetTcpBinding(), new EndpointAddress(LocalControlAddress));
+            LocalControl.OnOwnThread(factory.Open);
+            return factory.CreateChannel();
         }
 
         public AgentController(IClientItemsManager clientItems)

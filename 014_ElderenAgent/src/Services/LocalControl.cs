@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.ExceptionServices;
 using System.Security.Cryptography.X509Certificates;
 using System.ServiceModel;
+using System.Threading;
 using System.Threading.Tasks;
 
 using Elderen.Agent.Management;
@@ -55,7 +57,7 @@ namespace Elderen.Agent.Services
             {
                 var host = new ServiceHost(new LocalControl(resolver.Resolve<IClientItemsManager>(), controller));
                 host.AddServiceEndpoint(typeof(ILocalControl), new NetTcpBinding(), AgentController.LocalControlAddress);
-                host.Open();
+                OnOwnThread(host.Open);
                 Logger.Info("Serving the local control at {0}", AgentController.LocalControlAddress);
                 return host;
             }
@@ -70,12 +72,42 @@ namespace Elderen.Agent.Services
         {
             try
             {
-                host?.Close();
+                if (host != null)
+                {
+                    OnOwnThread(host.Close);
+                }
             }
             catch (Exception ex)
             {
                 Logger.Exception(ex, "Failed to close the local control");
                 host.Abort();
+            }
+        }
+
+        /// <summary>
+        /// Mono's net.tcp transaction-flow listener and channel factory leave a transaction scope on
+        /// the thread that opens them (and complete it on the closing thread), which that thread's
+        /// later SQLite connections would join or fail on; a thread of its own ends with it.
+        /// </summary>
+        internal static void OnOwnThread(Action action)
+        {
+            Exception error = null;
+            var thread = new Thread(() =>
+            {
+                try
+                {
+                    action();
+                }
+                catch (Exception ex)
+                {
+                    error = ex;
+                }
+            });
+            thread.Start();
+            thread.Join();
+            if (error != null)
+            {
+                ExceptionDispatchInfo.Capture(error).Throw();
             }
         }
 
