@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.ExceptionServices;
-using System.Security.Cryptography.X509Certificates;
 using System.ServiceModel;
 using System.Threading;
 using System.Threading.Tasks;
@@ -17,7 +16,6 @@ using Elderen.Data.Contracts.Agent.ResourceDiscovery;
 using Elderen.Diagnostics;
 using Elderen.Parameters;
 using Zendedex;
-using Zendedex.Security;
 
 namespace Elderen.Agent.Services
 {
@@ -166,9 +164,7 @@ namespace Elderen.Agent.Services
                     platform = client.Register(registration);
                 }
 
-                var serverCertificate = platform.ServerCertificate == null ? null : new Certificate2(new X509Certificate2(platform.ServerCertificate));
-                var trustedPublishers = (platform.TrustedPublisherCertificates ?? new List<byte[]>()).Select(raw => new X509Certificate2(raw)).ToList();
-                CoreManagementAgent.SetPlatformDetails(platform.PlatformId, serverCertificate, trustedPublishers);
+                CoreManagementAgent.SetPlatformDetails(platform);
                 CoreManagementAgent.ClearInstallCode();
                 _lastRegistrationFailureMessage = null;
                 Logger.Info("Agent registered with platform {0}", platform.PlatformId);
@@ -340,12 +336,13 @@ namespace Elderen.Agent.Services
         }
 
         /// <summary>
-        /// The management server's registration client for this agent: its base URL, its
-        /// certificate and the server certificate validator.
+        /// The management server's registration client for this agent: its base URL, the listen URI
+        /// of the callbacks the service serves (none while the listener is off), its certificate
+        /// and the server certificate validator.
         /// </summary>
         private static AgentRegistration2Client CreateClient()
         {
-            return AgentRegistration2Client.CreateClient(new Uri(CoreManagementAgent.GetAmsBaseUrl()), null, CoreManagementAgent.GetCertificate(), new AmsServerCertValidator());
+            return AgentRegistration2Client.CreateClient(new Uri(CoreManagementAgent.GetAmsBaseUrl()), AgentRegistrationCallbackHost.ListenUri, CoreManagementAgent.GetCertificate(), new AmsServerCertValidator());
         }
 
         private static T CallServer<T>(string what, Func<AgentRegistration2Client, T> call)
