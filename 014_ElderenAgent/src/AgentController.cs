@@ -16,7 +16,7 @@ namespace Elderen.Agent
     /// <summary>
     /// Serves the agents the applicable policies: the agent-policy client items of the client-item
     /// cache, those already cached first. Every change to them raises ApplicablePoliciesChanged with
-    /// all policies known.
+    /// all policies known; a new subscriber first gets those already known.
     /// </summary>
     [Export(typeof(IAgentController))]
     [ExportClassFactoryType(ExportClassFactoryType.Singleton)]
@@ -24,6 +24,8 @@ namespace Elderen.Agent
     {
         private readonly IClientItemsManager _clientItems;
         private readonly ConcurrentDictionary<Guid, ApplicablePolicy> _policies = new ConcurrentDictionary<Guid, ApplicablePolicy>();
+        private readonly object _changeLock = new object();
+        private ApplicablePoliciesChangedEventHandler _applicablePoliciesChanged;
 
         /// <summary>
         /// The loopback TCP port at which the agent service serves ILocalControl.
@@ -35,7 +37,31 @@ namespace Elderen.Agent
         /// </summary>
         public static readonly string LocalControlAddress = $"net.tcp://127.0.0.1:{LocalControlPort}/Elderen/Agent/LocalControl";
 
-        public event ApplicablePoliciesChangedEventHandler ApplicablePoliciesChanged;
+        /// <summary>
+        /// Raised with all known policies when they change. A handler added while policies are known
+        /// is called with them at once; a change waits until that call returns.
+        /// </summary>
+        public event ApplicablePoliciesChangedEventHandler ApplicablePoliciesChanged
+        {
+            add
+            {
+                lock (_changeLock)
+                {
+                    _applicablePoliciesChanged += value;
+                    if (value != null && !_policies.IsEmpty)
+                    {
+                        value(new ApplicablePoliciesChangedEventArgs(_policies.Values));
+                    }
+                }
+            }
+            remove
+            {
+                lock (_changeLock)
+                {
+                    _applicablePoliciesChanged -= value;
+                }
+            }
+        }
 
         /// <summary>
         /// A client of the local agent service's ILocalControl.
@@ -119,13 +145,16 @@ namespace Elderen.Agent
                 return;
             }
 
-            foreach (var clientItem in changed)
+            lock (_changeLock)
             {
-                _policies[clientItem.ItemId] = new ApplicablePolicy { PolicyId = clientItem.ItemId, ClientItem = clientItem };
-            }
+                foreach (var clientItem in changed)
+                {
+                    _policies[clientItem.ItemId] = new ApplicablePolicy { PolicyId = clientItem.ItemId, ClientItem = clientItem };
+                }
 
-            Logger.Info("{0} applicable policies changed", changed.Count);
-            ApplicablePoliciesChanged?.Invoke(new ApplicablePoliciesChangedEventArgs(_policies.Values));
+                Logger.Info("{0} applicable policies changed", changed.Count);
+                _applicablePoliciesChanged?.Invoke(new ApplicablePoliciesChangedEventArgs(_policies.Values));
+            }
         }
     }
 }

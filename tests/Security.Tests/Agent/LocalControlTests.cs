@@ -2,6 +2,8 @@ using System;
 using System.Linq;
 using System.Threading;
 using Elderen.Agent;
+using Elderen.Agent.Configuration;
+using Elderen.Agent.Logging;
 using Elderen.Agent.Management;
 using Elderen.Agent.Services;
 using Elderen.Data.Contracts.Agent.ClientItems;
@@ -15,32 +17,29 @@ using Zendedex.Data.Contracts.Agent.Configuration.Windows;
 
 namespace Security.Tests.Agent
 {
-	/// <summary>J03/J05/J07: the agent service serves ILocalControl, and its agents start from the cached policies.</summary>
+	/// <summary>J03/J05/J07/J14: the agent service serves ILocalControl, and its agents start from the cached policies.</summary>
 	public class LocalControlTests
 	{
 		private const string KnownServersKey = @"SOFTWARE\Elderen\Agent\KnownServers";
-
-		public sealed class PolicyReadingAgent : ElderenAgentBase
-		{
-			public static readonly ManualResetEventSlim Read = new ManualResetEventSlim();
-			public static Guid[] PolicyIds;
-
-			protected override void OnRun()
-			{
-				PolicyIds = Controller.GetApplicablePoliciesOfType<WindowsAgentConfigurationContract>().Select(p => p.ItemId).ToArray();
-				Read.Set();
-			}
-		}
 
 		private sealed class NoClientItems : TestClientItemsManager
 		{
 		}
 
+		private static readonly Guid[] CachedAlgorithmIds = { Guid.NewGuid(), Guid.NewGuid() };
+
+		/// <summary>Whether the configuration agent wrote the cached policy's allowed algorithms within 10 s.</summary>
+		private static bool CachedConfigurationApplied()
+		{
+			var configuration = new AgentConfiguration(new AgentConfigurationStorage(new ApplicationLog()));
+			return SpinWait.SpinUntil(() => configuration.AllowedClientItemSignatureAlgorithmIds.SetEquals(CachedAlgorithmIds), TimeSpan.FromSeconds(10));
+		}
+
 		/// <summary>
 		/// Runs the service's OnStart for an agent attached to a platform whose cache holds one agent
-		/// policy, with the given agent listed (or none).
+		/// configuration policy; the configuration it gets is removed afterwards.
 		/// </summary>
-		private static void RunWithACachedPolicy(Type agent, Action<AgentService, Guid> test)
+		private static void RunWithACachedPolicy(Action<AgentService, Guid> test)
 		{
 			var baseUrl = $"https://ams-{Guid.NewGuid():N}.example.test/ams/";
 			var platformId = Guid.NewGuid();
@@ -49,13 +48,9 @@ namespace Security.Tests.Agent
 			try
 			{
 				CoreManagementAgent.AttachedPlatformId = platformId;
-				var contract = new WindowsAgentConfigurationContract { ItemId = Guid.NewGuid(), Name = "cached", AllowedClientItemSignatureAlgorithmIds = new Guid[0] };
+				var contract = new WindowsAgentConfigurationContract { ItemId = Guid.NewGuid(), Name = "cached", AllowedClientItemSignatureAlgorithmIds = CachedAlgorithmIds };
 				var policy = new ClientItem(contract.ItemId, ClientItemTypes.AgentPolicyId, Guid.Empty, Guid.Empty, contract.DataContractSerialize(), "hash-cached");
 				Assert.True(cache.Manager.ClientDb.SetClientItems(new[] { policy }, true));
-				if (agent != null)
-				{
-					TestRegistry.Set(AgentService.AgentsKeyName, agent.FullName, agent.Assembly.GetName().Name);
-				}
 
 				using (var service = new AgentService())
 				{
@@ -66,9 +61,11 @@ namespace Security.Tests.Agent
 			}
 			finally
 			{
-				if (agent != null)
+				// The configuration agent applies the policy on a task of its own.
+				CachedConfigurationApplied();
+				foreach (var name in new[] { AgentConfiguration.AllowedClientItemSignatureAlgorithmIdsName, AgentConfiguration.EventSignatureAlgorithmIdName, AgentConfiguration.InventoryHashAlgorithmIdsName })
 				{
-					TestRegistry.Set(AgentService.AgentsKeyName, agent.FullName, null);
+					TestRegistry.Set(@"SOFTWARE\Elderen\Agent\Configuration", name, null);
 				}
 				TestRegistry.Set(KnownServersKey, baseUrl, null);
 				Logger.Writer = writer;
@@ -79,7 +76,7 @@ namespace Security.Tests.Agent
 		[Fact]
 		public void ALocalClientGetsTheRegistrationStateAndTheCachedPoliciesFromTheService()
 		{
-			RunWithACachedPolicy(null, (service, policyId) =>
+			RunWithACachedPolicy((service, policyId) =>
 			{
 				var client = AgentController.GetLocalControl();
 
@@ -94,14 +91,9 @@ namespace Security.Tests.Agent
 		}
 
 		[Fact]
-		public void AnAgentGetsTheAgentPoliciesCachedBeforeTheStart()
+		public void TheConfigurationAgentAppliesThePolicyCachedBeforeTheStart()
 		{
-			PolicyReadingAgent.Read.Reset();
-			RunWithACachedPolicy(typeof(PolicyReadingAgent), (service, policyId) =>
-			{
-				Assert.True(PolicyReadingAgent.Read.Wait(TimeSpan.FromSeconds(10)));
-				Assert.Contains(policyId, PolicyReadingAgent.PolicyIds);
-			});
+			RunWithACachedPolicy((service, policyId) => Assert.True(CachedConfigurationApplied()));
 		}
 
 		[Fact]

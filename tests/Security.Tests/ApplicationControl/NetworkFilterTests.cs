@@ -25,7 +25,7 @@ namespace Security.Tests.ApplicationControl
 				+ engine.EnumFilters(ApplicationControlAgent.ElderenProvider, Layers.AleAuthConnectV6).Count();
 		}
 
-		/// <summary>Runs the agent as the host does and serves it the policy until the filters number expected.</summary>
+		/// <summary>Runs the agent as the host does, with the policy already known to its controller, until the filters number expected.</summary>
 		private static void RunAgentWith(Guid subTypeId, IClientItemContract contract, int expected)
 		{
 			var clientItems = new RaisingClientItems();
@@ -33,18 +33,15 @@ namespace Security.Tests.ApplicationControl
 			builder.Services.AddSingleton<IClientItemsManager>(clientItems);
 			AgentResolver.Initialize(builder.Build().Services, builder.Services);
 			var policy = new ClientItem(Guid.NewGuid(), ClientItemTypes.AgentPolicyId, subTypeId, Guid.NewGuid(), contract.DataContractSerialize(), "h");
+			var controller = new AgentController(clientItems);
+			clientItems.Raise(policy);
 			using (var cancellation = new CancellationTokenSource())
 			{
-				var agent = Task.Run(() => new ApplicationControlAgent().Run(new AgentController(clientItems), cancellation.Token));
+				// The agent gets the known policy when it subscribes, on its own task.
+				var agent = Task.Run(() => new ApplicationControlAgent().Run(controller, cancellation.Token));
 				try
 				{
-					// The agent subscribes on its own task, so the change is repeated until seen.
-					for (int i = 0; i < 50 && ElderenFilters() != expected; i++)
-					{
-						clientItems.Raise(policy);
-						Thread.Sleep(100);
-					}
-					Assert.Equal(expected, ElderenFilters());
+					Assert.True(SpinWait.SpinUntil(() => ElderenFilters() == expected, TimeSpan.FromSeconds(10)));
 				}
 				finally
 				{
