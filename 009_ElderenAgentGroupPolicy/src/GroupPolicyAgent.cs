@@ -310,11 +310,14 @@ namespace Elderen.Agent.GroupPolicy
             }
             else if (policySettings.Enabled.HasValue)
             {
-                // When the policy is disabled, the key is only opened and not created, so
-                // policyKey is null if the key does not exist. The marker comes from
-                // DisabledValue, else DisabledList, else a DWORD 0, and elements are not
-                // processed.
+                // When the policy is disabled, its key is opened or else created, as when enabled.
+                // The marker comes from DisabledValue, else DisabledList, else a DWORD 0, and
+                // elements are not processed.
                 var policyKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(policySettings.PolicyDefinition.Key, RegistryKeyPermissionCheck.ReadWriteSubTree);
+                if (policyKey == null)
+                {
+                    policyKey = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(policySettings.PolicyDefinition.Key, RegistryKeyPermissionCheck.ReadWriteSubTree);
+                }
 
                 if (policySettings.PolicyDefinition.DisabledValue != null)
                 {

@@ -24,7 +24,7 @@ namespace Elderen.Agent.GroupPolicy.Handlers
                 throw new InvalidOperationException("BooleanElementHandler expects a bool value");
             }
             // Each branch tries the explicit value first, then the list, then a plain DWORD (1 for
-            // true, 0 for false). Required is passed as the soft flag.
+            // true, 0 for false). A boolean element has no soft flag.
             if ((bool)value)
             {
                 if (element.TrueValue != null)
@@ -37,7 +37,7 @@ namespace Elderen.Agent.GroupPolicy.Handlers
                 }
                 else
                 {
-                    var action = ElementHandlerHelper.ApplyValue(policyKey, element.Key, element.ValueName, RegistryValueKind.DWord, 1, element.Required);
+                    var action = ElementHandlerHelper.ApplyValue(policyKey, element.Key, element.ValueName, RegistryValueKind.DWord, 1, null);
                     if (action == null) return null;
                     return new List<IGroupPolicyAction>() { action };
                 }
@@ -54,7 +54,7 @@ namespace Elderen.Agent.GroupPolicy.Handlers
                 }
                 else
                 {
-                    var action = ElementHandlerHelper.ApplyValue(policyKey, element.Key, element.ValueName, RegistryValueKind.DWord, 0, element.Required);
+                    var action = ElementHandlerHelper.ApplyValue(policyKey, element.Key, element.ValueName, RegistryValueKind.DWord, 0, null);
                     if (action == null) return null;
                     return new List<IGroupPolicyAction>() { action };
                 }

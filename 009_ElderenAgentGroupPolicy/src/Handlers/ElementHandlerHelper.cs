@@ -34,15 +34,15 @@ namespace Elderen.Agent.GroupPolicy.Handlers
         }
 
         /// <summary>
-        /// With isSoft true, a named value and an existing value, a delete action is returned
-        /// instead of a write.
+        /// With isSoft true, a named value and an existing value, no action is returned: a soft
+        /// element keeps the existing value.
         /// </summary>
         public static IGroupPolicyAction ApplyValue(RegistryKey policyKey, string elementKey, string elementName, RegistryValueKind valueKind, object value, bool? isSoft)
         {
             var regKey = GetEffectiveKey(policyKey, elementKey);
             if (isSoft.HasValue && isSoft.Value && !string.IsNullOrEmpty(elementName) && regKey.GetValueKind(elementName) != RegistryValueKind.Unknown)
             {
-                return new DeleteRegistryAction() { Key = regKey, ValueName = elementName };
+                return null;
             }
             else
             {

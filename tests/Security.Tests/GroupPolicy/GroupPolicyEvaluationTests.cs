@@ -104,6 +104,58 @@ namespace Security.Tests.GroupPolicy
 		}
 
 		[Fact]
+		public void ASecondIdenticalSyncSucceedsAndLeavesTheSameValues()
+		{
+			const string key = @"SOFTWARE\SecurityTests\GroupPolicyTwice";
+			const string admx = @"<policyDefinitions xmlns='http://schemas.microsoft.com/GroupPolicy/2006/07/PolicyDefinitions'>
+  <policies>
+    <policy name='S' class='Machine' key='SOFTWARE\SecurityTests\GroupPolicyTwice'>
+      <elements>
+        <decimal id='Retries' valueName='Retries' soft='true' />
+        <boolean id='Audit' valueName='Audit' required='true' />
+      </elements>
+    </policy>
+    <policy name='D' class='Machine' key='SOFTWARE\SecurityTests\GroupPolicyTwice' valueName='Enabled'>
+      <disabledValue><delete /></disabledValue>
+    </policy>
+    <policy name='N' class='Machine' key='SOFTWARE\SecurityTests\GroupPolicyTwice\Never' valueName='N' />
+  </policies>
+</policyDefinitions>";
+			using (var policyKey = Registry.LocalMachine.CreateSubKey(key))
+			{
+				policyKey.SetValue("Retries", 5, RegistryValueKind.DWord);
+				policyKey.SetValue("Audit", 0, RegistryValueKind.DWord);
+				policyKey.SetValue("Enabled", 1, RegistryValueKind.DWord);
+			}
+			var definition = new GroupPolicyDefinitionContract { PolicyDefinitions = (PolicyDefinitions)new XmlSerializer(typeof(PolicyDefinitions)).Deserialize(new StringReader(admx)) };
+			var settings = new GroupPolicySettingsContract
+			{
+				Settings = new ParameterValueCollection(new[]
+				{
+					new ParameterValue("S", true),
+					new ParameterValue("S:Retries", 3),
+					new ParameterValue("S:Audit", true),
+					new ParameterValue("D", false),
+					new ParameterValue("N", false),
+				}),
+			};
+			var builder = AgentEnvironment.Initialize();
+			AgentResolver.Initialize(builder.Build().Services, builder.Services);
+
+			// The soft decimal keeps its existing 5, the required boolean is written as any boolean,
+			// the deleted value stays absent, and the never-created key gets its disabled DWORD 0.
+			for (var run = 0; run < 2; run++)
+			{
+				foreach (var action in GroupPolicyAgent.EvaluateGroupPolicySettings(definition, settings))
+				{
+					action.ApplyAction();
+				}
+				Assert.Equal(new object[] { 5, 1, null }, new[] { "Retries", "Audit", "Enabled" }.Select(n => Registry.LocalMachine.OpenSubKey(key).GetValue(n)));
+				Assert.Equal(0, Registry.LocalMachine.OpenSubKey(key + @"\Never")?.GetValue("N"));
+			}
+		}
+
+		[Fact]
 		public void ValuesTheElementCannotHoldAreRefused()
 		{
 			var policyKey = Registry.LocalMachine.CreateSubKey(TestKey);
