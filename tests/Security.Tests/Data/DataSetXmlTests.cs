@@ -1,4 +1,5 @@
 using System.Data;
+using System.Linq;
 using Elderen.Data;
 using Xunit;
 
@@ -13,6 +14,7 @@ namespace Security.Tests.Data
 			var table = new DataTable("Files");
 			table.Columns.Add("Id", typeof(int));
 			table.Columns.Add("Name", typeof(string));
+			table.PrimaryKey = new[] { table.Columns["Id"] };
 			table.Rows.Add(7, "a.exe");
 			var dataSet = new DataSet();
 			dataSet.Tables.Add(table);
@@ -23,6 +25,7 @@ namespace Security.Tests.Data
 			Assert.Equal(typeof(int), readTable.Columns["Id"].DataType);
 			Assert.Equal(7, readTable.Rows[0]["Id"]);
 			Assert.Equal("a.exe", readTable.Rows[0]["Name"]);
+			Assert.Equal(new[] { "Id" }, readTable.PrimaryKey.Select(c => c.ColumnName));
 		}
 
 		[Fact]

@@ -101,7 +101,7 @@ namespace Elderen.Cabinet
 			try
 			{
 				FileInfo fileInfo = new FileInfo(fileName);
-				FileControl.DosDateTimeFromDateTime(fileInfo.LastWriteTimeUtc, ref rDate, ref rTime);
+				FileControl.DosDateTimeFromDateTime(fileInfo.LastWriteTime, ref rDate, ref rTime);
 				attribs = FileControl.FAttrsFromFileAttributes(fileInfo.Attributes);
                 FileStream stream = File.Open(fileName, FileMode.Open, FileAccess.Read);
 				return AddStream(stream);

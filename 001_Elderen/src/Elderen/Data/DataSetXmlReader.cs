@@ -775,14 +775,18 @@ namespace Elderen.Data
                 foreach (var fieldEle in primaryKeySchema.Descendants(xsNS + "field").Where(fieldEle => fieldEle.Attribute("xpath") != null))
                 {
                     var value = fieldEle.Attribute("xpath").Value;
-                    // Attribute-form key fields like "@Id" are reduced to "Id". Fields naming no
-                    // column are skipped, so the key may end up with fewer columns or none.
+                    // Attribute-form key fields like "@Id" are reduced to "Id". A field names a column
+                    // by its schema name (the Alias) or its ColumnName, and is looked up among the
+                    // columns built above, since AddRange only adds them to the table at EndInit.
+                    // Fields naming no column are skipped, so the key may end up with fewer columns
+                    // or none.
                     if (value.StartsWith("@"))
                     { value = value.Substring(1); }
 
-                    if (dataTable.Columns.Contains(value))
+                    var keyColumn = ordinalDefinedColumns.Select(t => t.Item2).Concat(nullOrdinalDefinedColumns).FirstOrDefault(c => c.ColumnName == value || value.Equals(c.ExtendedProperties["Alias"]));
+                    if (keyColumn != null)
                     {
-                        keyFields.Add(dataTable.Columns[value]);
+                        keyFields.Add(keyColumn);
                     }
                 }
                 dataTable.PrimaryKey = keyFields.ToArray();
