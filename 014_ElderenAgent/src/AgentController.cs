@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
+using System.Diagnostics;
 using System.Linq;
 using System.ServiceModel;
 using Elderen.Agent.ClientItems;
@@ -50,7 +51,15 @@ namespace Elderen.Agent
                     _applicablePoliciesChanged += value;
                     if (value != null && !_policies.IsEmpty)
                     {
-                        value(new ApplicablePoliciesChangedEventArgs(_policies.Values));
+                        // A handler's failure is logged, as a change's is, and leaves it subscribed.
+                        try
+                        {
+                            value(new ApplicablePoliciesChangedEventArgs(_policies.Values));
+                        }
+                        catch (Exception ex)
+                        {
+                            Logger.Exception(ex, TraceEventType.Warning, "Failed to give the known applicable policies to {0}", value.Target?.GetType());
+                        }
                     }
                 }
             }
