@@ -76,6 +76,12 @@ namespace Elderen.Agent
                     {
                         var serviceType = export.ContractType ?? type;
                         services.Add(new ServiceDescriptor(serviceType, string.IsNullOrEmpty(export.ContractName) ? null : export.ContractName, type, lifetime));
+                        if (!string.IsNullOrEmpty(export.ContractName))
+                        {
+                            // A named export (e.g. a configurator) is also listed unnamed, as the
+                            // providers' are below, so ResolveAll<T> enumerates it.
+                            services.Add(new ServiceDescriptor(serviceType, type, lifetime));
+                        }
 
                         if (serviceType == typeof(IExportProvider))
                         {

@@ -10,12 +10,13 @@ using Elderen.Data.Contracts.Agent.Constants;
 using Elderen.Extensions;
 using Elderen.Wfp;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Win32;
 using Xunit;
 using RaisingClientItems = Security.Tests.Agent.ConfigurationAgentTests.ClientItems;
 
 namespace Security.Tests.ApplicationControl
 {
-	/// <summary>J09: the application-control agent turns the network-filter policies it is given into WFP filters.</summary>
+	/// <summary>J09: the application-control agent turns the network-filter policies it is given into WFP filters, and runs its configurators on its config policy.</summary>
 	public class NetworkFilterTests
 	{
 		private static int ElderenFilters()
@@ -25,8 +26,8 @@ namespace Security.Tests.ApplicationControl
 				+ engine.EnumFilters(ApplicationControlAgent.ElderenProvider, Layers.AleAuthConnectV6).Count();
 		}
 
-		/// <summary>Runs the agent as the host does, with the policy already known to its controller, until the filters number expected.</summary>
-		private static void RunAgentWith(Guid subTypeId, IClientItemContract contract, int expected)
+		/// <summary>Runs the agent as the host does, with the policy already known to its controller, until done holds.</summary>
+		private static void RunAgentWith(Guid subTypeId, IClientItemContract contract, Func<bool> done)
 		{
 			var clientItems = new RaisingClientItems();
 			var builder = AgentEnvironment.Initialize();
@@ -41,7 +42,7 @@ namespace Security.Tests.ApplicationControl
 				var agent = Task.Run(() => new ApplicationControlAgent().Run(controller, cancellation.Token));
 				try
 				{
-					Assert.True(SpinWait.SpinUntil(() => ElderenFilters() == expected, TimeSpan.FromSeconds(10)));
+					Assert.True(SpinWait.SpinUntil(done, TimeSpan.FromSeconds(10)));
 				}
 				finally
 				{
@@ -55,8 +56,25 @@ namespace Security.Tests.ApplicationControl
 		public void ADenyPolicyLeavesOneFilterPerAddressFamilyAndNoPolicyLeavesNone()
 		{
 			var deny = new NetworkFilterPolicyContract { ItemId = Guid.NewGuid(), Name = "J09 deny", ApplicationClassification = "2", IsDeny = true, IpV4 = true, IpV6 = true };
-			RunAgentWith(ClientItemSubTypes.Policy.ApplicationControlNetworkFilterId, deny, 2);
-			RunAgentWith(Guid.NewGuid(), new NetworkFilterPolicyContract(), 0);
+			RunAgentWith(ClientItemSubTypes.Policy.ApplicationControlNetworkFilterId, deny, () => ElderenFilters() == 2);
+			RunAgentWith(Guid.NewGuid(), new NetworkFilterPolicyContract(), () => ElderenFilters() == 0);
+		}
+
+		[Fact]
+		public void TheConfiguratorsOfAConfigPolicyRunAndWriteTheJitDuration()
+		{
+			const string amsPolicyKey = @"SOFTWARE\Policies\Elderen\AMS";
+			var prior = TestRegistry.Set(amsPolicyKey, "DefaultJitDurationSec", null);
+			try
+			{
+				var config = new ApplicationControlConfigPolicyContract { ItemId = Guid.NewGuid(), JITOneTimeDurationInMinutes = 15 };
+				RunAgentWith(ClientItemSubTypes.Policy.ApplicationControlConfigPolicyId, config,
+					() => Registry.LocalMachine.OpenSubKey(amsPolicyKey)?.GetValue("DefaultJitDurationSec") as string == "900");
+			}
+			finally
+			{
+				TestRegistry.Set(amsPolicyKey, "DefaultJitDurationSec", prior);
+			}
 		}
 	}
 }
