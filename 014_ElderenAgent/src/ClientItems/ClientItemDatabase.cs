@@ -614,7 +614,7 @@ Values(@itemId, @ds)
 
                     // The namespace must match the data contract namespace of ClientItem, or
                     // SelectSingleNode finds nothing.
-                    nsMgr.AddNamespace("ns", "http://schemas.contoso.example/dc/Agent/ClientItems/");
+                    nsMgr.AddNamespace("ns", "http://schemas.elderen.com/dc/Agent/ClientItems/");
 
                     var ds = el.SelectSingleNode("//ns:DetachedSignatures", nsMgr);
 

@@ -69,6 +69,32 @@ namespace Security.Tests.Cabinet
 			}
 		}
 
+		/// <summary>
+		/// Files stored under ASCII names (__unicode_file_N.ufn) come out under the names the cabinet's
+		/// rename list gives them; a file with its own name comes out as it is.
+		/// </summary>
+		[Fact]
+		public void RenamedFilesExtractUnderTheirListedNames()
+		{
+			var cabPath = Path.Combine(_folder, "names.cab");
+			using (var compressor = new CabCompressor(cabPath))
+			{
+				compressor.Pack(WriteFile(CabSdk.UnicodeFilenameList, Encoding.Unicode.GetBytes("Grüße.txt\nпривет.txt\n")));
+				compressor.Pack(WriteFile(CabSdk.UnicodeRenamedFiles + "0" + CabSdk.UnicodeFilenameExt, Encoding.ASCII.GetBytes("first")));
+				compressor.Pack(WriteFile(CabSdk.UnicodeRenamedFiles + "1" + CabSdk.UnicodeFilenameExt, Encoding.ASCII.GetBytes("second")));
+				compressor.Pack(WriteFile("plain.txt", Encoding.ASCII.GetBytes("plain")));
+			}
+
+			using (var decompressor = new CabDecompressor(cabPath))
+			{
+				var all = Path.Combine(_folder, "all");
+				decompressor.ExtractAll(all);
+				Assert.Equal("first", File.ReadAllText(Path.Combine(all, "Grüße.txt")));
+				Assert.Equal("second", File.ReadAllText(Path.Combine(all, "привет.txt")));
+				Assert.Equal("plain", File.ReadAllText(Path.Combine(all, "plain.txt")));
+			}
+		}
+
 		[Fact]
 		public void FileThatIsNotACabinetIsRefused()
 		{

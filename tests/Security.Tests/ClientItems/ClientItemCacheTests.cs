@@ -62,6 +62,24 @@ namespace Security.Tests.ClientItems
 		}
 
 		[Fact]
+		public void DetachedSignaturesAreStoredWithTheItem()
+		{
+			var item = new ClientItem(Guid.NewGuid(), TypeId, SubTypeId, ClassId, "<Setting xmlns=\"urn:g1\" />", "hash-D", new[] { "sig-one", "sig-two" });
+			Assert.True(_cache.Manager.ClientDb.SetClientItems(new[] { item }, true));
+
+			string detached;
+			using (var connection = _cache.Manager.ClientDb.GetConnection2())
+			{
+				detached = _cache.Manager.ClientDb.GetDetachedSignatures(item.ItemId, connection);
+			}
+
+			var element = new XmlDocument();
+			element.LoadXml(detached);
+			Assert.Equal("DetachedSignatures", element.DocumentElement.LocalName);
+			Assert.Equal(new[] { "sig-one", "sig-two" }, new[] { element.DocumentElement.ChildNodes[0].InnerText, element.DocumentElement.ChildNodes[1].InnerText });
+		}
+
+		[Fact]
 		public void NewServerHashMarksItemForDownloadAndHidesStaleCopy()
 		{
 			var item = Store("<Setting xmlns=\"urn:g1\"><Value>1</Value></Setting>", "hash-A");

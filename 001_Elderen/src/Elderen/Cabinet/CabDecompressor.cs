@@ -66,7 +66,7 @@ namespace Elderen.Cabinet
 		/// </summary>
 		protected string ResolveFileName(string fileName)
 		{
-			if (Path.GetExtension(fileName) == CabSdk.UnicodeFilenameExt)
+			if (Path.GetExtension(fileName) != CabSdk.UnicodeFilenameExt)
 				return fileName;
 
 			if (m_unicodeRenameList == null)
