@@ -74,6 +74,7 @@ namespace Elderen.Cabinet
             {
                 Stream result = m_streams[handle];
                 m_streams.Remove(handle);
+                ((GCHandle)handle).Free();
                 return result;
             } else
             {
