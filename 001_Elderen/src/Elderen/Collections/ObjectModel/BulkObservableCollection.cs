@@ -50,8 +50,9 @@ namespace Elderen.Collections.ObjectModel
                 return;
             using (CallContextGuard.Establish<BulkObservableCollection<TItem>>())
             {
+                int iInsertIndex = index;
                 foreach (TItem item in newItems)
-                    Insert(index, item);
+                    Insert(iInsertIndex++, item);
             }
             OnPropertyChanged("Count");
             OnPropertyChanged("Item[]");
