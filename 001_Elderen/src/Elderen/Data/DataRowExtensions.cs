@@ -35,7 +35,7 @@ namespace Elderen.Data
             value = null;
             if (dc.DataType == typeof(bool))
             {
-                if (_this[columnName] != null)
+                if (!_this.IsNull(dc))
                     value = (bool?)_this[dc.Ordinal];
             }
             else
@@ -60,7 +60,7 @@ namespace Elderen.Data
             value = null;
             if (dc.DataType == typeof(decimal))
             {
-                if (_this[columnName] != null)
+                if (!_this.IsNull(dc))
                     value = (decimal?)_this[columnName];
             }
             else
@@ -88,7 +88,7 @@ namespace Elderen.Data
 
             if (dc.DataType == typeof(DateTime))
             {
-                if (_this[columnName] != null)
+                if (!_this.IsNull(dc))
                     value = (DateTime?)_this[columnName];
                 else
                     value = null;
@@ -114,7 +114,7 @@ namespace Elderen.Data
 
             if (dc.DataType == typeof(Guid))
             {
-                if (_this[columnName] != null)
+                if (!_this.IsNull(dc))
                     value = (Guid?)_this[columnName];
                 else
                     value = null;
@@ -140,7 +140,7 @@ namespace Elderen.Data
 
             if (dc.DataType == typeof(double))
             {
-                if (_this[columnName] != null)
+                if (!_this.IsNull(dc))
                     value = (double?)_this[columnName];
                 else
                     value = null;
@@ -166,7 +166,7 @@ namespace Elderen.Data
 
             if (dc.DataType == typeof(Int32))
             {
-                if (_this[columnName] != null)
+                if (!_this.IsNull(dc))
                     value = (Int32?)_this[columnName];
                 else
                     value = null;
@@ -192,7 +192,7 @@ namespace Elderen.Data
 
             if (dc.DataType == typeof(Int64))
             {
-                if (_this[columnName] != null)
+                if (!_this.IsNull(dc))
                     value = (Int64?)_this[columnName];
                 else
                     value = null;
@@ -204,7 +204,7 @@ namespace Elderen.Data
         }
 
         /// <summary>
-        /// There is no null branch here. The cell is cast to string directly.
+        /// An empty cell gives null.
         /// </summary>
         public static void GetValue(this DataRow _this, string columnName, out string value)
         {
@@ -221,7 +221,7 @@ namespace Elderen.Data
 
             if (dc.DataType == typeof(string))
             {
-                value = (string)_this[columnName];
+                value = _this.IsNull(dc) ? null : (string)_this[columnName];
             }
             else
             {
@@ -249,7 +249,7 @@ namespace Elderen.Data
 
             if (dc.DataType == typeof(bool))
             {
-                if (_this[columnName] != null)
+                if (!_this.IsNull(dc))
                     value = (bool?)_this[dc.Ordinal];
                 // True means the column exists with the requested type, even when value stayed
                 // null.
@@ -277,7 +277,7 @@ namespace Elderen.Data
             value = null;
             if (dc.DataType == typeof(decimal))
             {
-                if (_this[columnName] != null)
+                if (!_this.IsNull(dc))
                     value = (decimal?)_this[columnName];
                 return true;
             }
@@ -301,7 +301,7 @@ namespace Elderen.Data
 
             if (dc.DataType == typeof(DateTime))
             {
-                if (_this[columnName] != null)
+                if (!_this.IsNull(dc))
                     value = (DateTime?)_this[columnName];
                 else
                     value = null;
@@ -327,7 +327,7 @@ namespace Elderen.Data
 
             if (dc.DataType == typeof(Guid))
             {
-                if (_this[columnName] != null)
+                if (!_this.IsNull(dc))
                     value = (Guid?)_this[columnName];
                 else
                     value = null;
@@ -353,7 +353,7 @@ namespace Elderen.Data
 
             if (dc.DataType == typeof(double))
             {
-                if (_this[columnName] != null)
+                if (!_this.IsNull(dc))
                     value = (double?)_this[columnName];
                 else
                     value = null;
@@ -379,7 +379,7 @@ namespace Elderen.Data
 
             if (dc.DataType == typeof(Int32))
             {
-                if (_this[columnName] != null)
+                if (!_this.IsNull(dc))
                     value = (Int32?)_this[columnName];
                 else
                     value = null;
@@ -405,7 +405,7 @@ namespace Elderen.Data
 
             if (dc.DataType == typeof(Int64))
             {
-                if (_this[columnName] != null)
+                if (!_this.IsNull(dc))
                     value = (Int64?)_this[columnName];
                 else
                     value = null;
@@ -435,7 +435,7 @@ namespace Elderen.Data
 
             if (dc.DataType == typeof(string))
             {
-                if (_this[columnName] != null)
+                if (!_this.IsNull(dc))
                     value = (string)_this[columnName];
                 return true;
             }
@@ -662,7 +662,7 @@ namespace Elderen.Data
                 return _this.Table.Columns
                     .OfType<DataColumn>()
                     .Select(dc => new { dc, objValue = _this[dc.Ordinal] })
-                    .Where(a => a.objValue != null)
+                    .Where(a => a.objValue != null && a.objValue != DBNull.Value)
                     .Where(a => a.dc.DataType == typeof(Guid) && (Guid)a.objValue == value)
                     .Select(a => a.dc)
                     .Any();
