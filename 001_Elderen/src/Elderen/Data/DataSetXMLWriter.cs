@@ -52,6 +52,7 @@ namespace Elderen.Data
                 }
                 if (RenameColumns)
                 {
+                    dc.ExtendedProperties["OriginalCaption"] = dc.Caption;
                     dc.Caption = dc.ColumnName;
                     if (!dc.ColumnName.StartsWith("_"))
                     {
@@ -118,7 +119,8 @@ namespace Elderen.Data
                 if (!string.IsNullOrEmpty(dc.Caption))
                 {
                     dc.ColumnName = dc.Caption;
-                    dc.Caption = null;
+                    dc.Caption = (string)dc.ExtendedProperties["OriginalCaption"];
+                    dc.ExtendedProperties.Remove("OriginalCaption");
                 }
             }
         }
@@ -191,7 +193,7 @@ namespace Elderen.Data
             {
                 xw.WriteStartElement("element", XmlDictionaryGlobals.SchemaNamespace.Value);
                 xw.WriteAttributeString("name", "DS_" + dt.TableName);
-                xw.WriteAttributeString("IsDataSet", "urn:schemas-microsoft-com", "true");
+                xw.WriteAttributeString("msdata", "IsDataSet", XmlDictionaryGlobals.MicrosoftDataNamespace.Value, "true");
 
                 xw.WriteStartElement("complexType", XmlDictionaryGlobals.SchemaNamespace.Value);
                 xw.WriteStartElement("choice", XmlDictionaryGlobals.SchemaNamespace.Value);
