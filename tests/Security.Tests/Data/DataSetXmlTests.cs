@@ -41,5 +41,24 @@ namespace Security.Tests.Data
 
 			Assert.Equal("a.exe", read.Tables["Files"].Rows[0]["Name"]);
 		}
+
+		[Fact]
+		public void ALongTextColumnWithACaptionReadsBackAsAColumnAndKeepsItsCaption()
+		{
+			var table = new DataTable("Files");
+			table.Columns.Add("Id", typeof(int));
+			DataColumn path = table.Columns.Add("Path", typeof(string));
+			path.MaxLength = 1000;
+			path.Caption = "File path";
+			table.Rows.Add(7, "a.exe");
+			var dataSet = new DataSet();
+			dataSet.Tables.Add(table);
+
+			DataSet read = DataSetXmlReader.DataSetFromXml(dataSet.ToXElement(true));
+
+			Assert.Equal("File path", path.Caption);
+			Assert.Equal(new[] { "Files" }, read.Tables.Cast<DataTable>().Select(t => t.TableName));
+			Assert.Equal("a.exe", read.Tables["Files"].Rows[0]["Path"]);
+		}
 	}
 }

@@ -354,10 +354,10 @@ namespace Elderen.Data
                         // Rows are added even if some of their values failed to convert.
                         table.Rows.Add(row);
                     }
-                    table.EndLoadData();
 
                     i++;
                 }
+                table.EndLoadData();
             }
 
             // add relationships
@@ -366,9 +366,10 @@ namespace Elderen.Data
                 var foreignKeySchemas = GetForeignKeySchemas(schema);
                 foreach (var fkSchema in foreignKeySchemas)
                 {
-                    // The first three characters of the selector xpath are dropped, and the rest
-                    // is used as the table name. For example, ".//Orders" gives "Orders".
+                    // The first three characters of the selector xpath and any namespace prefix
+                    // are dropped, and the rest is used as the table name. For example, ".//Orders" gives "Orders".
                     var keyselector = fkSchema.Element(xsNS + "selector").Attribute("xpath").Value.Substring(3);
+                    keyselector = keyselector.Substring(keyselector.IndexOf(':') + 1);
 
                     var childColumns = new List<DataColumn>();
                     foreach (var field in GetKeyFieldSchemas(fkSchema))
@@ -379,6 +380,7 @@ namespace Elderen.Data
                     var primaryKeySchema = GetPrimaryKeySchema(schema, fkSchema.Attribute("refer").Value);
                     {
                         var keyselector2 = primaryKeySchema.Element(xsNS + "selector").Attribute("xpath").Value.Substring(3);
+                        keyselector2 = keyselector2.Substring(keyselector2.IndexOf(':') + 1);
 
                         var parentColumns = new List<DataColumn>();
                         foreach (var field in GetKeyFieldSchemas(primaryKeySchema))
@@ -565,9 +567,9 @@ namespace Elderen.Data
             var results = _schema.Descendants(xsNS + "element").Where
                               (Element =>
                                {
-                                   // An element counts as a table when it lacks a type or an
-                                   // inline simple type, and is not the data set element.
-                                   if ((Element.Attribute("type") == null || Element.Element(xsNS + "simpleType") == null) && Element.Attribute(msdataNS + "IsDataSet") == null)
+                                   // An element counts as a table when it has neither a type nor
+                                   // an inline simple type, and is not the data set element.
+                                   if ((Element.Attribute("type") == null && Element.Element(xsNS + "simpleType") == null) && Element.Attribute(msdataNS + "IsDataSet") == null)
                                    {
                                        return Element.Attribute("name").Value == tableName;
                                    }
@@ -585,9 +587,9 @@ namespace Elderen.Data
         {
             if (_schema == null) { throw new InvalidOperationException("Schema is missing"); }
 
-            // Tables are the xs:element descendants with no type attribute, other than the data
-            // set element. Nested elements are included, in document order.
-            return _schema.Descendants(xsNS + "element").Where(Element => Element.Attribute("type") == null && Element.Attribute(msdataNS + "IsDataSet") == null);
+            // Tables are the xs:element descendants with no type attribute or inline simple type,
+            // other than the data set element. Nested elements are included, in document order.
+            return _schema.Descendants(xsNS + "element").Where(Element => Element.Attribute("type") == null && Element.Element(xsNS + "simpleType") == null && Element.Attribute(msdataNS + "IsDataSet") == null);
         }
 
         private static DataColumn DataColumnFromSchema(XElement _colSchema)
@@ -735,7 +737,7 @@ namespace Elderen.Data
             // always uses "name".
             dataTable.TableName = attFullName == null ? attName.Value : attFullName.Value;
 
-            // BeginInit defers column and key setup until EndInit.
+            // BeginInit defers the primary key setup until EndInit.
             dataTable.BeginInit();
 
             // columns...
@@ -761,7 +763,10 @@ namespace Elderen.Data
             // Columns with msdata:Ordinal come first, in ordinal order, and the rest follow in
             // schema order. For example, ordinals 2 and 0 are added as 0 then 2.
             ordinalDefinedColumns.Sort((t1, t2) => t1.Item1.CompareTo(t2.Item1));
-            dataTable.Columns.AddRange(ordinalDefinedColumns.Select(t => t.Item2).ToArray());
+            foreach (var ordinalColumn in ordinalDefinedColumns.Select(t => t.Item2))
+            {
+                dataTable.Columns.Add(ordinalColumn);
+            }
 
             foreach (var column in nullOrdinalDefinedColumns)
             {
@@ -777,7 +782,7 @@ namespace Elderen.Data
                     var value = fieldEle.Attribute("xpath").Value;
                     // Attribute-form key fields like "@Id" are reduced to "Id". A field names a column
                     // by its schema name (the Alias) or its ColumnName, and is looked up among the
-                    // columns built above, since AddRange only adds them to the table at EndInit.
+                    // columns built above.
                     // Fields naming no column are skipped, so the key may end up with fewer columns
                     // or none.
                     if (value.StartsWith("@"))
