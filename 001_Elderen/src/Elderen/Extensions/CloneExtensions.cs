@@ -84,13 +84,15 @@ namespace Elderen.Extensions {
 
       ConstructorInfo defaultConstructor = valueType.GetConstructor(new Type[] { });
 
-      // 2. Is there a default constructor () -> DeepCloneImpl(value, new valType())
+      // 2. Is there a default constructor () -> DeepCloneImpl(value, new runtime type or valType())
       if (defaultConstructor != null) {
         // if no copy constructor found, call deep clone implementation
         MethodInfo deepCloneImplementation = _deepCloneImpl.MakeGenericMethod(valueType);
-        // The fresh instance is of the declared type, not the runtime type of instance, so a
-        // derived value is copied into its base type.
-        object activator = Activator.CreateInstance(valueType);
+        // The fresh instance is of the runtime type of instance when that type has a public
+        // parameterless constructor, so a derived value keeps its own members; otherwise the
+        // declared type is used.
+        Type cloneType = instance.GetType().GetConstructor(Type.EmptyTypes) != null ? instance.GetType() : valueType;
+        object activator = Activator.CreateInstance(cloneType);
         // Arguments line up with DeepCloneImpl's parameters; ignoreType is null so every level of
         // the hierarchy is copied.
         return deepCloneImplementation.Invoke(null, BindingFlags.NonPublic, null, new object[] { instance, activator, visited, null }, null);
@@ -314,10 +316,10 @@ namespace Elderen.Extensions {
       }
 
       foreach (object item in enumerableObject) {
-        // An item already visited is added as the original, not its mapped copy, unlike the
-        // dictionary and member paths.
+        // An item already visited is added as its mapped copy, like the dictionary and member
+        // paths.
         if (visited.ContainsKey(item)) {
-          addMethod.Invoke(newCollection, new object[] { item });
+          addMethod.Invoke(newCollection, new object[] { visited[item] });
         } else if (isDeepCloneable) {
           object copyVal = ((IDeepCloneable)item).DeepClone(visited);
           if (!visited.ContainsKey(item)) {
@@ -383,9 +385,11 @@ namespace Elderen.Extensions {
       }
 
       for (IDictionaryEnumerator enumerator = dictionaryObject.GetEnumerator(); enumerator.MoveNext();) {
-        // A null value makes the lookup fail here, since dictionary keys in the visited graph
+        // A null value is added as it is, since dictionary keys in the visited graph
         // cannot be null.
-        if (visited.ContainsKey(enumerator.Value)) {
+        if (enumerator.Value == null) {
+          (newDictionary as IDictionary).Add(enumerator.Key, null);
+        } else if (visited.ContainsKey(enumerator.Value)) {
           (newDictionary as IDictionary).Add(enumerator.Key, visited[enumerator.Value]);
         } else if (isDeepCloneable) {
           object copyVal = ((IDeepCloneable)enumerator.Value).DeepClone(visited);
