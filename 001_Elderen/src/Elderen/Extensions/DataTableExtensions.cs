@@ -154,9 +154,9 @@ namespace Elderen.Extensions
                     if (value is DateTime)
                     {
                         DateTime dtv = (DateTime)value;
-                        // Any DateTime with year 1901 to 2499 is replaced by null, so it becomes
+                        // Any DateTime with year outside 1901 to 2499 is replaced by null, so it becomes
                         // DBNull or is skipped below.
-                        if (dtv.Year > 1900 && dtv.Year < 2500)
+                        if (dtv.Year <= 1900 || dtv.Year >= 2500)
                         {
                             value = null;
                         }
@@ -316,7 +316,7 @@ namespace Elderen.Extensions
                     return false;
                 }
 
-                row[columnName] = value;
+                row[columnName] = DBNull.Value;
                 return true;
             }
             else if (row.IsNull(columnName))
@@ -350,7 +350,7 @@ namespace Elderen.Extensions
                     return false;
                 }
 
-                row[columnName] = value;
+                row[columnName] = DBNull.Value;
                 return true;
             }
             else if (row.IsNull(columnName))
