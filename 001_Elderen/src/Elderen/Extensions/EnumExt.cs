@@ -51,10 +51,15 @@ namespace Elderen.Extensions
             // claim a key keeps it.
             foreach (var it in Enum.GetValues(enumType))
             {
+                // Aliased members repeat a value in Enum.GetValues; keep only the first.
+                if (_Descriptions.ContainsKey((T)it))
+                {
+                    continue;
+                }
+
                 ei = new EnumInformation((T)it);
-                // Enum.GetValues yields each underlying value once, so for aliased members
-                // ToString returns one name only. The attributes read here come from that field
-                // alone.
+                // For aliased members ToString returns one name only, so the attributes read here
+                // come from that field alone.
                 eis = (EnumInformationAttribute[])enumType.GetField(it.ToString()).GetCustomAttributes(typeof(EnumInformationAttribute), false);
                 if (eis.Length > 0)
                 {
@@ -72,7 +77,7 @@ namespace Elderen.Extensions
                 }
 
                 _List.Add(ei);
-                // Add throws on duplicate keys, but Enum.GetValues returns distinct values, so
+                // Add throws on duplicate keys; repeated values were skipped above, so
                 // this cannot collide.
                 _Descriptions.Add((T)it, ei);
 
