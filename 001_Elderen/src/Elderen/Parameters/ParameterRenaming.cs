@@ -10,14 +10,13 @@ namespace Elderen.Parameters{
 		{
 			if (name.EndsWith("Guid"))
 			{
-				// Replace changes every occurrence, not only the suffix: "GuidGuid" becomes
-				// "IdId". A name ending in "Guids" never reaches this branch, since it ends in
-				// "s".
-				return name.Replace("Guid", "Id");
+				// Only the trailing "Guid" is replaced, so "GuidanceGuid" becomes "GuidanceId".
+				// A name ending in "Guids" never reaches this branch, since it ends in "s".
+				return name.Substring(0, name.Length - 4) + "Id";
 			}
 			if (name.EndsWith("Guids"))
 			{
-				return name.Replace("Guids", "Ids");
+				return name.Substring(0, name.Length - 5) + "Ids";
 			}
 			return name;
 		}
@@ -26,13 +25,13 @@ namespace Elderen.Parameters{
 		{
 			if (name.EndsWith("Id"))
 			{
-				// As above, every "Id" in the name is replaced, so "IdentityId" becomes
-				// "GuidentityGuid".
-				return name.Replace("Id", "Guid");
+				// Only the trailing "Id" is replaced, so "IdentityId" becomes
+				// "IdentityGuid".
+				return name.Substring(0, name.Length - 2) + "Guid";
 			}
 			if (name.EndsWith("Ids"))
 			{
-				return name.Replace("Ids", "Guids");
+				return name.Substring(0, name.Length - 3) + "Guids";
 			}
 			return name;
 		}
