@@ -168,7 +168,7 @@ namespace Elderen.Reflection
                             AssemblyName foundAssemblyName = AssemblyName.GetAssemblyName(trypath);
 
                             // For a .dll the version is compared only when the request names one.
-                            // An .exe candidate is always compared with version.
+                            // An .exe candidate is compared the same way.
                             if (DoAssemblyNamesMatch(requestedName, foundAssemblyName, requestedName.Version != null))
                             {
                                 return Assembly.Load(foundAssemblyName);
@@ -186,7 +186,7 @@ namespace Elderen.Reflection
                         {
                             AssemblyName foundAssemblyName = AssemblyName.GetAssemblyName(trypath);
 
-                            if (DoAssemblyNamesMatch(requestedName, foundAssemblyName, true))
+                            if (DoAssemblyNamesMatch(requestedName, foundAssemblyName, requestedName.Version != null))
                             {
                                 return Assembly.Load(foundAssemblyName);
                             }
