@@ -47,7 +47,7 @@ namespace Elderen.Reflection
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return (_name == null ? 0 : _name.GetHashCode()) ^ (_assemblyName == null ? 0 : _assemblyName.GetHashCode());
         }
 
 
