@@ -18,19 +18,21 @@ namespace Elderen
             {
                 // Double-checked test: the outer check skips the lock once loaded, the inner one
                 // stops a second thread from running the initializer again.
-                if (_value == null)
+                var loaded = _value;
+                if (loaded == null)
                 {
                     lock (this)
                     {
-                        if (_value == null)
+                        loaded = _value;
+                        if (loaded == null)
                         {
                             // If the initializer throws, _value stays null and the next read
                             // retries.
-                            _value = new Ref<T>(_valueInitializer());
+                            _value = loaded = new Ref<T>(_valueInitializer());
                         }
                     }
                 }
-                return _value.Value;
+                return loaded.Value;
             }
         }
 
@@ -46,9 +48,10 @@ namespace Elderen
         /// </summary>
         public bool TryGetValue(int timeoutMs, out T value)
         {
-            if (_value != null)
+            var loaded = _value;
+            if (loaded != null)
             {
-                value = _value.Value;
+                value = loaded.Value;
                 return true;
             }
             value = default(T);
