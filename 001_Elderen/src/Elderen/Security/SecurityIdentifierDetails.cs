@@ -90,7 +90,7 @@ namespace Elderen.Security
 			int cbErrorCode = 0;
 
             // A null system name makes the lookup run on the local computer.
-            if (!Win32Native.LookupAccountSid(null, sidArray, name, ref cchName, referencedDomainName, ref cchReferencedDomainName, out sidNameUse))
+            if (!Win32Native.LookupAccountSid(computer, sidArray, name, ref cchName, referencedDomainName, ref cchReferencedDomainName, out sidNameUse))
             {
                 cbErrorCode = Marshal.GetLastWin32Error();
                 if (cbErrorCode == Win32Native.ERROR_INSUFFICIENT_BUFFER)
@@ -98,7 +98,7 @@ namespace Elderen.Security
                     name.EnsureCapacity((int)cchName);
                     referencedDomainName.EnsureCapacity((int)cchReferencedDomainName);
                     cbErrorCode = 0;
-                    if (!Win32Native.LookupAccountSid(null, sidArray, name, ref cchName, referencedDomainName, ref cchReferencedDomainName, out sidNameUse))
+                    if (!Win32Native.LookupAccountSid(computer, sidArray, name, ref cchName, referencedDomainName, ref cchReferencedDomainName, out sidNameUse))
                     {
                         cbErrorCode = Marshal.GetLastWin32Error();
                     }
