@@ -48,7 +48,9 @@ namespace Elderen.Security
             // A SID counts as built-in when it shares its domain with the built-in Administrators
             // SID.
             var builtinDomainSid = new SecurityIdentifier(WellKnownSidType.BuiltinAdministratorsSid, null);
-            return sid.IsEqualDomainSid(builtinDomainSid.AccountDomainSid);
+            return GetIdentifierAuthority(sid) == GetIdentifierAuthority(builtinDomainSid)
+                && GetSubAuthorityCount(sid) >= 1
+                && GetSubAuthorities(sid)[0] == GetSubAuthorities(builtinDomainSid)[0];
         }
 
 		public static bool IsSecurityNTAuthority(this SecurityIdentifier _this)
