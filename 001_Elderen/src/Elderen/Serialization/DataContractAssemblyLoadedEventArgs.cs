@@ -23,9 +23,8 @@ namespace Elderen.Serialization
         public DataContractAssemblyLoadedEventArgs(Assembly assembly, List<Type> XmlTypes, List<Type> DataContractTypes)
         {
             _assembly = assembly;
-            // Both lists passed in are appended to DataContractTypes, so XmlTypes stays empty
-            // unless a caller fills it.
-            _dataContractTypes.AddRange(XmlTypes);
+            // Each list passed in is copied into its matching property.
+            _xmlTypes.AddRange(XmlTypes);
             _dataContractTypes.AddRange(DataContractTypes);
         }
 
