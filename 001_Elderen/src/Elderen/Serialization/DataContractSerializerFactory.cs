@@ -128,7 +128,7 @@ namespace Elderen.Serialization
                 if (elementType != null)
                     XmlDictionaryGlobals.TryGetIntrinsicQualifiedName(elementType, out typeName);
 
-                if (typeName == null)
+                if (typeName == null && elementType != null)
                     typeName = ResolveTypeName(elementType, "http://schemas.vendor.example/dc/");
 
                 if (typeName != null)
@@ -158,7 +158,7 @@ namespace Elderen.Serialization
                 {
                     XmlQualifiedName qa = ResolveTypeName(tp, DefaultNamespace);
 
-                    if (ele.Name == qa.Name)
+                    if (ele.LocalName == qa.Name)
                     {
                         // An element without a namespace matches on local name alone, so two
                         // contracts sharing a name in different namespaces resolve to whichever
