@@ -157,6 +157,8 @@ namespace Elderen.Serialization {
 						} catch {
 						}
 					}
+				} else if (attr.Type != null && !lstTypesToEvaluate.Contains(attr.Type)) {
+					lstTypesToEvaluate.Add(attr.Type);
 				}
 			}
 
@@ -287,11 +289,11 @@ namespace Elderen.Serialization {
 
 						if (attr.XmlArray != null) {
 							XmlArrayItemAttribute attrib = new XmlArrayItemAttribute(XAttrs.XmlRoot.ElementName, Item);
-							attrib.Namespace = XAttrs.XmlType.Namespace;
+							attrib.Namespace = XAttrs.XmlType != null ? XAttrs.XmlType.Namespace : XAttrs.XmlRoot.Namespace;
 							attr.XmlArrayItems.Add(attrib);
 						} else {
 							XmlElementAttribute attrib = new XmlElementAttribute(XAttrs.XmlRoot.ElementName, Item);
-							attrib.Namespace = XAttrs.XmlType.Namespace;
+							attrib.Namespace = XAttrs.XmlType != null ? XAttrs.XmlType.Namespace : XAttrs.XmlRoot.Namespace;
 							attr.XmlElements.Add(attrib);
 						}
 					} else {
