@@ -512,6 +512,22 @@ namespace Elderen.Serialization
         static Dictionary<Type, KnownTypeBuilder> s_dctStaticBuilders = new Dictionary<Type, KnownTypeBuilder>();
         static Dictionary<Type, KnownTypeBuilder> s_dctDynamicBuilders = new Dictionary<Type, KnownTypeBuilder>();
         static Dictionary<MethodInfo, KnownTypeBuilder> s_dctMethodBuilders = new Dictionary<MethodInfo, KnownTypeBuilder>();
+        static Dictionary<int, KnownTypeBuilder> s_dctWaitingThreads = new Dictionary<int, KnownTypeBuilder>();
+
+        // Called under s_lockObj: follows the chain of builders that their building threads are
+        // waiting on, and reports whether it leads back to the given thread.
+        private static bool WaitWouldCycle(KnownTypeBuilder ktb, int threadId)
+        {
+            KnownTypeBuilder next = ktb;
+            while (next != null && next.BuildWaitHandle != null)
+            {
+                if (next._buildWaitThreadId == threadId)
+                    return true;
+                if (!s_dctWaitingThreads.TryGetValue(next._buildWaitThreadId, out next))
+                    return false;
+            }
+            return false;
+        }
 
         /// <summary>
         /// The static constructor overwrites this with a Stopwatch timestamp; it is reset again on
@@ -676,10 +692,27 @@ namespace Elderen.Serialization
                     // cycle.
                     if (ktb._buildWaitThreadId == Thread.CurrentThread.ManagedThreadId)
                         return ktb;
-                    if (!wait.WaitOne(DefaultBuildWaitTimespan))
+                    int threadId = Thread.CurrentThread.ManagedThreadId;
+                    lock (s_lockObj)
                     {
-                        Debugger.Log(1, "KnownTypeBuilder", string.Format( "DEBUG: KnownTypeBuilder. Timed out Waiting on Type={0} (Dynamic:{1}, Thread {2}\r\n", type.Name, Dynamic,Thread.CurrentThread.ManagedThreadId));
-                        Logger.Warning(string.Format("DEBUG: KnownTypeBuilder. Timed out on Type={0}", type.Name));
+                        if (WaitWouldCycle(ktb, threadId))
+                            return ktb;
+                        s_dctWaitingThreads[threadId] = ktb;
+                    }
+                    try
+                    {
+                        if (!wait.WaitOne(DefaultBuildWaitTimespan))
+                        {
+                            Debugger.Log(1, "KnownTypeBuilder", string.Format( "DEBUG: KnownTypeBuilder. Timed out Waiting on Type={0} (Dynamic:{1}, Thread {2}\r\n", type.Name, Dynamic,Thread.CurrentThread.ManagedThreadId));
+                            Logger.Warning(string.Format("DEBUG: KnownTypeBuilder. Timed out on Type={0}", type.Name));
+                        }
+                    }
+                    finally
+                    {
+                        lock (s_lockObj)
+                        {
+                            s_dctWaitingThreads.Remove(threadId);
+                        }
                     }
                 }
             }
