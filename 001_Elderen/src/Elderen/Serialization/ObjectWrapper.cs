@@ -74,9 +74,13 @@ namespace Elderen.Serialization
                         // element type gives the serializer no such information.
                         HashSet<Type> known = new HashSet<Type>();
                         System.Collections.IEnumerable values = this.Value as System.Collections.IEnumerable;
-                        // A null element would throw here because GetType is called on every item.
+                        // A null element has no runtime type and is skipped.
                         foreach (var val in values)
                         {
+                            if (val == null)
+                            {
+                                continue;
+                            }
                             var valueType = val.GetType();
                             if (!SerializationFactory.IsPrimitive(valueType) && !known.Contains(valueType))
                             {
