@@ -106,7 +106,7 @@ namespace Elderen.Serialization
               return null;
           }
           
-          return match.Item2;
+          return isArray && match.Item2 != null ? match.Item2.MakeArrayType() : match.Item2;
       }
 
       public override bool TryResolveType(Type type, Type declaredType, DataContractResolver knownTypeResolver, out XmlDictionaryString typeName,
@@ -134,7 +134,7 @@ namespace Elderen.Serialization
          if (SerializationFactory.IsCollectionType(type))
          {
              Type elemType = SerializationFactory.GetCollectionElementType(type);
-             if (elemType != null)
+             if (elemType != null && knownTypeResolver != null)
              {
                  Type arrayType = elemType.MakeArrayType();
                  return knownTypeResolver.TryResolveType(arrayType, declaredType, this, out typeName, out typeNamespace);
