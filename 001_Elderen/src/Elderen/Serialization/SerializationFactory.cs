@@ -636,6 +636,10 @@ namespace Elderen.Serialization
                         }
                     }
                 }
+                else if (attr.Type != null && !AllTypes.Contains(attr.Type))
+                {
+                    AllTypes.Add(attr.Type);
+                }
             }
 
             foreach (PropertyInfo p in type.GetProperties())
@@ -930,16 +934,18 @@ namespace Elderen.Serialization
 
         public static Type GetXmlType(XmlQualifiedName qualName)
         {
+            string keyName = String.Format("{{{0}}}{1}", qualName.Namespace, qualName.Name);
             lock (s_lstRootXmlClasses)
             {
-                string keyName = String.Format("{{{0}}}{1}", qualName.Namespace, qualName.Name);
-
                 if (s_dctXmlNamespaceType.ContainsKey(keyName) == true)
                     return s_dctXmlNamespaceType[keyName];
+            }
 
-                // If a handler resolves the name, the dictionary is checked again, because the new
-                // type appears only through assembly registration.
-                if (ResolveXmlType(qualName))
+            // If a handler resolves the name, the dictionary is checked again, because the new
+            // type appears only through assembly registration.
+            if (ResolveXmlType(qualName))
+            {
+                lock (s_lstRootXmlClasses)
                 {
                     if (s_dctXmlNamespaceType.ContainsKey(keyName) == true)
                         return s_dctXmlNamespaceType[keyName];
