@@ -71,7 +71,7 @@ namespace Elderen.ServiceModel.Dispatcher
                 
                 // Elements ahead of the return value are consumed and discarded. The return value
                 // is only read once an element its serializer accepts is reached.
-                while (true)
+                while (reader.IsStartElement())
                 {
                     if (serializer.IsStartObject(reader))
                     {
