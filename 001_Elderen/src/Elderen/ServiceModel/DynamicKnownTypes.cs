@@ -49,8 +49,8 @@ namespace Elderen.ServiceModel
             FormatterProxyOperationBehavior formatterProxyBehavior = new FormatterProxyOperationBehavior();
             foreach (OperationDescription operationDescription in endpoint.Contract.Operations)
             {
-                operationDescription.Behaviors.Insert(0, dynamicKnownTypesBehavior);
-                operationDescription.Behaviors.Add(formatterProxyBehavior);
+                if (!operationDescription.Behaviors.Contains(typeof(DynamicKnownTypesOperationBehavior))) operationDescription.Behaviors.Insert(0, dynamicKnownTypesBehavior);
+                if (!operationDescription.Behaviors.Contains(typeof(FormatterProxyOperationBehavior))) operationDescription.Behaviors.Add(formatterProxyBehavior);
             }
         }
 
