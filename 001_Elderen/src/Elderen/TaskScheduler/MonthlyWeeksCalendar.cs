@@ -27,12 +27,9 @@ namespace Elderen.TaskScheduler
             set
             {
                 this._includeWeeks = value;
-                // Also turns on the separate last-week flag, which IsLocalTimeIncluded checks
+                // Also sets the separate last-week flag to match, which IsLocalTimeIncluded checks
                 // alongside the week flags.
-                if (this._includeWeeks.HasFlag(WhichWeek.LastWeek))
-                {
-                    this._includeLastWeekOfMonth = true;
-                }
+                this._includeLastWeekOfMonth = this._includeWeeks.HasFlag(WhichWeek.LastWeek);
             }
         }
 
@@ -57,7 +54,7 @@ namespace Elderen.TaskScheduler
             {
                 // Only true has an effect, adding LastWeek to the weeks; passing false changes
                 // nothing.
-                if (value) { this._includeWeeks |= WhichWeek.LastWeek; }
+                if (value) { this._includeWeeks |= WhichWeek.LastWeek; this._includeLastWeekOfMonth = true; }
             }
         }
 
@@ -207,7 +204,8 @@ namespace Elderen.TaskScheduler
             {
                 if (object.Equals(InnerCalendar, obj.InnerCalendar)
                     && _includeLastWeekOfMonth == obj._includeLastWeekOfMonth
-                    && _includeWeeks == obj._includeWeeks)
+                    && _includeWeeks == obj._includeWeeks
+                    && _includeDays == obj._includeDays)
                 {
                     matches = true;
                 }
