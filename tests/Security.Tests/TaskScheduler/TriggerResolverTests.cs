@@ -24,6 +24,13 @@ namespace Security.Tests.TaskScheduler
 			Assert.Equal(Start, Next(new DailyTriggerResolver(), daily));
 			Assert.Equal(Start.AddDays(3), Next(new DailyTriggerResolver(), daily, Start));
 
+			// Across the spring clock change, the days are still counted on the calendar.
+			var berlin = TimeZoneInfo.FindSystemTimeZoneById("Europe/Berlin");
+			var springStart = new DateTime(2040, 3, 20, 8, 0, 0);
+			var lastBeforeChange = new DateTime(2040, 3, 29, 8, 0, 0);
+			var acrossTheChange = new DailyTrigger { StartBoundary = springStart, DaysInterval = 3 };
+			Assert.Equal(new DateTime(2040, 4, 1, 8, 0, 0), new DailyTriggerResolver().ResolveNext(acrossTheChange, new DateTimeOffset(lastBeforeChange, berlin.GetUtcOffset(lastBeforeChange)), berlin).Value.DateTime);
+
 			// Every second week on Wednesday and Friday: after Friday of week 0 comes Wednesday of week 2.
 			var weekly = new WeeklyTrigger { StartBoundary = Start, WeeksInterval = 2, DaysOfWeek = DaysOfTheWeek.Wednesday | DaysOfTheWeek.Friday };
 			Assert.Equal(new DateTime(2040, 1, 4, 8, 0, 0), Next(new WeeklyTriggerResolver(), weekly));

@@ -21,7 +21,7 @@ namespace Elderen.TaskScheduler.Providers
 
                 // Whole days are counted from the start boundary; for example with interval 3 the
                 // days at offsets 0, 3 and 6 match.
-                int daysElapsed = (int)test.Subtract(trigger.StartBoundary.Value).TotalDays;
+                int daysElapsed = (test.Date - trigger.StartBoundary.Value.Date).Days;
                 if ((daysElapsed % ((DailyTrigger)trigger).DaysInterval) == 0)
                 {
                     break;
