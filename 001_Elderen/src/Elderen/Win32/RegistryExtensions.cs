@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Security.AccessControl;
 using Microsoft.Win32;
 
@@ -37,9 +36,9 @@ namespace Elderen.Win32
             if (string.IsNullOrEmpty(relativePath))
                 return rootKey;
 
-            // Path.GetDirectoryName treats the backslash as a separator, so "A\B" gives "A" and
+            // Only the backslash is treated as a separator, so "A\B" gives "A" and
             // "A" gives an empty string.
-            string parentPath = Path.GetDirectoryName(relativePath);
+            string parentPath = relativePath.Substring(0, Math.Max(relativePath.LastIndexOf('\\'), 0));
 
             // A key directly under a hive has the hive as its parent.
             if (string.IsNullOrEmpty(parentPath))
@@ -58,7 +57,7 @@ namespace Elderen.Win32
             if (string.IsNullOrEmpty(relativePath))
                 return rootKey;
 
-            string parentPath = Path.GetDirectoryName(relativePath);
+            string parentPath = relativePath.Substring(0, Math.Max(relativePath.LastIndexOf('\\'), 0));
 
             if (string.IsNullOrEmpty(parentPath))
                 return rootKey;
@@ -74,7 +73,7 @@ namespace Elderen.Win32
             if (string.IsNullOrEmpty(relativePath))
                 return rootKey;
 
-            string parentPath = Path.GetDirectoryName(relativePath);
+            string parentPath = relativePath.Substring(0, Math.Max(relativePath.LastIndexOf('\\'), 0));
 
             if (string.IsNullOrEmpty(parentPath))
                 return rootKey;
