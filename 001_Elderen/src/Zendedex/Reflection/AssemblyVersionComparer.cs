@@ -65,6 +65,11 @@ namespace Zendedex.Reflection
             if (AllowNewer == false && check > requested)
                 return false;
 
+            // When newer versions are allowed and the major number is checked, an older version
+            // is rejected; for example, a requested 1.2 rejects 1.1.
+            if (AllowNewer && CheckMajor && check < requested)
+                return false;
+
             // Even when newer versions are allowed, a different major number is rejected; for
             // example, a requested 1.2 accepts 1.9 but rejects 2.0.
             if (CheckMajor && check.Major != requested.Major)
