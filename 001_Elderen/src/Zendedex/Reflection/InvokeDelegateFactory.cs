@@ -75,8 +75,8 @@ namespace Zendedex.Reflection
             else
             {
                 // A value type result or a new value type instance is boxed into object through
-                // the lambda's return conversion.
-                Delegate body = Expression.Lambda(typeof(InvokeDelegate), invokeExp, paramObj, paramArgs).Compile();
+                // an explicit conversion of the body.
+                Delegate body = Expression.Lambda(typeof(InvokeDelegate), Expression.Convert(invokeExp, typeof(object)), paramObj, paramArgs).Compile();
                 return (InvokeDelegate)body;
             }
         }
