@@ -12,8 +12,8 @@ namespace Zendedex.Security
             StoreLocation location,
             StoreName storeName)
         {
-            // StoreName.ToString gives the enum member name, which is then used as the store name.
-            return store.GetStore(location, storeName.ToString());
+            // The enum member is mapped to the store's system name, which is then used as the store name.
+            return store.GetStore(location, GetStoreName(storeName));
         }
         /// <summary>
         /// Gets a store with the specified openflags
@@ -26,7 +26,12 @@ namespace Zendedex.Security
         {
             // The openFlags are passed through unchanged, so callers that need to add or remove
             // certificates must request write access here.
-            return store.GetStore(location, storeName.ToString(), openFlags);
+            return store.GetStore(location, GetStoreName(storeName), openFlags);
+        }
+
+        private static string GetStoreName(StoreName storeName)
+        {
+            return storeName == StoreName.CertificateAuthority ? "CA" : storeName.ToString();
         }
     }
 }
