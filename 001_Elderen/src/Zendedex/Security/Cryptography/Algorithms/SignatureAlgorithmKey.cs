@@ -97,9 +97,14 @@ namespace Zendedex.Security.Cryptography.Algorithms
 
         public override int GetHashCode()
         {
-            // Hashes the name as given and includes KeyType, so keys that Equals treats as equal
-            // may hash differently when name casing or key type differ.
-            return Zendedex.Extensions.HashCode.Combine(Name, Id, ContentType, KeyType);
+            // Hashes the name ignoring case and leaves out KeyType, so keys that Equals treats as
+            // equal hash the same.
+            unchecked
+            {
+                int hash = Name == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(Name);
+                hash = (hash * 397) ^ Id.GetHashCode();
+                return (hash * 397) ^ (ContentType == null ? 0 : ContentType.GetHashCode());
+            }
         }
     }
 }
