@@ -36,24 +36,27 @@ namespace Security.Tests.Cryptography
 				"5Zbw14P2RVjRRmm7HNYtsdLEKdmm6Maa6y4xJTAjBgkqhkiG9w0BCRUxFgQU8/pFpUybOVcxY18Wf7Nk948wNzQwMTAhMAkGBSsO" +
 				"AwIaBQAEFIxQAm4QlCpaFGboYg/9VN2PbmdBBAgcD6pLojJ5KAICCAA=";
 
-		[Fact]
-		public void RsaSha256SignatureVerifiesAndTamperingIsRefused()
+		public static TheoryData<Guid> RsaAlgorithms => new TheoryData<Guid> { SignatureAlgorithms.XmlRsaSha256Id, SignatureAlgorithms.XmlRsaSha384Id };
+
+		[Theory]
+		[MemberData(nameof(RsaAlgorithms))]
+		public void RsaSignatureVerifiesAndTamperingIsRefused(Guid algorithmId)
 		{
 			ICertificate2 cert = new Certificate2(new X509Certificate2(Convert.FromBase64String(TestPfx), "p", X509KeyStorageFlags.Exportable));
 			var log = new ApplicationLog();
-			var provider = new SignatureAlgorithmProvider(() => new ISignatureAlgorithm[] { new RsaSha1XmlSignatureAlgorithm(), new RsaSha256XmlSignatureAlgorithm() }, new DefaultSignatureAlgorithmProviderConfiguration(), log);
+			var provider = new SignatureAlgorithmProvider(() => new ISignatureAlgorithm[] { new RsaSha1XmlSignatureAlgorithm(), new RsaSha256XmlSignatureAlgorithm(), new RsaSha384XmlSignatureAlgorithm() }, new DefaultSignatureAlgorithmProviderConfiguration(), log);
 			var verifier = new XmlSignatureVerifier(log, provider);
 
 			var doc = new XmlDocument();
 			doc.LoadXml("<Event xmlns='urn:test'><Name>run</Name><Signature/></Event>");
 			var signatureHolder = (XmlElement)doc.DocumentElement.LastChild;
-			provider.GetAlgorithm<IXmlSignatureAlgorithm>(SignatureAlgorithms.XmlRsaSha256Id).SignXml(doc.DocumentElement, signatureHolder, cert);
+			provider.GetAlgorithm<IXmlSignatureAlgorithm>(algorithmId).SignXml(doc.DocumentElement, signatureHolder, cert);
 
 			var signed = new XmlDocument();
 			signed.LoadXml(doc.OuterXml);
 			var result = verifier.Verify(signed.DocumentElement, new[] { cert });
 			Assert.True(result.Valid, result.VerificationException?.ToString());
-			Assert.Equal(SignatureAlgorithms.XmlRsaSha256Id, result.Id);
+			Assert.Equal(algorithmId, result.Id);
 
 			signed.DocumentElement.FirstChild.InnerText = "stop";
 			var tampered = verifier.Verify(signed.DocumentElement, new[] { cert });

@@ -48,7 +48,7 @@ namespace Zendedex.Security.Cryptography.Algorithms
 
         public const String XmlRsaSha384 = "http://www.w3.org/2001/04/xmldsig-more#rsa-sha384";
         public static readonly Guid XmlRsaSha384Id = new Guid("dd9f7db7-1db5-4d1a-b6aa-5f314cb4a813");
-        public const String XmlSha384 = "http://www.w3.org/2001/04/xmlenc#sha384";
+        public const String XmlSha384 = "http://www.w3.org/2001/04/xmldsig-more#sha384";
 
         public const String XmlRsaSha512 = "http://www.w3.org/2001/04/xmldsig-more#rsa-sha512";
         public static readonly Guid XmlRsaSha512Id = new Guid("8dcf5ec9-b6f9-475d-a6b9-577c21001881");
