@@ -184,8 +184,16 @@ namespace Zendedex.Security.Cryptography.Authenticode
 		/// <summary>
 		/// http://msdn.microsoft.com/en-us/library/windows/desktop/aa388211(v=vs.85).aspx
 		/// </summary>
-		[DllImport("wintrust.dll", SetLastError = true)]
-		public static extern CRYPTCATSTORE CryptCATStoreFromHandle([In] IntPtr hCatalog);
+		public static CRYPTCATSTORE CryptCATStoreFromHandle(IntPtr hCatalog)
+		{
+			IntPtr pStore = CryptCATStoreFromHandlePtr(hCatalog);
+			if (pStore == IntPtr.Zero)
+				return default(CRYPTCATSTORE);
+			return (CRYPTCATSTORE)Marshal.PtrToStructure(pStore, typeof(CRYPTCATSTORE));
+		}
+
+		[DllImport("wintrust.dll", EntryPoint = "CryptCATStoreFromHandle", SetLastError = true)]
+		private static extern IntPtr CryptCATStoreFromHandlePtr([In] IntPtr hCatalog);
 
 		/// <summary>
 		/// http://msdn.microsoft.com/en-us/library/windows/desktop/aa388188%28v=vs.85%29.aspx
@@ -210,7 +218,7 @@ namespace Zendedex.Security.Cryptography.Authenticode
 		/// http://msdn.microsoft.com/en-us/library/windows/desktop/aa382384(v=vs.85).aspx
 		/// </summary>
 		[DllImport("wintrust.dll", SetLastError = true)]
-		public static extern bool CryptCATAdminCalcHashFromFileHandle(SafeFileHandle hFile, [In, Out] ref uint pcbHash, [In, Out] ref byte[] pbHash, uint dwFlags);
+		public static extern bool CryptCATAdminCalcHashFromFileHandle(SafeFileHandle hFile, [In, Out] ref uint pcbHash, [In, Out] byte[] pbHash, uint dwFlags);
 
 		/// <summary>
 		/// http://msdn.microsoft.com/en-us/library/windows/desktop/aa382384(v=vs.85).aspx
