@@ -437,10 +437,10 @@ namespace Zendedex.Silverlight.Data
 			DataColumn column = Columns[columnName];
 
 			// An unknown column name creates a column on the spot, typed from the runtime type of
-			// the value.
+			// the value, or as object when the value is null.
 			if (column == null)
 			{
-				column = new DataColumn(columnName, value.GetType());
+				column = new DataColumn(columnName, value == null ? typeof(object) : value.GetType());
 				Columns.Add(column);
 			}
 
