@@ -150,6 +150,11 @@ namespace Zendedex.Threading.Tasks
 						// thread quietly instead of looping.
 						throw;
 					}
+					catch (ObjectDisposedException)
+					{
+						// The wait handles are disposed once Dispose has run, so the thread ends.
+						break;
+					}
 					catch (Exception ex)
 					{
 						// The handler runs on the worker thread, so it can itself throw. That
@@ -342,8 +347,9 @@ namespace Zendedex.Threading.Tasks
 
 			var term = _terminate;
 			var newTasks = _newTasks;
-			// The fields are nulled before disposal, so a worker still running afterwards fails
-			// with a NullReferenceException or ObjectDisposedException, and that is swallowed.
+			// The fields are nulled before disposal, so a worker still running afterwards gets a
+			// NullReferenceException, which is swallowed, or an ObjectDisposedException from its
+			// wait, which ends it.
 			_newTasks = null;
 			_terminate = null;
 			term.Dispose();
