@@ -41,7 +41,11 @@ namespace Zendedex.Threading
 		/// </summary>
 		public void Start()
 		{
-			if (_thread == null)
+			// A thread that a timed-out Stop left running has been told to terminate; it is
+			// waited for, so the new thread neither runs beside it nor is skipped.
+			if (_thread != null && _thread.IsAlive && _terminate.WaitOne(0))
+				_thread.Join();
+			if (_thread == null || !_thread.IsAlive)
 			{
 				// The terminate event must be cleared before starting, or a thread started after
 				// Stop would see the old signal and exit at once.
@@ -86,9 +90,10 @@ namespace Zendedex.Threading
 					stopped = _thread.Join(timeoutMs.Value);
 				else
 					_thread.Join();
-				// The field is cleared even when Join timed out, so a later Start can create a
-				// second thread while the first is still running.
-				_thread = null;
+				// The field is cleared only when the thread has exited, so a later Start cannot
+				// create a second thread while the first is still running.
+				if (stopped)
+					_thread = null;
 			}
 			return stopped;
 		}
