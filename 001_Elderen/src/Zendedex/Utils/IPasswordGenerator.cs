@@ -48,8 +48,8 @@ namespace Zendedex.Utils
         }
 
         /// <summary>
-        /// Draws whole candidates and accepts one only when the sets it used equal _required
-        /// exactly. With maxIterations 3, up to four candidates are drawn before the throw. Without
+        /// Draws whole candidates and accepts one only when the sets it used include every set in
+        /// _required. With maxIterations 3, up to four candidates are drawn before the throw. Without
         /// maxIterations, the loop runs until a match.
         /// </summary>
         public virtual IPasswordGenerationResult Generate( int length )
@@ -71,7 +71,7 @@ namespace Zendedex.Utils
                     return r;
                 }
 
-                if( r.Charsets == _required.Value )
+                if( (r.Charsets & _required.Value) == _required.Value )
                 {
                     return r;
                 }
