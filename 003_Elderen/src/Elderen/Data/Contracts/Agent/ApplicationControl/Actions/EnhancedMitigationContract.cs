@@ -186,13 +186,13 @@ namespace Elderen.Data.Contracts.Agent.ApplicationControl.Actions
             xmlWriter.WriteElementString( "EenableSehop", _enableSehop.ToString() );
             xmlWriter.WriteElementString( "EnableSimExecFlow", _enableSimExecFlow.ToString() );
             xmlWriter.WriteElementString( "EnableStackPivot", _enableStackPivot.ToString() );
-            // Module and zone lists are written only when ASR is on. When it is, both lists must
-            // be non-null, or the foreach loops throw.
+            // Module and zone lists are written only when ASR is on. A null list is treated
+            // like an empty one.
             if ( _enableAsr )
             {
                 string sAsrModList = null;
                 string sAsrZoneList = null;
-                foreach ( string mod in _asrModules )
+                foreach ( string mod in _asrModules ?? new List<string>() )
                 {
                     // Joins the entries with semicolons and no trailing separator, so
                     // ["a.dll","b.dll"] becomes "a.dll;b.dll". An empty list leaves the value
@@ -200,19 +200,19 @@ namespace Elderen.Data.Contracts.Agent.ApplicationControl.Actions
                     sAsrModList = ( ( sAsrModList == null ) ? mod : sAsrModList + ";" + mod );
                 }
                 xmlWriter.WriteElementString( "AsrModules", sAsrModList );
-                foreach ( int zone in _asrZones )
+                foreach ( int zone in _asrZones ?? new List<int>() )
                 {
                     // Zones are joined the same way: [1,3] becomes "1;3".
                     sAsrZoneList = ( ( sAsrZoneList == null ) ? zone.ToString() : sAsrZoneList + ";" + zone.ToString() );
                 }
                 xmlWriter.WriteElementString( "AsrZones", sAsrZoneList );
             }
-            // EafModules is written only when EAF+ is enabled. In that case _eafModules must not
-            // be null.
+            // EafModules is written only when EAF+ is enabled. A null list is treated like an
+            // empty one.
             if ( _enableEafPlus )
             {
                 string sEafModList = null;
-                foreach ( string mod in _eafModules )
+                foreach ( string mod in _eafModules ?? new List<string>() )
                 {
                     sEafModList = ( ( sEafModList == null ) ? mod : sEafModList + ";" + mod );
                 }
