@@ -70,8 +70,8 @@ namespace Elderen.Data.Contracts.Agent.ApplicationControl.Actions
             xmlWriter.WriteStartElement(XmlConstants.FileExtensions);
 
             // Each extension becomes a fileExtn element that holds the extension in its type
-            // attribute. FileExtensions must not be null, or this loop throws.
-            foreach (String extension in _fileExtensions)
+            // attribute. A null FileExtensions writes no entries.
+            foreach (String extension in _fileExtensions ?? new ObservableCollection<string>())
             {
                 xmlWriter.WriteStartElement(XmlConstants.FileExtension);
                 xmlWriter.WriteAttributeString(XmlConstants.FileExtensionType, extension);
