@@ -64,9 +64,9 @@ namespace Elderen.Data.Contracts.Agent.ApplicationControl.Filters
             // The order is include, then mandatory, then exclude, which differs from the field
             // order; a reader that expects a fixed sequence relies on this order.
             xmlWriter.WriteStartElement(XmlConstants.IncludeFilters);
-            // No collection is created in a constructor here, so each of the three lists must be
-            // set before serializing or the foreach throws.
-            foreach (Guid gID in IncludeFilterIds)
+            // No collection is created in a constructor here, so a list that is not set is
+            // written as an empty wrapper element.
+            foreach (Guid gID in IncludeFilterIds ?? new ObservableCollection<Guid>())
             {
                 xmlWriter.WriteStartElement(XmlConstants.IncludeFilter);
                 // The "b" format writes the id in braces, lower case, for example
@@ -76,7 +76,7 @@ namespace Elderen.Data.Contracts.Agent.ApplicationControl.Filters
             }
             xmlWriter.WriteEndElement();
             xmlWriter.WriteStartElement(XmlConstants.ManditoryFilters);
-            foreach (Guid gID in ManditoryFilterIds)
+            foreach (Guid gID in ManditoryFilterIds ?? new ObservableCollection<Guid>())
             {
                 xmlWriter.WriteStartElement(XmlConstants.ManditoryFilter);
                 xmlWriter.WriteAttributeString(XmlConstants.FilterGuid, gID.ToString("b"));
@@ -84,7 +84,7 @@ namespace Elderen.Data.Contracts.Agent.ApplicationControl.Filters
             }
             xmlWriter.WriteEndElement();
             xmlWriter.WriteStartElement(XmlConstants.ExcludeFilters);
-            foreach (Guid gID in ExcludeFilterIds)
+            foreach (Guid gID in ExcludeFilterIds ?? new ObservableCollection<Guid>())
             {
                 xmlWriter.WriteStartElement(XmlConstants.ExcludeFilter);
                 xmlWriter.WriteAttributeString(XmlConstants.FilterGuid, gID.ToString("b"));
