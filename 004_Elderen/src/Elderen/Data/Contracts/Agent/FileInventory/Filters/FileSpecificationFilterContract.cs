@@ -163,8 +163,8 @@ namespace Elderen.Data.Contracts.Agent.FileInventory.Filters
         }
 
 		/// <summary>
-		/// The three id lists start null and there is no constructor, so each must be assigned
-		/// before serialization or the foreach throws.
+		/// The three id lists start null and there is no constructor; a null list is written as
+		/// an empty element.
 		/// </summary>
 		[DataMember]
         public ObservableCollection<Guid> ManditoryFilterIds
@@ -229,7 +229,7 @@ namespace Elderen.Data.Contracts.Agent.FileInventory.Filters
             xmlWriter.WriteElementString(XmlConstants.FileSpec, FileSpec);
             xmlWriter.WriteElementString(XmlConstants.DriveTypes, DriveTypes.ToString());
             xmlWriter.WriteStartElement(XmlConstants.IncludeFilters);
-            foreach (Guid guid in IncludeFilterIds)
+            foreach (Guid guid in IncludeFilterIds ?? new Collection<Guid>())
             {
                 xmlWriter.WriteStartElement(XmlConstants.IncludeFilter);
                 // All three lists use the "guid" attribute and the braced "b" format, e.g.
@@ -239,7 +239,7 @@ namespace Elderen.Data.Contracts.Agent.FileInventory.Filters
             }
             xmlWriter.WriteEndElement();
             xmlWriter.WriteStartElement(XmlConstants.ManditoryFilters);
-            foreach (Guid guid in ManditoryFilterIds)
+            foreach (Guid guid in ManditoryFilterIds ?? new Collection<Guid>())
             {
                 xmlWriter.WriteStartElement(XmlConstants.ManditoryFilter);
                 xmlWriter.WriteAttributeString(XmlConstants.ExcludeFilter_Guid, guid.ToString("b"));
@@ -247,7 +247,7 @@ namespace Elderen.Data.Contracts.Agent.FileInventory.Filters
             }
             xmlWriter.WriteEndElement();
             xmlWriter.WriteStartElement(XmlConstants.ExcludeFilters);
-            foreach (Guid guid in ExcludeFilterIds)
+            foreach (Guid guid in ExcludeFilterIds ?? new Collection<Guid>())
             {
                 xmlWriter.WriteStartElement(XmlConstants.ExcludeFilter);
                 xmlWriter.WriteAttributeString(XmlConstants.ExcludeFilter_Guid, guid.ToString("b"));
