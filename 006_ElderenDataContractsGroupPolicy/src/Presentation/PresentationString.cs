@@ -81,7 +81,7 @@ namespace Elderen.Data.Contracts.GroupPolicy.Presentation
 		}
 		
 		/// <summary>
-		/// Only the first child node is consumed. On the nested-element path ReadOuterXml takes
+		/// Reads the whole element, start tag to end tag; only its first child node becomes Value. On the nested-element path ReadOuterXml takes
 		/// just that one element.
 		/// </summary>
 		public void ReadXml(XmlReader reader)
@@ -89,6 +89,7 @@ namespace Elderen.Data.Contracts.GroupPolicy.Presentation
 		    if (reader.IsEmptyElement)
 		    {
 		        Value = "";
+		        reader.Read();
 		        return;
 		    }
 		    // Moves past the start tag onto the first content node.
@@ -98,17 +99,18 @@ namespace Elderen.Data.Contracts.GroupPolicy.Presentation
 		        case XmlNodeType.CDATA:
 		        case XmlNodeType.Text: //text
 		            Value = reader.ReadContentAsString();
-		            return;
+		            break;
 		        case XmlNodeType.Element: //nested xml
 		            Value = reader.ReadOuterXml();
-		            return;
+		            break;
 		        // An explicit empty pair such as <x></x> reads as "", the same as <x/>.
 		        case XmlNodeType.EndElement:
 		            Value = "";
-		            return;
+		            break;
 		        default:
 		            throw new InvalidOperationException("Expected text/cdata");
 		    }
+		    reader.ReadEndElement();
 		}
 		
 		public override string ToString()
