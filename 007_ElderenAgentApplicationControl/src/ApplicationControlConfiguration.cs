@@ -316,6 +316,11 @@ namespace Elderen.Agent.ApplicationControl
 
                 var ourPolicies = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Policies\Elderen\AMS\Policies", false);
                 ApplicationControlConfigPolicyContract defaultConfigContract = null;
+                if (ourPolicies == null)
+                {
+                    _configPolicy = new ApplicationControlConfigPolicyContract();
+                    return retVal;
+                }
 
                 foreach (var valueName in ourPolicies.GetValueNames())
                 {

@@ -64,5 +64,28 @@ namespace Security.Tests.ApplicationControl
 				cache.Dispose();
 			}
 		}
+
+		[Fact]
+		public void WithoutThePoliciesKeyTheConfigurationServesNoPolicies()
+		{
+			var cache = new TestClientItemCache("i1-test-" + Guid.NewGuid().ToString("N"));
+			var builder = AgentEnvironment.Initialize();
+			builder.Services.AddSingleton<IClientItemsManager>(cache.Manager);
+			AgentResolver.Initialize(builder.Build().Services, builder.Services);
+			try
+			{
+				// The cache's database exists, so the configuration reads the registry.
+				Assert.True(cache.Manager.ClientDb.SetClientItems(new ClientItem[0], true));
+				Registry.LocalMachine.DeleteSubKeyTree(PoliciesKey, false);
+
+				var configuration = new ApplicationControlConfiguration();
+
+				Assert.Empty((ApplicationControlPolicies)configuration.Policies);
+			}
+			finally
+			{
+				cache.Dispose();
+			}
+		}
 	}
 }
