@@ -18,7 +18,7 @@ namespace Elderen.Agent.ApplicationControl.Helpers
 
         private string ProgramsFiles64Folder
         {
-            get { return Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles); }
+            get { return Environment.GetEnvironmentVariable("ProgramW6432") ?? Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles); }
         }
 
         public string ProgramsFilesFolder
