@@ -9,8 +9,8 @@ namespace Elderen.Agent.ApplicationControl.Models
     public class ACEvent
     {
         /// <summary>
-        /// DateTime(1970,1,1) has Kind Unspecified, so subtracting it from DateTime.Now gives
-        /// milliseconds measured from local time, not UTC.
+        /// DateTime(1970,1,1) has Kind Unspecified; it is subtracted from DateTime.UtcNow, so event
+        /// times are milliseconds since the Unix epoch in UTC.
         /// </summary>
         public static DateTime EPOCH = new DateTime(1970, 1, 1);
 
@@ -87,7 +87,7 @@ namespace Elderen.Agent.ApplicationControl.Models
 
         public static double GetEventTime()
         {
-            return (DateTime.Now - EPOCH).TotalMilliseconds;
+            return (DateTime.UtcNow - EPOCH).TotalMilliseconds;
         }
 
         public static Dictionary<string, string> ConvertProcInfo(ProcessInfo procInfo)
