@@ -20,6 +20,7 @@ namespace Elderen.Agent.ApplicationControl.Services
         private Timer backgroundTimer;
         private BackgroundWorker backgroundWorker = new BackgroundWorker();
         private ConcurrentQueue<ACEvent> pendingEvents = new ConcurrentQueue<ACEvent>();
+        private readonly object processLock = new object();
 
         public BatchProcessor()
         {
@@ -43,10 +44,23 @@ namespace Elderen.Agent.ApplicationControl.Services
         protected void FinishProcessing()
         {
             Logger.Info("Flushing pending events");
-            // Runs one more batch now; it is skipped when the worker is busy, and even when it
-            // runs it takes only 100 events.
-            Timer_Elapsed(null);
             backgroundTimer.Change(-1, -1);
+            // Waits for a running batch, then processes all remaining events on this thread.
+            lock (processLock)
+            {
+                List<ACEvent> batch;
+                while ((batch = GetNextBatch()).Count > 0)
+                {
+                    try
+                    {
+                        Process(batch);
+                    }
+                    catch (Exception exc)
+                    {
+                        Logger.Exception(exc, "Failed to process pending events");
+                    }
+                }
+            }
 
             backgroundWorker.CancelAsync();
         }
@@ -69,19 +83,22 @@ namespace Elderen.Agent.ApplicationControl.Services
 
         private void BackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            try
-            {                
-                var batch = GetNextBatch();
-                if (batch.Count == 0)
-                {
-                    Logger.Trace("No events to process");
-                    return;
-                }
-                Process(batch);
-            }
-            catch (Exception exc)
+            lock (processLock)
             {
-                Logger.Exception(exc, "Failed to process pending events");
+                try
+                {                
+                    var batch = GetNextBatch();
+                    if (batch.Count == 0)
+                    {
+                        Logger.Trace("No events to process");
+                        return;
+                    }
+                    Process(batch);
+                }
+                catch (Exception exc)
+                {
+                    Logger.Exception(exc, "Failed to process pending events");
+                }
             }
         }
     }
