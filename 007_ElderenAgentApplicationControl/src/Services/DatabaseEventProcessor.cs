@@ -276,9 +276,9 @@ namespace Elderen.Agent.ApplicationControl.Services
                         var dwUserRef = 0;
                         var dwParentFileRef = 0;
 
-                        // The user reference lands in dwParentFileRef, so c3 holds the user and
-                        // dwUserRef stays zero, leaving c8 always unset.
-                        getFileInfoFromFileHash(dbAppMetering, evt, ref dwPrimaryFileRef,  ref dwParentFileRef);
+                        // The user reference lands in dwUserRef and goes to c8; dwParentFileRef
+                        // stays zero, leaving c3 unset.
+                        getFileInfoFromFileHash(dbAppMetering, evt, ref dwPrimaryFileRef,  ref dwUserRef);
 
                         var newEventRow = eventDataClass.AddRow();
                         newEventRow.Element.SetAttributeValue("c1", dbAppMetering.PolicyId);
