@@ -334,7 +334,7 @@ namespace Elderen.Agent.ApplicationControl
 
             // Extensions that are registered but no longer requested are removed; the comparison
             // uses the dictionary's own key comparer.
-            foreach (string v in _storage.GetSupportedExtensions().Where(x => !supportedExtensionAndOpenVerbs.ContainsKey(x)))
+            foreach (string v in _storage.GetSupportedExtensions().Where(x => !supportedExtensionAndOpenVerbs.ContainsKey(x) && !(x.StartsWith(".", StringComparison.Ordinal) && supportedExtensionAndOpenVerbs.ContainsKey(x.Substring(1)))))
             {
                 //Note that none of this should throw if we get as far as this part; unless the registry is not writeable (which has to be way out of the BAU scenario)
 
