@@ -23,7 +23,7 @@ namespace Elderen.Agent.ApplicationControl.Utils
             if (attributes.HasFlag(FileAttributes.System)) return true;
 
             //Special folder temp
-            if (Path.GetTempPath() == path) return true;
+            if (Path.GetTempPath() == path || Path.GetTempPath().TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) == path) return true;
 
             //Special folder
             if (Enum.GetValues(typeof(Environment.SpecialFolder)).OfType<Environment.SpecialFolder>().Any(
