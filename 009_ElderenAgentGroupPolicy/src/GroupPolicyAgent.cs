@@ -183,10 +183,10 @@ namespace Elderen.Agent.GroupPolicy
                     else if (setting.Value != null)
                     {
                         //Here we need to compare against the 'default' enabled value, which won't be 'true', but could be, for example a string "1" for the presence of a specific key
-                        var defaultEqualityValue = ps.PolicyDefinition.EnabledValue.Value;
+                        var defaultEqualityValue = ps.PolicyDefinition?.EnabledValue?.Value;
                         // Only a value of exactly the EnabledValue runtime type is compared. For
                         // example, an int 1 against a string "1" counts as disabled.
-                        if (setting.Value.GetType() == defaultEqualityValue.GetType())
+                        if (defaultEqualityValue != null && setting.Value.GetType() == defaultEqualityValue.GetType())
                         {
                             if (defaultEqualityValue.Equals(setting.Value))
                             {
@@ -304,8 +304,9 @@ namespace Elderen.Agent.GroupPolicy
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    Logger.Exception(ex, System.Diagnostics.TraceEventType.Error, "Failed to apply enabled policy {0} ({1})", policySettings.Name, groupPolicySettings.ItemId);
                 }
             }
             else if (policySettings.Enabled.HasValue)

@@ -95,7 +95,8 @@ namespace Security.Tests.GroupPolicy
   </policies>
 </policyDefinitions>";
 			var definition = new GroupPolicyDefinitionContract { PolicyDefinitions = (PolicyDefinitions)new XmlSerializer(typeof(PolicyDefinitions)).Deserialize(new StringReader(admx)) };
-			var settings = new GroupPolicySettingsContract { Settings = new ParameterValueCollection(new[] { new ParameterValue("Q", new ValueDecimal { Value = 7 }) }) };
+			// A setting for a policy the definition lacks gives no action and stops no other policy.
+			var settings = new GroupPolicySettingsContract { Settings = new ParameterValueCollection(new[] { new ParameterValue("Q", new ValueDecimal { Value = 7 }), new ParameterValue("Missing", new ValueDecimal { Value = 1 }) }) };
 
 			var builder = AgentEnvironment.Initialize();
 			AgentResolver.Initialize(builder.Build().Services, builder.Services);
