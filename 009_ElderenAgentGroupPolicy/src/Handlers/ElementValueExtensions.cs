@@ -72,9 +72,8 @@ namespace Elderen.Agent.GroupPolicy.Handlers
 	    }
 
         /// <summary>
-        /// Items write against policyKey with their own item.Key, so the key from DefaultKey is
-        /// computed here but never passed on. Items whose value maps to no registry kind are
-        /// skipped without an error, unlike the single-value overload.
+        /// Items write against the key resolved from DefaultKey unless they name their own item.Key.
+        /// Items whose value maps to no registry kind are skipped without an error, unlike the single-value overload.
         /// </summary>
         public static IList<IGroupPolicyAction> ApplyToRegistry(this ValueList _this, RegistryKey policyKey)
         {
@@ -84,7 +83,7 @@ namespace Elderen.Agent.GroupPolicy.Handlers
             {
                 if (item.Value.Value is ValueDelete)
                 {
-                    var action = ElementHandlerHelper.ApplyDeleteValue(policyKey, item.Key, item.ValueName);
+                    var action = ElementHandlerHelper.ApplyDeleteValue(effectTargetKey, item.Key, item.ValueName);
                     if (action != null)
                     {
                         actions.Add(action);
@@ -92,7 +91,7 @@ namespace Elderen.Agent.GroupPolicy.Handlers
                 }
                 else if (TryGetRegistryKindValue(item.Value, out RegistryValueKind kind, out object value))
                 {
-                    var action = ElementHandlerHelper.ApplyValue(policyKey, item.Key, item.ValueName, kind, value, null);
+                    var action = ElementHandlerHelper.ApplyValue(effectTargetKey, item.Key, item.ValueName, kind, value, null);
                     if (action != null)
                     {
                         actions.Add(action);
