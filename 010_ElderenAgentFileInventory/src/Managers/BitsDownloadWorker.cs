@@ -179,13 +179,15 @@ namespace Elderen.Agent.FileInventory.Managers
                             try
                             {
                                 // Complete makes the transferred file available at the target;
-                                // Completed is reported even if Complete throws.
+                                // Failed is reported if Complete throws.
                                 _currentJob.Complete();
                             }
-                            finally
+                            catch ( Exception ex )
                             {
-                                UpdateStatus( new DownloadInfoStatus( DownloadStatus.Completed, null, null ) );
+                                UpdateStatus( new DownloadInfoStatus( DownloadStatus.Failed, ex ) );
+                                throw;
                             }
+                            UpdateStatus( new DownloadInfoStatus( DownloadStatus.Completed, null, null ) );
                         }
                         break;
 
