@@ -253,6 +253,13 @@ namespace Elderen.Agent.FileInventory.Managers
 			_storage.DeleteDownloadInfoStatus(id);
 
 			_downloadInfos.Remove(id);
+
+			// Release the worker, if any.
+			if (worker != null)
+			{
+				worker.Updated -= OnWorkerUpdated;
+			}
+			CleanupWorkers(new[] { id });
 		}
 
 		private void ProcessDownloadActionCancel(Guid id)
