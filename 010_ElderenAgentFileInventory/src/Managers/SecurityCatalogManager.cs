@@ -156,8 +156,8 @@ namespace Elderen.Agent.FileInventory.Managers
         }
 
         /// <summary>
-        /// Each call makes a new temp file and a new download id; the temp file is deleted only if
-        /// starting fails.
+        /// Each call makes a new temp file and a new download id; the temp file is deleted here if
+        /// starting fails, and otherwise once the download completes or fails.
         /// </summary>
         private void ProcessSecurityCatalogActionInstallBegin( SecurityCatalogInfo info )
         {
@@ -256,6 +256,12 @@ namespace Elderen.Agent.FileInventory.Managers
                 
             // This will effectively cause a retry.
             _storage.DeleteSecurityCatalogDownloadId( info.Name );
+
+            DownloadInfo di = _downloadManager.GetDownload( downloadId );
+            if ( null != di && !string.IsNullOrEmpty( di.Target ) && File.Exists( di.Target ) )
+            {
+                File.Delete( di.Target );
+            }
         }
 
         /// <summary>
@@ -263,17 +269,17 @@ namespace Elderen.Agent.FileInventory.Managers
         /// </summary>
         private SecurityCatalogInfo GetCatalogInfoI( string name )
         {
-            // This keeps all the already in use catalog infos in memory so we wont have to ask the database
-            // about them later.
-            SecurityCatalogInfo info;
-            if ( !_securityCatalogInfos.TryGetValue( name, out info ) )
+            // This keeps the last known catalog infos in memory so they are still available if the database
+            // no longer has them; the database is asked first so updated infos are used.
+            SecurityCatalogInfo info = _storage.GetSecurityCatalogInfo( name );
+            if ( null != info )
             {
-                // Null is not cached, so a missing info is asked for again next time.
-                info = _storage.GetSecurityCatalogInfo( name );
-                if ( null != info )
-                {
-                    _securityCatalogInfos[ name ] = info;
-                }
+                _securityCatalogInfos[ name ] = info;
+            }
+            else
+            {
+                // The database no longer has it; the last known info, if any, is used.
+                _securityCatalogInfos.TryGetValue( name, out info );
             }
             return info;
         }
