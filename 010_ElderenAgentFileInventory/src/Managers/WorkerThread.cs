@@ -163,6 +163,8 @@ namespace Elderen.Agent.FileInventory.Managers
                 }
                 catch (Exception ex)
                 {
+                    // Stop may have returned before this thread ended and disposed the wait handles.
+                    if (_workerThread != Thread.CurrentThread) break;
                     Logger.Exception(ex, "Error in worker thread \"{0}\" loop.", EventName);
                 }
             }
