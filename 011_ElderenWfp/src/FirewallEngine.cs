@@ -135,10 +135,6 @@ namespace Elderen.Wfp
                 uint res = Win32Native.FwpmFilterAdd0(_engineHandle, ref wFilter, IntPtr.Zero, out result);
                 if (res != 0)
                 {
-                    if (res == 0x80320009)
-                    {
-                        return result;
-                    }
                     throw Marshal.GetExceptionForHR((int) res);
                 }
                 return result;
