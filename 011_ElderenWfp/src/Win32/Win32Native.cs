@@ -1591,6 +1591,7 @@ namespace Elderen.Wfp.Win32
             [In] UInt32 securityInfo,
             [In] IntPtr sidOwner,
             [In] IntPtr sidGroup,
+            [In] IntPtr dacl,
             [In] IntPtr sacl
         );
 
@@ -1666,6 +1667,7 @@ namespace Elderen.Wfp.Win32
             [In] UInt32 securityInfo,
             [In] IntPtr sidOwner,
             [In] IntPtr sidGroup,
+            [In] IntPtr dacl,
             [In] IntPtr sacl
         );
 
@@ -1802,13 +1804,13 @@ namespace Elderen.Wfp.Win32
         internal static extern UInt32 FwpmEngineSetOption0(
             [In] SafeEngineHandle engineHandle,
             [In] FWPM_ENGINE_OPTION option,
-            [In] FWP_VALUE0 newValue
+            [In] ref FWP_VALUE0 newValue
         );
 
         [DllImport("Fwpuclnt.dll", CharSet = CharSet.Auto, SetLastError = true)]
         internal static extern UInt32 FwpmSessionCreateEnumHandle0(
             [In] SafeEngineHandle engineHandle,
-            [In] FWPM_SESSION_ENUM_TEMPLATE0 enumTemplate,
+            [In] ref FWPM_SESSION_ENUM_TEMPLATE0 enumTemplate,
             out IntPtr enumHandle
         );
 
