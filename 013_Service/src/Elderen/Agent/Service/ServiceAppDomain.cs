@@ -93,6 +93,10 @@ namespace Elderen.Agent.Service
 					_onStartTask.ContinueWith((onStartTask) =>
 					{
 						Exception ex = onStartTask.Exception;
+						if (ex != null)
+						{
+							Logger.Exception(ex, "Service start failed");
+						}
 					});
 				}
 
@@ -216,9 +220,15 @@ namespace Elderen.Agent.Service
 		{
 			if (_onStartTask != null)
 			{
-				// Waits at most 5 s for a pending async start, so a stop issued during startup can
+				// Waits for a pending async start to finish, so a stop issued during startup can
 				// still find the runner.
-				_onStartTask.Wait(new TimeSpan(0, 0, 5));
+				try
+				{
+					_onStartTask.Wait();
+				}
+				catch (AggregateException)
+				{
+				}
 			}
 
 			try
