@@ -238,15 +238,20 @@ namespace Elderen.Agent.Automation
                         double secsToSleep = _random.NextDouble() * CalculatedRandomDelay;
                         Logger.Info($"Scheduled Task {ItemId} sleeping for {secsToSleep} seconds");
                         // The cast truncates to whole seconds before multiplying, so 222.9 s
-                        // sleeps for 222000 ms. This sleep does not watch the cancellation token.
-                        Thread.Sleep((int)secsToSleep * 1000);
+                        // sleeps for 222000 ms. This wait ends early if the cancellation token is cancelled.
+                        _runningToken.Token.WaitHandle.WaitOne((int)secsToSleep * 1000);
                     }
                     else
                     {
                         double secsToSleep = _random.NextDouble() * 60;
                         Logger.Info($"Scheduled Task {ItemId} does not have a random delay, sleeping for {secsToSleep} seconds");
-                        Thread.Sleep((int)secsToSleep * 1000);
+                        _runningToken.Token.WaitHandle.WaitOne((int)secsToSleep * 1000);
                     }
+                }
+
+                if (_runningToken.IsCancellationRequested)
+                {
+                    return;
                 }
 
                 var runspaceConfig = RunspaceConfiguration.Create();
