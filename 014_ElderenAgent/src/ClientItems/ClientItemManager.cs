@@ -768,7 +768,7 @@ namespace Elderen.Agent.ClientItems
                     var item = GetRawClientItem(itemId);
                     
                     //Element is in Cache (or perhaps a TransientCache)...if it can expose a COM interface...notify it that it was just touched
-                    if (item.InnerContract is IComClientItemContract)
+                    if (item?.InnerContract is IComClientItemContract)
                     {
                         if (Thread.CurrentThread.GetApartmentState() == ApartmentState.MTA)
                         {
@@ -828,7 +828,7 @@ namespace Elderen.Agent.ClientItems
                     var item = GetRawClientItem(itemId);
 
                     //Element is in Cache (or perhaps a TransientCache)...if it can expose a COM interface...notify it that it was just touched
-                    if (item.InnerContract is IComClientItemContract)
+                    if (item?.InnerContract is IComClientItemContract)
                     {
                         if (Thread.CurrentThread.GetApartmentState() == ApartmentState.MTA)
                         {
