@@ -52,9 +52,12 @@ namespace Elderen.Agent.Eventing
 			Element.Add(new XElement("params"));
 			Element.Add(new XElement("inventory", new XElement("resources")));
 
-			// Refs restart on attach, but _thisResource and the key maps are not cleared, so a
-			// second attach keeps pointing at the earlier elements.
+			// Refs, _thisResource and the key maps restart on attach, so a second attach points
+			// at the new elements.
 			_resourceRef = 1;
+			_thisResource = null;
+			_stringResourceMap.Clear();
+			_sidResourceMap.Clear();
 			GetThisResource();
 		}
 
@@ -175,8 +178,8 @@ namespace Elderen.Agent.Eventing
 
 
 		/// <summary>
-		/// The computer resource is created once, on first use, typed as Computer and tagged with
-		/// the agent id.
+		/// The computer resource is created on first use after each attach, typed as Computer and
+		/// tagged with the agent id.
 		/// </summary>
 		private ResourceInventory GetThisResource()
 		{
