@@ -1259,6 +1259,10 @@ namespace Elderen.Agent.Management
                     ipConfig.EndPoint = new IPEndPoint(IPAddress.Any, port);
                 }
                 ipConfig.Delete();
+                if (ipConfig.EndPoint.Port != port)
+                {
+                    ipConfig.EndPoint = new IPEndPoint(ipConfig.EndPoint.Address, port);
+                }
                 ipConfig.Create();
                 return;
             }
