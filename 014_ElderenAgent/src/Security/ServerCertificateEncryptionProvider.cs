@@ -61,6 +61,8 @@ namespace Elderen.Agent.Security
 
         public string EncryptSecure(string secret)
         {
+            if (secret == null)
+                return null;
             return Convert.ToBase64String(Encrypt(System.Text.Encoding.Unicode.GetBytes(secret)));
         }
 
