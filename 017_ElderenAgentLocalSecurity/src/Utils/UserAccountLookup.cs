@@ -38,7 +38,7 @@ namespace Elderen.Agent.LocalSecurity.Utils
                 string accountName = null;
                 // Only the account domain part of the SID is kept, so appending the RID below
                 // forms a machine-local SID.
-                var machineSid = ((SecurityIdentifier)new NTAccount(Environment.MachineName + @"\\")
+                var machineSid = ((SecurityIdentifier)new NTAccount(Environment.MachineName + @"\")
                     .Translate(typeof(SecurityIdentifier))) // S-1-5-21-<Authority>-<Authority>-<Authority>-<RID-1>
                     .AccountDomainSid
                     .Value;
