@@ -535,7 +535,6 @@ namespace SyraTec
                 }
                 var exitcode = RunProcessInBackground(Environment.SystemDirectory + "\\" + "msiexec.exe /x " + keyname + " ChildOfSyraTec=1");
                 _logger.LogInformation(string.Format("ProgramUtility: Exit code: {0} return from msiexec.exe /x {1}", exitcode, keyname));
-                return;
             }
             else
             {
