@@ -106,9 +106,15 @@ namespace Zendedex.Agent.Util
                         // A missing timestamp shows as the current local time.
                         var updated = reader.IsDBNull(7) ? DateTime.Now : reader.GetDateTime(7);
 
+                        // Items with no cached data are left out of the grid.
+                        if (string.IsNullOrEmpty(data))
+                        {
+                            continue;
+                        }
+
                         // Retrieve the XML document
                         var XMLDoc = new XmlDocument();
-                        // Empty or malformed XML throws here and ends the whole load. The name is
+                        // Malformed XML throws here and ends the whole load. The name is
                         // the first root child element whose local name is Name, whatever its
                         // namespace.
                         XMLDoc.LoadXml(data);
