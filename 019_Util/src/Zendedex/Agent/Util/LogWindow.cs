@@ -239,7 +239,15 @@ namespace Zendedex.Agent.Util
                     if (pidMatch.Success && pidMatch.Groups.Count > 0)
                     {
                         string followPid = pidMatch.Groups[0].Value;
-                        Regex rxParent = new Regex(string.Format("[Pp]rocess[\\w ]+?(\\d{0,5})[^(]+[^\\d]+$tracePid\\)", 3));
+                        for (int g = 1; g < pidMatch.Groups.Count; g++)
+                        {
+                            if (pidMatch.Groups[g].Success)
+                            {
+                                followPid = pidMatch.Groups[g].Value;
+                                break;
+                            }
+                        }
+                        Regex rxParent = new Regex(string.Format("[Pp]rocess[\\w ]+?(\\d{{0,5}})[^(]+[^\\d]+{0}\\)", followPid));
                         System.Collections.ArrayList childFoundList = new System.Collections.ArrayList();
                         //skip forwards in list to close in on the start time of the process of interest
                         foreach (DataGridViewRow dataRow in dataGrid.Rows)
@@ -251,17 +259,17 @@ namespace Zendedex.Agent.Util
                             if (message.Contains("(PID " + followPid + ")") || message.Contains("(Parent = " + followPid + ")"))
                             {
                                 drv["Metadata"] = (metadata | ENUM_ProcessFollowed);
-                                return;
+                                continue;
                             }
                             MatchCollection matches = rxParent.Matches(message);
                             if (matches.Count > 0 && matches[0].Success)
                             {
-                                string parentPid = matches[0].Groups[0].Value;
+                                string parentPid = matches[0].Groups[1].Value;
                                 if (!parentPid.Equals(followPid) && !childFoundList.Contains(parentPid))
                                 {
                                     childFoundList.Add(followPid);
                                     drv["Metadata"] = (metadata | ENUM_ParentFollowed);
-                                    return;
+                                    continue;
                                 }
                             }
                         }
@@ -732,6 +740,7 @@ namespace Zendedex.Agent.Util
                             }
                             ServiceController service = new ServiceController("ElderenACSvc");
                             service.Stop();
+                            service.WaitForStatus(ServiceControllerStatus.Stopped);
                             Thread.Sleep(4000);
                             service.Start();
                         }
@@ -763,6 +772,10 @@ namespace Zendedex.Agent.Util
             this.dataGrid.Refresh();
             lastEventId = 0;
             GetLogs();
+            if (isLocal && autoUpdateToolStripMenuItem.Checked)
+            {
+                refreshTimer.Start();
+            }
         }
 
         private void localZendedexLogToolStripMenuItem_Click(object sender, EventArgs e)
@@ -1225,6 +1238,10 @@ namespace Zendedex.Agent.Util
                             {
                                 Guid itemId = reader.GetGuid(0);
                                 string xmlDetails = reader.IsDBNull(6) ? "" : reader.GetString(6);
+                                if (string.IsNullOrEmpty(xmlDetails))
+                                {
+                                    continue;
+                                }
                                 XmlDocument xmlDoc = new XmlDocument();
                                 xmlDoc.LoadXml(xmlDetails);
                                 string name = xmlDoc.SelectSingleNode("/*/*[local-name() = 'Name']").InnerText;
