@@ -1,8 +1,8 @@
 /*
  * Stand-in for the Windows Filtering Platform's user-mode client, Fwpuclnt.dll (not the real thing):
- * only the 13 functions that 011 Elderen.Wfp calls. The engine keeps the providers, sublayers and
+ * only the 13 functions that Elderen.Wfp calls. The engine keeps the providers, sublayers and
  * filters it is given in this process's memory, for every session of the process alike; nothing
- * filters packets and nothing outlives the process. Structures are laid out as 011's Win32Native
+ * filters packets and nothing outlives the process. Structures are laid out as Elderen.Wfp's Win32Native
  * reads them on 64-bit Linux (strings UTF-16). Built into libFwpuclnt.so, which Mono loads for
  * "Fwpuclnt.dll".
  */

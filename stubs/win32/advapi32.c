@@ -1,5 +1,5 @@
 /*
- * Stand-in for the Windows advapi32.dll registry functions that 018 Helper.cs calls (not the real
+ * Stand-in for the Windows advapi32.dll registry functions that SyraTec's Helper.cs calls (not the real
  * thing): a key is a folder of Mono's emulated registry (HKLM under /etc/mono/registry/LocalMachine,
  * HKCU under ~/.mono/registry/CurrentUser, one folder a key, named in lower case), and its last
  * write time is that folder's modification time. Built into libadvapi32.so, which Mono loads for

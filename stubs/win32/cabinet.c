@@ -1,5 +1,5 @@
 /*
- * Stand-in for the Windows cabinet.dll (FCI/FDI) functions that 001 CabSdk declares (not the real thing):
+ * Stand-in for the Windows cabinet.dll (FCI/FDI) functions that Elderen's CabSdk declares (not the real thing):
  * it writes and reads Microsoft cabinet files of one cabinet and one folder, stored (type NONE) or MSZIP
  * ("CK" and a raw deflate stream per data block of up to 32 KB, the block before as preset dictionary),
  * with zlib doing the deflate and inflate. Every file, memory and progress step goes through the caller's
@@ -10,7 +10,7 @@
 #include <string.h>
 #include <zlib.h>
 
-/* The Windows layouts, as 001 CabError, FciCurrentCab, FdiCabinetInfo and FdiNotification declare them. */
+/* The Windows layouts, as Elderen's CabError, FciCurrentCab, FdiCabinetInfo and FdiNotification declare them. */
 typedef struct { int32_t erfOper, erfType, fError; } ERF;
 
 typedef struct {

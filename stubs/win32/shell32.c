@@ -1,5 +1,5 @@
 /*
- * Stand-in for the Windows shell32.dll function that 018 Helper.cs calls (not the real thing):
+ * Stand-in for the Windows shell32.dll function that SyraTec's Helper.cs calls (not the real thing):
  * there are no Windows icon resources here, so no icon is ever extracted. Built into
  * libshell32.so, which Mono loads for "shell32.dll".
  */

@@ -1,6 +1,6 @@
 /*
- * Stand-in for the Windows wintrust.dll catalog administration functions that 001 WinTrustApi2.cs
- * (the Authenticode hash algorithms) and 010 CryptCATApi.cs (the security-catalog manager) call
+ * Stand-in for the Windows wintrust.dll catalog administration functions that Elderen's WinTrustApi2.cs
+ * (the Authenticode hash algorithms) and Elderen.Agent.FileInventory's CryptCATApi.cs (the security-catalog manager) call
  * (not the real thing). Built into libwintrust.so, which Mono loads for "wintrust.dll".
  * - The file hash reads the file through the descriptor that Mono hands in for a SafeFileHandle,
  *   without moving its position. A PE file gets its Authenticode digest: every byte in order but its

@@ -1,5 +1,5 @@
 // Stand-in for the Windows API Code Pack Shell's ShellObject (not the real thing): an item of the
-// Windows shell namespace; only the members 018 AppStore.cs reads.
+// Windows shell namespace; only the members SyraTec's AppStore.cs reads.
 
 namespace Microsoft.WindowsAPICodePack.Shell
 {

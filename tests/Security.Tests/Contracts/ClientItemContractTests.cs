@@ -15,7 +15,7 @@ using Zendedex.Data.Contracts.Agent;
 
 namespace Security.Tests.Contracts
 {
-	/// <summary>Client items carry the data contracts of 002, 003, 004, 006 and 008.</summary>
+	/// <summary>Client items carry the data contracts of the Elderen.Data.Contracts assemblies.</summary>
 	public class ClientItemContractTests
 	{
 		/// <summary>The item travels as a ClientItem and its InnerContract is read back by its XML root.</summary>

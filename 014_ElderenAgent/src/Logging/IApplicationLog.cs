@@ -1,9 +1,0 @@
-namespace Elderen.Agent.Logging
-{
-    /// <summary>
-    /// The agent's older name for the application log; it is 001's Zendedex.Logging.IApplicationLog.
-    /// </summary>
-    public interface IApplicationLog : Zendedex.Logging.IApplicationLog
-    {
-    }
-}
