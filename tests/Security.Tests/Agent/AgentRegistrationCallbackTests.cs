@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Security.Tests.Agent
 {
-	/// <summary>J03: what the management server calls back (IAgentRegistrationCallback).</summary>
+	/// <summary>What the management server calls back (IAgentRegistrationCallback).</summary>
 	public class AgentRegistrationCallbackTests
 	{
 		private sealed class RecordingClientItems : TestClientItemsManager

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Security.Tests.Agent
 {
-	/// <summary>J01/J03: the agent host run as Elderen.Agent.Service drives it (OnStart, OnStop).</summary>
+	/// <summary>The agent host run as Elderen.Agent.Service drives it (OnStart, OnStop).</summary>
 	public class AgentServiceTests
 	{
 		public sealed class TestAgent : ElderenAgentBase

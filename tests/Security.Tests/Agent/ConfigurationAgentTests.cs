@@ -14,7 +14,7 @@ using Zendedex.Data.Contracts.Agent.Configuration.Windows;
 
 namespace Security.Tests.Agent
 {
-	/// <summary>J14: the configuration agent applies the agent-configuration policy the controller serves.</summary>
+	/// <summary>The configuration agent applies the agent-configuration policy the controller serves.</summary>
 	public class ConfigurationAgentTests
 	{
 		private sealed class PolicyItem : ClientItem

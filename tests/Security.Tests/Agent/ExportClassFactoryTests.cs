@@ -9,7 +9,7 @@ using Zendedex.Attributes;
 
 namespace Security.Tests.Agent
 {
-	/// <summary>J29/J30: the COM class objects the service registers for the ComVisible classes.</summary>
+	/// <summary>The COM class objects the service registers for the ComVisible classes.</summary>
 	public class ExportClassFactoryTests
 	{
 		[ComVisible(true)]

@@ -17,7 +17,7 @@ using Zendedex.Data.Contracts.Agent.Configuration.Windows;
 
 namespace Security.Tests.Agent
 {
-	/// <summary>J03/J05/J07/J14: the agent service serves ILocalControl, and its agents start from the cached policies.</summary>
+	/// <summary>The agent service serves ILocalControl, and its agents start from the cached policies.</summary>
 	public class LocalControlTests
 	{
 		private const string KnownServersKey = @"SOFTWARE\Elderen\Agent\KnownServers";

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Security.Tests.AgentUtil
 {
-	/// <summary>J05: AgentUtil.exe's command dispatch over the agent host's client-item cache.</summary>
+	/// <summary>AgentUtil.exe's command dispatch over the agent host's client-item cache.</summary>
 	public class AgentUtilTests
 	{
 		private const string BaseUrl = "https://agentutil.example.test/ams/";
@@ -19,7 +19,7 @@ namespace Security.Tests.AgentUtil
 			// AgentUtil reads the default cache: the one named by the platform the agent is attached to.
 			using (var cache = TestClientItemCache.Attached(BaseUrl))
 			{
-				var policy = new ClientItem(Guid.NewGuid(), ClientItemTypes.AgentPolicyId, Guid.Empty, Guid.Empty, "<Policy xmlns=\"urn:j05\" />", "hash-J05");
+				var policy = new ClientItem(Guid.NewGuid(), ClientItemTypes.AgentPolicyId, Guid.Empty, Guid.Empty, "<Policy xmlns=\"urn:test\" />", "hash-Test");
 				Assert.True(cache.Manager.ClientDb.SetClientItems(new[] { policy }, true));
 
 				var output = RunAgentUtil("clientitemsummary");

@@ -14,7 +14,7 @@ using Zendedex.Agent.Util;
 
 namespace Security.Tests.AgentUtility
 {
-	/// <summary>J07: the Agent Utility's listing of the client-item cache.</summary>
+	/// <summary>The Agent Utility's listing of the client-item cache.</summary>
 	public class ClientItemCacheDataProviderTests
 	{
 		private static readonly Guid AgentCommandsCategoryId = new Guid("B78345F7-E743-404B-AB73-C25B8D410FEE");
@@ -22,10 +22,10 @@ namespace Security.Tests.AgentUtility
 		[Fact]
 		public void ListsCachedItemsByCategoryAndOnlyTheApplicablePolicies()
 		{
-			using (var cache = new TestClientItemCache("j07-test-" + Guid.NewGuid().ToString("N")))
+			using (var cache = new TestClientItemCache("test-" + Guid.NewGuid().ToString("N")))
 			{
-				var command = new ClientItem(Guid.NewGuid(), AgentCommandsCategoryId, Guid.Empty, Guid.Empty, "<Command xmlns=\"urn:j07\"><Name>J07 Command</Name></Command>", "hash-1");
-				var policy = new ClientItem(Guid.NewGuid(), UtilConstants.AgentPoliciesCategoryId, Guid.Empty, Guid.Empty, "<Policy xmlns=\"urn:j07\"><Name>J07 Policy</Name></Policy>", "hash-2");
+				var command = new ClientItem(Guid.NewGuid(), AgentCommandsCategoryId, Guid.Empty, Guid.Empty, "<Command xmlns=\"urn:test\"><Name>Test Command</Name></Command>", "hash-1");
+				var policy = new ClientItem(Guid.NewGuid(), UtilConstants.AgentPoliciesCategoryId, Guid.Empty, Guid.Empty, "<Policy xmlns=\"urn:test\"><Name>Test Policy</Name></Policy>", "hash-2");
 				Assert.True(cache.Manager.ClientDb.SetClientItems(new[] { command, policy }, true));
 
 				// The agent service applies no policy, so the cached policy is left out.
@@ -34,7 +34,7 @@ namespace Security.Tests.AgentUtility
 
 				var row = Assert.Single(rows);
 				Assert.Equal("Agent Commands", row[ClientItemCacheDataProvider.GridColumnType]);
-				Assert.Equal("J07 Command", row[ClientItemCacheDataProvider.GridColumnName]);
+				Assert.Equal("Test Command", row[ClientItemCacheDataProvider.GridColumnName]);
 				Assert.Equal(ClientItemCacheDataProvider.UpdateRequiredFalse, row[ClientItemCacheDataProvider.GridColumnUpdateRequired]);
 				Assert.Equal(command.ItemId, row[ClientItemCacheDataProvider.GridColumnItemId]);
 			}

@@ -12,7 +12,7 @@ using Zendedex.Security.Cryptography.Algorithms;
 
 namespace Security.Tests.ApplicationControl
 {
-	/// <summary>J16: ACS events stored in the SQLite event database and sent in claimed batches.</summary>
+	/// <summary>ACS events stored in the SQLite event database and sent in claimed batches.</summary>
 	public class AcsEventDatabaseTests : IDisposable
 	{
 		private readonly string _folder = Path.Combine(Path.GetTempPath(), "i1-acs-" + Guid.NewGuid().ToString("N"));

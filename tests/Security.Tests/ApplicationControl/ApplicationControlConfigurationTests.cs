@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Security.Tests.ApplicationControl
 {
-	/// <summary>J09: the ACS configuration provider built from the config policies in the client-item cache.</summary>
+	/// <summary>The ACS configuration provider built from the config policies in the client-item cache.</summary>
 	public class ApplicationControlConfigurationTests
 	{
 		private const string PoliciesKey = @"SOFTWARE\Policies\Elderen\AMS\Policies";

@@ -16,12 +16,12 @@ using RaisingClientItems = Security.Tests.Agent.ConfigurationAgentTests.ClientIt
 
 namespace Security.Tests.ApplicationControl
 {
-	/// <summary>J09: the application-control agent turns the network-filter policies it is given into WFP filters, and runs its configurators on its config policy.</summary>
+	/// <summary>The application-control agent turns the network-filter policies it is given into WFP filters, and runs its configurators on its config policy.</summary>
 	public class NetworkFilterTests
 	{
 		private static int ElderenFilters()
 		{
-			var engine = FirewallEngine.Open("J09 test", SessionFlags.None);
+			var engine = FirewallEngine.Open("Test", SessionFlags.None);
 			return engine.EnumFilters(ApplicationControlAgent.ElderenProvider, Layers.AleAuthConnectV4).Count()
 				+ engine.EnumFilters(ApplicationControlAgent.ElderenProvider, Layers.AleAuthConnectV6).Count();
 		}
@@ -55,7 +55,7 @@ namespace Security.Tests.ApplicationControl
 		[Fact]
 		public void ADenyPolicyLeavesOneFilterPerAddressFamilyAndNoPolicyLeavesNone()
 		{
-			var deny = new NetworkFilterPolicyContract { ItemId = Guid.NewGuid(), Name = "J09 deny", ApplicationClassification = "2", IsDeny = true, IpV4 = true, IpV6 = true };
+			var deny = new NetworkFilterPolicyContract { ItemId = Guid.NewGuid(), Name = "Test deny", ApplicationClassification = "2", IsDeny = true, IpV4 = true, IpV6 = true };
 			RunAgentWith(ClientItemSubTypes.Policy.ApplicationControlNetworkFilterId, deny, () => ElderenFilters() == 2);
 			RunAgentWith(Guid.NewGuid(), new NetworkFilterPolicyContract(), () => ElderenFilters() == 0);
 		}

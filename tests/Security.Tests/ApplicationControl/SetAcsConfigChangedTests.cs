@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Security.Tests.ApplicationControl
 {
-	/// <summary>J17: Set-AcsConfigChanged signals the service's named refresh event.</summary>
+	/// <summary>Set-AcsConfigChanged signals the service's named refresh event.</summary>
 	public class SetAcsConfigChangedTests
 	{
 		[Fact]

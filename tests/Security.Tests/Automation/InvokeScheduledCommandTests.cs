@@ -18,7 +18,7 @@ using Xunit;
 
 namespace Security.Tests.Automation
 {
-	/// <summary>J22/J04: Invoke-ScheduledCommand runs the command a scheduled client item names.</summary>
+	/// <summary>Invoke-ScheduledCommand runs the command a scheduled client item names.</summary>
 	public class InvokeScheduledCommandTests
 	{
 		[Fact]

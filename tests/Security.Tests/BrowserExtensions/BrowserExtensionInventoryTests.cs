@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Security.Tests.BrowserExtensions
 {
-	/// <summary>J18: browser extensions of the users' Chrome, Edge and Firefox profiles, as Invoke-BrowserExtensionInventory gathers them.</summary>
+	/// <summary>Browser extensions of the users' Chrome, Edge and Firefox profiles, as Invoke-BrowserExtensionInventory gathers them.</summary>
 	public class BrowserExtensionInventoryTests : IDisposable
 	{
 		private const string ProfileListKey = @"SOFTWARE\Microsoft\Windows NT\CurrentVersion\ProfileList";
@@ -17,7 +17,7 @@ namespace Security.Tests.BrowserExtensions
 		private const string Sid = "S-1-5-21-1018-1018-1018-1018";
 		private static readonly string[] Browsers = { "chrome.exe", "msedge.exe", "firefox.exe" };
 
-		private readonly string _profile = Path.Combine(Path.GetTempPath(), "J18-" + Guid.NewGuid().ToString("N"), "j18user");
+		private readonly string _profile = Path.Combine(Path.GetTempPath(), "Test-" + Guid.NewGuid().ToString("N"), "testuser");
 		private readonly List<string> _addedKeys = new List<string>();
 
 		private string Chrome => Path.Combine(_profile, @"AppData\Local\Google\Chrome\User Data", "Default");
@@ -45,7 +45,7 @@ namespace Security.Tests.BrowserExtensions
 				"{'id':'builtin@moz','type':'extension','version':'1','active':true,'location':'app-builtin-addons'}]}");
 			AddKey(ProfileListKey + @"\" + Sid, _profile);
 			// System accounts are never scanned, whatever their profile holds.
-			AddKey(ProfileListKey + @"\S-1-5-18-J18", _profile);
+			AddKey(ProfileListKey + @"\S-1-5-18-Test", _profile);
 			foreach (string browser in Browsers.Where(b => Registry.LocalMachine.OpenSubKey(AppPathsKey + @"\" + b) == null))
 				AddKey(AppPathsKey + @"\" + browser, null);
 
@@ -56,9 +56,9 @@ namespace Security.Tests.BrowserExtensions
 			Assert.Equal(new[] { Sid }, profiles.Select(p => p.Sid), StringComparer.OrdinalIgnoreCase);
 			Assert.Equal(new[]
 			{
-				"Chrome|Default|store|Store Tool|1.0|True|WebStore|" + Sid + "|j18user",
-				"Edge|Default|edgeext|Edge Tool|2.1|False|Sideloaded|" + Sid + "|j18user",
-				"Firefox|ab12.default|tool@amo|Fox Tool|3.0|True|AMO|" + Sid + "|j18user",
+				"Chrome|Default|store|Store Tool|1.0|True|WebStore|" + Sid + "|testuser",
+				"Edge|Default|edgeext|Edge Tool|2.1|False|Sideloaded|" + Sid + "|testuser",
+				"Firefox|ab12.default|tool@amo|Fox Tool|3.0|True|AMO|" + Sid + "|testuser",
 			}, found);
 		}
 
@@ -72,12 +72,12 @@ namespace Security.Tests.BrowserExtensions
 			Write(Path.Combine(Chrome, "Extensions", "side", "1.0_0", "manifest.json"), "{'name':'__MSG_missing__','version':'1.0'}");
 			Write(Path.Combine(Chrome, "Secure Preferences"), "{'extensions':{'settings':{'store':{'location':1,'from_webstore':true,'disable_reasons':2},'builtin':{'location':5}}}}");
 
-			var found = new ChromeScanner().ScanExtensions(new UserProfile(Sid, "j18user", _profile)).Select(Describe).OrderBy(d => d);
+			var found = new ChromeScanner().ScanExtensions(new UserProfile(Sid, "testuser", _profile)).Select(Describe).OrderBy(d => d);
 
 			Assert.Equal(new[]
 			{
-				"Chrome|Default|side|__MSG_missing__|1.0|True|Unknown|" + Sid + "|j18user",
-				"Chrome|Default|store|Store Tool 10|10.0|False|WebStore|" + Sid + "|j18user",
+				"Chrome|Default|side|__MSG_missing__|1.0|True|Unknown|" + Sid + "|testuser",
+				"Chrome|Default|store|Store Tool 10|10.0|False|WebStore|" + Sid + "|testuser",
 			}, found);
 		}
 

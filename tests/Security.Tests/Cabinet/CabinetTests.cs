@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Security.Tests.Cabinet
 {
-	/// <summary>J33: cabinet packing and extraction through CabSdk (the cabinet.dll stand-in here).</summary>
+	/// <summary>Cabinet packing and extraction through CabSdk (the cabinet.dll stand-in here).</summary>
 	public class CabinetTests : IDisposable
 	{
 		private readonly string _folder = Path.Combine(Path.GetTempPath(), "cabtest-" + Guid.NewGuid().ToString("N"));

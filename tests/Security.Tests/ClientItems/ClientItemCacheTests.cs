@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Security.Tests.ClientItems
 {
-	/// <summary>J29: the client-item cache (ClientItemManager over the SQLite ClientItemDatabase).</summary>
+	/// <summary>The client-item cache (ClientItemManager over the SQLite ClientItemDatabase).</summary>
 	public class ClientItemCacheTests : IDisposable
 	{
 		private static readonly Guid TypeId = Guid.NewGuid();

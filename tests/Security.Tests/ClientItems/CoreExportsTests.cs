@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Security.Tests.ClientItems
 {
-	/// <summary>J34: the crypto services of CoreExportsProvider as the agent's container serves them.</summary>
+	/// <summary>The crypto services of CoreExportsProvider as the agent's container serves them.</summary>
 	public class CoreExportsTests
 	{
 		[Fact]

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Security.Tests.Contracts
 {
-	/// <summary>J11: the ADMX group-policy model read from its XML form.</summary>
+	/// <summary>The ADMX group-policy model read from its XML form.</summary>
 	public class PolicyDefinitionsTests
 	{
 		private const string Admx = @"<policyDefinitions xmlns='http://schemas.microsoft.com/GroupPolicy/2006/07/PolicyDefinitions'>

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Security.Tests.Cryptography
 {
-	/// <summary>J34: hash and encryption algorithms as the factories hand them out.</summary>
+	/// <summary>Hash and encryption algorithms as the factories hand them out.</summary>
 	public class AlgorithmFactoryTests
 	{
 		[Fact]

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Security.Tests.Cryptography
 {
-	/// <summary>J34: the offline approval code, valid in its five-minute time window only.</summary>
+	/// <summary>The offline approval code, valid in its five-minute time window only.</summary>
 	public class SecureHashTests
 	{
 		[Fact]

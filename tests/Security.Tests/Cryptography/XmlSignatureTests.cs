@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Security.Tests.Cryptography
 {
-	/// <summary>J34: an enveloped XML-DSig signature made and checked through the verifier.</summary>
+	/// <summary>An enveloped XML-DSig signature made and checked through the verifier.</summary>
 	public class XmlSignatureTests
 	{
 		// A self-signed RSA-1024 test certificate (CN=Test Signer) with its key, as PKCS#12 with password "p".

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Security.Tests.Data
 {
-	/// <summary>J38: a DataSet written as XML with its schema and read back.</summary>
+	/// <summary>A DataSet written as XML with its schema and read back.</summary>
 	public class DataSetXmlTests
 	{
 		[Fact]

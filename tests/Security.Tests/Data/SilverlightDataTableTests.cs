@@ -3,7 +3,7 @@ using Zendedex.Silverlight.Data;
 
 namespace Security.Tests.Data
 {
-	/// <summary>J38: the Silverlight DataTable and its copy.</summary>
+	/// <summary>The Silverlight DataTable and its copy.</summary>
 	public class SilverlightDataTableTests
 	{
 		[Fact]

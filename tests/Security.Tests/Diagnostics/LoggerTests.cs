@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Security.Tests.Diagnostics
 {
-	/// <summary>J37: the static Logger writes LogEntry objects through the ILogger set as its writer.</summary>
+	/// <summary>The static Logger writes LogEntry objects through the ILogger set as its writer.</summary>
 	public class LoggerTests
 	{
 		private sealed class CapturingLogger : ILogger

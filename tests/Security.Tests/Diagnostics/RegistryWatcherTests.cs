@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Security.Tests.Diagnostics
 {
-	/// <summary>J01: the service host recycles its agents when RegistryWatcher reports a change of the Agents key.</summary>
+	/// <summary>The service host recycles its agents when RegistryWatcher reports a change of the Agents key.</summary>
 	public class RegistryWatcherTests
 	{
 		private const string SubKey = @"Software\SecurityTests\RegistryWatcher";

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Security.Tests.Elderen
 {
-	/// <summary>J34: the shared-secret transport encryption.</summary>
+	/// <summary>The shared-secret transport encryption.</summary>
 	public class TransportTests
 	{
 		[Fact]

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Security.Tests.FileInventory
 {
-	/// <summary>J12: the security catalog manager's install and uninstall actions over its registry storage.</summary>
+	/// <summary>The security catalog manager's install and uninstall actions over its registry storage.</summary>
 	public class SecurityCatalogManagerTests : IDisposable
 	{
 		private const string Root = @"SOFTWARE\Elderen\Agent\FileInventory\";

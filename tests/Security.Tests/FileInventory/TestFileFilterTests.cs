@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Security.Tests.FileInventory
 {
-	/// <summary>J20: Test-FileFilter hands a cached filter item to the native filter.</summary>
+	/// <summary>Test-FileFilter hands a cached filter item to the native filter.</summary>
 	public class TestFileFilterTests
 	{
 		private const string BaseUrl = "https://filefilter.example.test/ams/";
@@ -21,7 +21,7 @@ namespace Security.Tests.FileInventory
 			using (var cache = TestClientItemCache.Attached(BaseUrl))
 			{
 				var filter = new FileHashFilterContract { ItemId = Guid.NewGuid() };
-				Assert.True(cache.Manager.ClientDb.SetClientItems(new[] { new ClientItem(filter.ItemId, Guid.Empty, Guid.Empty, Guid.Empty, filter.DataContractSerialize(), "hash-J20") }, true));
+				Assert.True(cache.Manager.ClientDb.SetClientItems(new[] { new ClientItem(filter.ItemId, Guid.Empty, Guid.Empty, Guid.Empty, filter.DataContractSerialize(), "hash-Test") }, true));
 				_ = typeof(TestFileFilter);
 
 				// The native client item is created on an MTA thread (as ClientItemManager requires), through COM,

@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Security.Tests.GroupPolicy
 {
-	/// <summary>J11: group-policy settings evaluated against the (emulated) HKLM registry into set/delete actions.</summary>
+	/// <summary>Group-policy settings evaluated against the (emulated) HKLM registry into set/delete actions.</summary>
 	public class GroupPolicyEvaluationTests : IDisposable
 	{
 		private const string TestKey = @"SOFTWARE\SecurityTests\GroupPolicy";

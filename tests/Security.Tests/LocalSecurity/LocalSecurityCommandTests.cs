@@ -15,7 +15,7 @@ using Xunit;
 
 namespace Security.Tests.LocalSecurity
 {
-	/// <summary>J25: Set-RandomizedPassword's handler; J26: Invoke-LssProvisioning's arguments.</summary>
+	/// <summary>Set-RandomizedPassword's handler; Invoke-LssProvisioning's arguments.</summary>
 	public class LocalSecurityCommandTests
 	{
 		[Fact]

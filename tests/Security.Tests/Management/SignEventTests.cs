@@ -16,7 +16,7 @@ using Zendedex.Security.Cryptography.Algorithms.Signatures;
 
 namespace Security.Tests.Management
 {
-	/// <summary>J31: an event is signed with the agent certificate before it is queued for the server.</summary>
+	/// <summary>An event is signed with the agent certificate before it is queued for the server.</summary>
 	public class SignEventTests
 	{
 		[Fact]

@@ -9,7 +9,7 @@ using Zendedex.Resolution;
 
 namespace Security.Tests.Resolution
 {
-	/// <summary>J37: service location over Unity and over a Microsoft.Extensions service provider.</summary>
+	/// <summary>Service location over Unity and over a Microsoft.Extensions service provider.</summary>
 	public class ServiceLocationTests
 	{
 		public interface IGreeter { string Greet(); }

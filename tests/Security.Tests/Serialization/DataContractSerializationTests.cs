@@ -39,7 +39,7 @@ namespace Security.Tests.Serialization
 	{
 	}
 
-	/// <summary>J35: data-contract serialization with dynamic known types.</summary>
+	/// <summary>Data-contract serialization with dynamic known types.</summary>
 	public class DataContractSerializationTests
 	{
 		private static DataContractSerializerImpl CreateSerializer()

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Security.Tests.SyraTec
 {
-	/// <summary>J06: the Remove Programs Utility lists the programs of the registry's Uninstall key (under Xvfb).</summary>
+	/// <summary>The Remove Programs Utility lists the programs of the registry's Uninstall key (under Xvfb).</summary>
 	public class AddRemoveTests
 	{
 		private const string UninstallKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall";
@@ -18,15 +18,15 @@ namespace Security.Tests.SyraTec
 		[Fact]
 		public void ListsProgramsWithANameAndNotSystemComponents()
 		{
-			string[] added = { "J06Dated", "J06Undated", "J06System", "J06Nameless" };
+			string[] added = { "TestDated", "TestUndated", "TestSystem", "TestNameless" };
 			try
 			{
-				AddProgram("J06Dated", ("DisplayName", "J06 Dated Tool"), ("DisplayVersion", "1.2.3"), ("Publisher", "J06 Publisher"), ("InstallDate", "20240131"));
-				AddProgram("J06Undated", ("DisplayName", "J06 Undated Tool"));
-				AddProgram("J06System", ("DisplayName", "J06 System Part"), ("SystemComponent", 1));
-				AddProgram("J06Nameless", ("DisplayVersion", "9.9"));
+				AddProgram("TestDated", ("DisplayName", "Test Dated Tool"), ("DisplayVersion", "1.2.3"), ("Publisher", "Test Publisher"), ("InstallDate", "20240131"));
+				AddProgram("TestUndated", ("DisplayName", "Test Undated Tool"));
+				AddProgram("TestSystem", ("DisplayName", "Test System Part"), ("SystemComponent", 1));
+				AddProgram("TestNameless", ("DisplayVersion", "9.9"));
 				// Without InstallDate, the date is the key's last write time: Mono's key folder's modification time.
-				DateTime undatedWritten = Directory.GetLastWriteTimeUtc("/etc/mono/registry/LocalMachine/" + (UninstallKey + @"\J06Undated").ToLowerInvariant().Replace('\\', '/'));
+				DateTime undatedWritten = Directory.GetLastWriteTimeUtc("/etc/mono/registry/LocalMachine/" + (UninstallKey + @"\TestUndated").ToLowerInvariant().Replace('\\', '/'));
 
 				Helper.Logger = NullLogger.Instance;
 				using var form = new AddRemove(NullLogger.Instance);
@@ -34,9 +34,9 @@ namespace Security.Tests.SyraTec
 				var listView = (ListView)typeof(AddRemove).GetField("listView1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
 				var rows = listView.Items.Cast<ListViewItem>().Select(i => string.Join("|", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text))).ToList();
 
-				Assert.Contains($"J06 Dated Tool|J06 Publisher|{new DateTime(2024, 1, 31)}||1.2.3", rows);
-				Assert.Contains($"J06 Undated Tool||{undatedWritten}||", rows);
-				Assert.DoesNotContain(rows, r => r.StartsWith("J06 System") || r.Contains("9.9"));
+				Assert.Contains($"Test Dated Tool|Test Publisher|{new DateTime(2024, 1, 31)}||1.2.3", rows);
+				Assert.Contains($"Test Undated Tool||{undatedWritten}||", rows);
+				Assert.DoesNotContain(rows, r => r.StartsWith("Test System") || r.Contains("9.9"));
 			}
 			finally
 			{

@@ -6,7 +6,7 @@ using Xunit;
 namespace Security.Tests.TaskScheduler
 {
 	/// <summary>
-	/// J32: the Windows task a scheduled command is registered as. (The package's TaskService cannot
+	/// The Windows task a scheduled command is registered as. (The package's TaskService cannot
 	/// be created without the Windows Task Scheduler, so triggers are not converted here.)
 	/// </summary>
 	public class TaskExtensionsTests

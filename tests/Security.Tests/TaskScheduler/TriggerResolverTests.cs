@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Security.Tests.TaskScheduler
 {
-	/// <summary>J32: the next run of the calendar triggers, as the trigger resolvers compute it.</summary>
+	/// <summary>The next run of the calendar triggers, as the trigger resolvers compute it.</summary>
 	public class TriggerResolverTests
 	{
 		// A Monday far enough ahead that "now" never moves the result.

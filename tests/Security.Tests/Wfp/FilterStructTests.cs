@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Security.Tests.Wfp
 {
-	/// <summary>J10: filters as the application-control agent builds them, turned into the engine's FWPM_FILTER0.</summary>
+	/// <summary>Filters as the application-control agent builds them, turned into the engine's FWPM_FILTER0.</summary>
 	public class FilterStructTests
 	{
 		[Fact]

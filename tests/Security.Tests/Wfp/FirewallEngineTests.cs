@@ -7,19 +7,19 @@ using Xunit;
 
 namespace Security.Tests.Wfp
 {
-	/// <summary>J10: the firewall engine keeps the filters of a committed transaction until they are removed.</summary>
+	/// <summary>The firewall engine keeps the filters of a committed transaction until they are removed.</summary>
 	public class FirewallEngineTests
 	{
 		[Fact]
 		public void AFilterAddedInATransactionIsEnumeratedByProviderAndLayerUntilRemoved()
 		{
-			var engine = FirewallEngine.Open("J10 session", SessionFlags.None);
+			var engine = FirewallEngine.Open("Test session", SessionFlags.None);
 			Guid provider = Guid.NewGuid(), sublayer = Guid.NewGuid();
 			var filter = new BlockFilter
 			{
 				FilterKey = Guid.NewGuid(),
 				Name = "Block TCP",
-				Description = "J10",
+				Description = "Test",
 				ProviderKey = provider,
 				LayerKey = Layers.AleAuthConnectV4,
 				SublayerKey = sublayer,
@@ -28,20 +28,20 @@ namespace Security.Tests.Wfp
 			ulong id;
 			using (var transaction = engine.BeginTransaction())
 			{
-				Assert.True(engine.AddProvider(provider, "J10 Company", "J10 provider", "J10Service"));
-				Assert.True(engine.AddSublayer(provider, sublayer, "J10 sublayer"));
+				Assert.True(engine.AddProvider(provider, "Test Company", "Test provider", "TestService"));
+				Assert.True(engine.AddSublayer(provider, sublayer, "Test sublayer"));
 				id = engine.AddFilter(filter);
 				transaction.Commit();
 			}
 			// Dispose without Commit aborts: neither the filter nor a second add of the provider stays.
 			using (engine.BeginTransaction())
 			{
-				Assert.False(engine.AddProvider(provider, "J10 Company", "J10 provider", "J10Service"));
+				Assert.False(engine.AddProvider(provider, "Test Company", "Test provider", "TestService"));
 				engine.AddFilter(new PermitFilter { ProviderKey = provider, LayerKey = Layers.AleAuthConnectV4, SublayerKey = sublayer });
 			}
 
 			var read = Assert.IsType<BlockFilter>(Assert.Single(engine.EnumFilters(provider, Layers.AleAuthConnectV4)));
-			Assert.Equal((filter.FilterKey, id, "Block TCP", "J10"), (read.FilterKey, read.FilterId.Value, read.Name, read.Description));
+			Assert.Equal((filter.FilterKey, id, "Block TCP", "Test"), (read.FilterKey, read.FilterId.Value, read.Name, read.Description));
 			Assert.Equal((provider, Layers.AleAuthConnectV4, sublayer), (read.ProviderKey.Value, read.LayerKey, read.SublayerKey));
 			Assert.Empty(engine.EnumFilters(provider, Layers.AleAuthConnectV6));
 
