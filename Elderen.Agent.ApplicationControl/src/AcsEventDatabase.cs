@@ -438,8 +438,7 @@ namespace Elderen.Agent.ApplicationControl
         public static AcsEventDatabase GetDatabase()
         {
             string fileLocation = GetDatabaseLocation();
-            var db = new AcsEventDatabase(fileLocation);
-            return db;
+            return new AcsEventDatabase(fileLocation);
         }
 
         //Helper function to get the hashes stored for a file

@@ -194,11 +194,9 @@ namespace Elderen.Agent.ApplicationControl {
 
 		#region Static Helpers
 		private static string GetDatabaseLocation() {
-			string path = Path.Combine(
+			return Path.Combine(
 				Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
 				@"Elderen\Agent\ProcessCache11.db");
-
-			return path;
 		}
 
 		public static AcsProcessDatabase GetDatabase() {

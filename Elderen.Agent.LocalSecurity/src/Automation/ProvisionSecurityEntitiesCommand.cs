@@ -144,8 +144,7 @@ namespace Elderen.Agent.LocalSecurity.Automation
                         // catch.
                         var provResourceContract = provResourceCI.InnerContract as ProvisionedUserResourceContract;
 
-                        var initialPasswordRandomizationOptions = provResourceContract?.InitialPasswordRandomizationOptions;
-                        var passwordRandomizationOptions = initialPasswordRandomizationOptions;
+                        var passwordRandomizationOptions = provResourceContract?.InitialPasswordRandomizationOptions;
                         var userAccountLookup = AgentResolver.Current.Resolve<IUserAccountLookup>();
                         var userAccountLookup2 = AgentResolver.Current.Resolve<IUserAccountLookup2>();
                         var rid = provResourceContract.RelativeId;

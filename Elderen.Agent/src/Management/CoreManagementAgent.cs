@@ -1483,8 +1483,7 @@ namespace Elderen.Agent.Management
         [ManagementEnumerator]
         public static IEnumerable EnumerateAgent()
         {
-            var list = new List<CoreManagementAgent> { _agent };
-            return list;
+            return new List<CoreManagementAgent> { _agent };
         }
 
         #endregion

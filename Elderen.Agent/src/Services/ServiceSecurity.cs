@@ -31,12 +31,11 @@ namespace Elderen.Agent.Services
 		public static CommonSecurityDescriptor CreateDefaultIpcSd()
 		{
 			var dacl = CreateDefaultIpcDacl();
-			var sd = new CommonSecurityDescriptor(
+			return new CommonSecurityDescriptor(
 				false, false,
 				ControlFlags.OwnerDefaulted | ControlFlags.GroupDefaulted |
 				ControlFlags.DiscretionaryAclPresent,
 				null, null, null, dacl);
-			return sd;
 		}
 	}
 }

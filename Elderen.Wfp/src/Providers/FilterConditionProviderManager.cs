@@ -96,8 +96,7 @@ namespace Elderen.Wfp.Providers
          try
          {
             // Resolve errors, such as a failing constructor, propagate to the caller unchanged.
-            IFilterConditionProvider provider = (IFilterConditionProvider)container.Resolve(providerInterface);
-            return provider;
+            return (IFilterConditionProvider)container.Resolve(providerInterface);
          }
          catch (Exception)
          {

@@ -62,9 +62,7 @@ namespace Zendedex
         /// </summary>
         public static Func<IResolver, Object>[] GetResolveFuncs(Type[] types )
         {
-            var retVal = types.Select( t => new Func<IResolver, Object>( r => r.Resolve2( t ) ) ).ToArray();
-
-            return retVal;
+            return types.Select( t => new Func<IResolver, Object>( r => r.Resolve2( t ) ) ).ToArray();
         }
     }
 }

@@ -38,9 +38,7 @@ namespace Elderen.Agent.Services.ClientItems
                 "http://schemas.elderen.com/agent/services/");
             var amsServicesAddress = new Uri(baseUri, $"{agentId}:{"IClientItems2"}/");
             var userCert = CoreManagementAgent.GetCertificate();
-            var client =
-                ClientBaseFactory.CreateRelayClient<ClientItems2Client, IClientItems2>(amsServicesAddress, userCert, null);
-            return client;
+            return ClientBaseFactory.CreateRelayClient<ClientItems2Client, IClientItems2>(amsServicesAddress, userCert, null);
         }
 
         public ClientItems2Client()

@@ -228,8 +228,7 @@ namespace Elderen.Cabinet
                     return 0;
                 }
 
-                int bytesRead = OnFileRead(stream, buffer, cb);
-                return bytesRead;
+                return OnFileRead(stream, buffer, cb);
             }
             finally
             {

@@ -36,8 +36,7 @@ namespace Elderen.Security {
         internal static byte[] ConstructKey(string pszSecret, byte[] IV) {
             byte[] salt = new byte[11];
             System.Security.Cryptography.PasswordDeriveBytes pdb = new System.Security.Cryptography.PasswordDeriveBytes(pszSecret, salt, "SHA-1", 1);
-            byte[] key = pdb.CryptDeriveKey("RC2", "SHA1", 128, IV);
-            return key;
+            return pdb.CryptDeriveKey("RC2", "SHA1", 128, IV);
         }
         #endregion
     }

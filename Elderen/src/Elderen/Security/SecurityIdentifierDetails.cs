@@ -108,30 +108,26 @@ namespace Elderen.Security
             // Zero means either the first call or the retry succeeded.
             if (cbErrorCode == 0)
             {
-                SecurityIdentifierDetails sidDetail = new SecurityIdentifierDetails
+                return new SecurityIdentifierDetails
 				{
                     Sid = sid,
                     SidNameUse = (SidNameUse)sidNameUse,
 					AccountName = name.ToString(),
 					Domain = referencedDomainName.ToString()
 				};
-
-                return sidDetail;
             }
             else if (cbErrorCode == Win32Native.ERROR_NONE_MAPPED)
             {
                 // Since we're using what are well known SIDs to ask LookupAccountSid for a display name for a SID we're using unmodified 
                 // ACEs have SIDs that don't resolve back to display names. An example is S-1-6-x which is 'AUTHORITY TO USE S4U TO LOGON WITH APPLICATION-SEIGNEURAGE'
 
-                SecurityIdentifierDetails sidDetail = new SecurityIdentifierDetails
+                // Domain stays null for an unmapped SID, and AccountName holds its string form.
+                return new SecurityIdentifierDetails
                 {
                     Sid = sid,
                     SidNameUse = SidNameUse.SidTypeUnknown,
                     AccountName = sid.ToString()
                 };
-
-                // Domain stays null for an unmapped SID, and AccountName holds its string form.
-                return sidDetail;
             }
 
             // No luck, throw when we couldn't resolve a SID

@@ -13,16 +13,14 @@ namespace Elderen.Security
 		{
 			System.Reflection.BindingFlags bf = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
 			System.Reflection.PropertyInfo pi = sid.GetType().GetProperty("SubAuthorityCount", bf);
-			int SubAuthorityCount = (int)pi.GetValue(sid, null);
-			return SubAuthorityCount;
+			return (int)pi.GetValue(sid, null);
 		}
 		
 		public static int[] GetSubAuthorities(this SecurityIdentifier sid)
 		{ 
 			System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
 			System.Reflection.FieldInfo fi = sid.GetType().GetField("_SubAuthorities", flags);
-			int[] subauths = (int[])fi.GetValue(sid);
-			return subauths;
+			return (int[])fi.GetValue(sid);
 		}
 
         public static long GetIdentifierAuthority(this SecurityIdentifier sid)
@@ -30,8 +28,7 @@ namespace Elderen.Security
 			System.Reflection.BindingFlags bf = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
             System.Reflection.PropertyInfo pi = sid.GetType().GetProperty("IdentifierAuthority", bf);
             // Converted to long so the authority checks below compare values of the same type.
-            long IdentifierAuthority = Convert.ToInt64(pi.GetValue(sid, null));
-			return IdentifierAuthority;
+			return Convert.ToInt64(pi.GetValue(sid, null));
 		}
 
         public static int GetRid(this SecurityIdentifier sid)

@@ -107,8 +107,7 @@ namespace Elderen.ServiceModel
             {
                 newBindingCollection.Add(httpElement);
             }
-            var newBinding = new CustomBinding(newBindingCollection);
-            return newBinding;
+            return new CustomBinding(newBindingCollection);
         }
 
         internal static HttpsTransportBindingElement CreateFromHttpBindingElement(HttpTransportBindingElement elementToBeCloned)

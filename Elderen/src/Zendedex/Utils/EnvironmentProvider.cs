@@ -13,9 +13,7 @@ namespace Zendedex.Utils
         /// </summary>
         public string ExpandEnvironmentVariables(string source)
         {
-            var retVal = Environment.ExpandEnvironmentVariables(source);
-
-            return retVal;
+            return Environment.ExpandEnvironmentVariables(source);
         }
     }
 }

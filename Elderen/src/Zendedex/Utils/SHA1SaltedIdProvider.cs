@@ -40,9 +40,8 @@ namespace Zendedex.Utils
             // SHA-1 yields 20 bytes. The first 16 become the Guid and the last 4 are dropped.
             Byte[] retValBytes = new Byte[16];
             Array.Copy( hash, 0, retValBytes, 0, retValBytes.Length );
-            Guid retVal = new Guid(retValBytes);
 
-            return retVal;
+            return new Guid(retValBytes);
         }
     }
 }

@@ -33,8 +33,7 @@ namespace Elderen.Security.Principal {
                 int ret = Win32NativeMethods.LogonUser(userName, userDomain, password, (int)logonType, (int)logonProvider, out safeTokenHandle);
 
                 if (ret != 0) {
-                    WindowsIdentity impersonatedIdentity = new WindowsIdentity(safeTokenHandle.DangerousGetHandle());
-                    return impersonatedIdentity;
+                    return new WindowsIdentity(safeTokenHandle.DangerousGetHandle());
                 } else {
                     throw new Win32Exception(Marshal.GetLastWin32Error());
                 }
