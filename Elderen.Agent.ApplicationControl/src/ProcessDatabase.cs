@@ -252,7 +252,7 @@ namespace Elderen.Agent.ApplicationControl {
 						// An empty Match gives a regex that matches every name.
 						var match = subkey.GetValue("Match", string.Empty) as string;
 						// A Priority value that is missing or not an int becomes 50.
-						var pri = subkey.GetValue("Priority", (int)50) as int?;
+						var pri = subkey.GetValue("Priority", 50) as int?;
 						results.Add(
 							new Elderen.Reflection.AssemblyResolverPath {
 								Name = key,

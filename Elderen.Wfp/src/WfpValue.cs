@@ -170,7 +170,7 @@ namespace Elderen.Wfp
             // The header must be built after pinning, because its data field is an address inside
             // the pinned array.
             blob.size = (uint)val.BinaryLength;
-            blob.data = (IntPtr)_value.value.intptr + blobSize;
+            blob.data = _value.value.intptr + blobSize;
             Marshal.StructureToPtr(blob, _value.value.intptr, true);
         }
 

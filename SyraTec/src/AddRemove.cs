@@ -95,11 +95,11 @@ namespace SyraTec
             {
                 autoresizeStyle = ColumnHeaderAutoResizeStyle.ColumnContent;
             }
-            listView1.AutoResizeColumn((int)0, autoresizeStyle);
-            listView1.AutoResizeColumn((int)1, autoresizeStyle);
-            listView1.AutoResizeColumn((int)2, autoresizeStyle);
-            listView1.AutoResizeColumn((int)3, autoresizeStyle);
-            listView1.AutoResizeColumn((int)4, autoresizeStyle);
+            listView1.AutoResizeColumn(0, autoresizeStyle);
+            listView1.AutoResizeColumn(1, autoresizeStyle);
+            listView1.AutoResizeColumn(2, autoresizeStyle);
+            listView1.AutoResizeColumn(3, autoresizeStyle);
+            listView1.AutoResizeColumn(4, autoresizeStyle);
         }
 
         private void SearchTimer_Tick(Object sender, EventArgs e)
@@ -170,7 +170,7 @@ namespace SyraTec
                     {
                         string[] productKey = key.GetSubKeyNames();
                         int totalCount = productKey.Count() + 1;
-                        double percentPerItem = (double)(maxPercentPerTask - progressBar1.Value) / (double)totalCount;
+                        double percentPerItem = (double)(maxPercentPerTask - progressBar1.Value) / totalCount;
 
                         foreach (var subkeyname in productKey)
                         {
@@ -354,7 +354,7 @@ namespace SyraTec
                 // Set up image list
                 GenerateImageList();
 
-                progressBar1.Value = (int)100;
+                progressBar1.Value = 100;
                 List<ListViewItem> filteredList = new();
                 foreach (DataRow row in productTable.Rows)
                 {
@@ -501,7 +501,7 @@ namespace SyraTec
                 }
                 while (!process.HasExited)
                 {
-                    Thread.Sleep((int)300);
+                    Thread.Sleep(300);
                     Application.DoEvents();
                 }
                 return process.ExitCode;

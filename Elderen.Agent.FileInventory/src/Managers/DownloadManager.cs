@@ -311,7 +311,7 @@ namespace Elderen.Agent.FileInventory.Managers
 			var status = _storage.GetDownloadInfoStatus(info.Id);
 			if (status == null)
 			{
-				status = new DownloadInfoStatus(DownloadStatus.NotStarted, (string)null, (string)null);
+				status = new DownloadInfoStatus(DownloadStatus.NotStarted, null, null);
 			}
 
 			var w = new BitsDownloadWorker(info, status);

@@ -72,7 +72,7 @@ namespace Elderen.Agent.FileInventory.Managers
 			}
 			else if(false == e.Cancelled)
 			{
-				UpdateStatus(new DownloadInfoStatus(DownloadStatus.Completed, (Exception)null));
+				UpdateStatus(new DownloadInfoStatus(DownloadStatus.Completed, null));
 			}
 		}
 

@@ -478,7 +478,7 @@ namespace Elderen.Agent.LocalSecurity.Automation
                                 clientItem.ClientClassId.ToString("B"),
                                 icomClientItem.GetLegacyClientXml(),
                                 clientItem.Hash);
-                        result = clientItemClass as IClientItem;
+                        result = clientItemClass;
                     }
                     else
                     {

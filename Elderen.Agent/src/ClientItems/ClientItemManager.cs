@@ -246,7 +246,7 @@ namespace Elderen.Agent.ClientItems
                             ci.SetClientItem(this, clientItem.ItemId.ToString("B"), clientItem.TypeId.ToString("B"), 
                                             clientItem.SubTypeId.ToString("B"), clientItem.ClientClassId.ToString("B"), 
                                             contract.GetLegacyClientXml(), clientItem.Hash);
-                            clItem = ci as IClientItem;
+                            clItem = ci;
                         }
                         else
                         {
@@ -289,7 +289,7 @@ namespace Elderen.Agent.ClientItems
 
             var ci = new ClientItemClass();
             ci.SetClientItem(this, clientItem.ItemId.ToString("B"), clientItem.TypeId.ToString("B"), clientItem.SubTypeId.ToString("B"), clientItem.ClientClassId.ToString("B"), contract.GetLegacyClientXml(), clientItem.Hash);
-            return ci as IClientItem;
+            return ci;
         }
 
         /// <summary>
@@ -321,7 +321,7 @@ namespace Elderen.Agent.ClientItems
                 }
             }
 
-            return ci as IClientItem;
+            return ci;
         }
 
 
@@ -354,7 +354,7 @@ namespace Elderen.Agent.ClientItems
                 }
             }
 
-            return ci as IClientItem;
+            return ci;
         }
 
         public ClientItem GetRawClientItem(Guid itemId)
@@ -585,7 +585,7 @@ namespace Elderen.Agent.ClientItems
                             clientItemHashes[itemId] = new ClientItemDigest() { Hash = hash, ItemId = itemId };
                         }
 
-                        dtLastModified = updateAll ? ClientDb.GetMostRecentLastModified(conn) : (DateTimeOffset?) null;
+                        dtLastModified = updateAll ? ClientDb.GetMostRecentLastModified(conn) : null;
                     }
 
                     var tsStart = DateTimeOffset.Now;

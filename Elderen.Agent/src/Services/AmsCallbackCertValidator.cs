@@ -74,7 +74,7 @@ namespace Elderen.Agent.Services
             try
             {
                 return _certMgr.LoadServerCertificates()
-                    .Select((Func<ICertificate2, byte[]>)(c => c.GetRawCertData()))
+                    .Select(c => c.GetRawCertData())
                     .Where(raw => raw != null && raw.Length != 0)
                     .ToArray();
             }

@@ -583,7 +583,7 @@ namespace Elderen.Agent.TaskScheduler
 
 		public static DailyTrigger ToTaskSchedulerTrigger(this TScheduler.DailyTrigger _this, TaskService ts)
 		{
-			var trg = new DailyTrigger((short)1)
+			var trg = new DailyTrigger(1)
 			{
 				DaysInterval = (_this.DaysInterval == 0 ? (short)1 : _this.DaysInterval) // Valid from 1 to 999. Default is 1
 			};

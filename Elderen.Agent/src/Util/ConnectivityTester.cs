@@ -40,7 +40,7 @@ namespace Elderen.Agent.Util
                         return true;
                     }
 
-                    Logger.Error($"ConnectivityTester falid to request the Url:{uri} with a Invalid HttpStatusCode:{((HttpWebResponse) httpWebResponse).StatusCode}.");
+                    Logger.Error($"ConnectivityTester falid to request the Url:{uri} with a Invalid HttpStatusCode:{httpWebResponse.StatusCode}.");
                 }
             }
             catch (Exception ex)

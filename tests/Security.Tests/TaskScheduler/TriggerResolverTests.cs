@@ -13,7 +13,7 @@ namespace Security.Tests.TaskScheduler
 
 		private static DateTime Next(ICalendarTriggerResolutionProvider resolver, ICalendarTrigger trigger, DateTime? last = null)
 		{
-			DateTimeOffset? lastRun = last.HasValue ? new DateTimeOffset(last.Value, TimeSpan.Zero) : (DateTimeOffset?)null;
+			DateTimeOffset? lastRun = last.HasValue ? new DateTimeOffset(last.Value, TimeSpan.Zero) : null;
 			return resolver.ResolveNext(trigger, lastRun, TimeZoneInfo.Utc).Value.DateTime;
 		}
 

@@ -191,7 +191,7 @@ namespace Elderen.Agent.Inventory.AzureAD
 
             // Any simple name that is not a GUID yields null rather than throwing.
             return Guid.TryParse(certificate.GetNameInfo(X509NameType.SimpleName, false), out var deviceId)
-                ? (Guid?)deviceId
+                ? deviceId
                 : null;
         }
 

@@ -144,7 +144,7 @@ namespace Elderen.Agent.Services.AgentRegistration {
             // while starting the call are thrown here and are not stored in the Task.
             return Task<Elderen.Data.Contracts.Agent.PlatformRegistration>.Factory.FromAsync(
                 (s_callback, s_state) => this.BeginRegister(agentRegistration, s_callback, s_state),
-                (r) => { return this.EndRegister((IAsyncResult)r); }, this);
+                (r) => { return this.EndRegister(r); }, this);
         }
 
         /// <summary>
@@ -155,7 +155,7 @@ namespace Elderen.Agent.Services.AgentRegistration {
         {
             return Task<Elderen.Data.Contracts.Agent.ClientItems.ClientItemDigest[]>.Factory.FromAsync(
                 (s_callback, s_state) => this.BeginGetApplicablePolicies(agentId, s_callback, s_state),
-                (r) => { return this.EndGetApplicablePolicies((IAsyncResult)r); }, this);
+                (r) => { return this.EndGetApplicablePolicies(r); }, this);
         }
 
         /// <summary>
@@ -166,7 +166,7 @@ namespace Elderen.Agent.Services.AgentRegistration {
         {
             return Task<Elderen.Data.Contracts.Agent.PendingTaskExecutionInstance[]>.Factory.FromAsync(
                 (s_callback, s_state) => this.BeginGetPendingTaskExecutionInstances(agentId, s_callback, s_state),
-                (r) => { return this.EndGetPendingTaskExecutionInstances((IAsyncResult)r); }, this);
+                (r) => { return this.EndGetPendingTaskExecutionInstances(r); }, this);
         }
 
         /// <remarks/>

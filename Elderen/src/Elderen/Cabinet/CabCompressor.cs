@@ -144,7 +144,7 @@ namespace Elderen.Cabinet
 					{
 						Marshal.WriteByte(tempName, i, nameBytes[i]);
 					}
-					Marshal.WriteByte(tempName, i, (byte)0);
+					Marshal.WriteByte(tempName, i, 0);
 					return true;
 				}
 			}

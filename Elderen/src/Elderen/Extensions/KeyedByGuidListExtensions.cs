@@ -14,7 +14,7 @@ namespace Elderen.Extensions
         {
             foreach (T item in items)
             {
-                IKeyedByGuid i = (IKeyedByGuid)item;
+                IKeyedByGuid i = item;
                 if (i.Key == guid)
                 {
                     return (T)i;

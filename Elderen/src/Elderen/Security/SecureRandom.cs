@@ -18,7 +18,7 @@ namespace Elderen.Security {
                 rng.GetBytes(randomBuffer);
             }
 
-            return (int)(((long)Math.Abs(BitConverter.ToInt32(randomBuffer, 0)) * max) / (long)int.MaxValue);
+            return (int)(((long)Math.Abs(BitConverter.ToInt32(randomBuffer, 0)) * max) / int.MaxValue);
         }
 
         public static Guid NewGuid() {

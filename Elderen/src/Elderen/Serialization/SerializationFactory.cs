@@ -339,17 +339,17 @@ namespace Elderen.Serialization
         {
             // The schema provider method must be static and take one XmlSchemaSet. It is invoked
             // with an empty set only to read the qualified name it returns.
-            MethodInfo methodInfo = type.GetMethod(xsa.MethodName, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public, (System.Reflection.Binder)null, new Type[1]
+            MethodInfo methodInfo = type.GetMethod(xsa.MethodName, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public, null, new Type[1]
             {
                 typeof (XmlSchemaSet)
-            }, (ParameterModifier[])null);
-            if ((MethodInfo)null != methodInfo)
+            }, null);
+            if (null != methodInfo)
             {
-                XmlQualifiedName qname = methodInfo.Invoke((object)null, new object[1]
+                XmlQualifiedName qname = methodInfo.Invoke(null, new object[1]
                 {
-                    (object) new XmlSchemaSet()
+                    new XmlSchemaSet()
                 }) as XmlQualifiedName;
-                if ((XmlQualifiedName)null != qname)
+                if (null != qname)
                 {
                     // A provider that reports the XML Schema namespace is given a contract named
                     // after the CLR type in the fixed namespace. Otherwise the provider's name and

@@ -47,7 +47,7 @@ namespace Elderen.ServiceModel
                 // the operating system's choice. Any other value lacking TLS 1.2 is replaced by
                 // TLS 1.2 alone, which drops the protocols it held.
                 if (protocol != SecurityProtocolType.SystemDefault &&
-                    !((SecurityProtocolType) protocol).HasFlag(SecurityProtocolType.Tls12))
+                    !protocol.HasFlag(SecurityProtocolType.Tls12))
                 {
                     // The setting is process-wide and applies to every later HTTP connection.
                     ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;

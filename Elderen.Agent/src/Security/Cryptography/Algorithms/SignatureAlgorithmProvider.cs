@@ -30,7 +30,7 @@ namespace Elderen.Agent.Security.Cryptography.Algorithms
         public static string SignXmlAndEmbedSignature(this IXmlSignatureAlgorithm _this, Elderen.Security.Cryptography.XmlSigning.ISignableContract xmlEvent, Zendedex.Security.Certificate2 cert)
         {
             // clear signature to avoid re-embedding newly added Guids on loaded or previously signed objects
-            xmlEvent.Signature = new Elderen.Serialization.XmlWrapper((string)null);
+            xmlEvent.Signature = new Elderen.Serialization.XmlWrapper(null);
 
             var element = xmlEvent.DataContractSerializeObjectValue();
 

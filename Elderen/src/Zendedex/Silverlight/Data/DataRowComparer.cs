@@ -24,7 +24,7 @@ namespace Zendedex.Silverlight.Data
 				return true;
 			}
 
-			if (((object)leftRow == null) || ((object)rightRow == null))
+			if ((leftRow == null) || (rightRow == null))
 			{
 				return false;
 			}

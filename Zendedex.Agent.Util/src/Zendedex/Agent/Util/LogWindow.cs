@@ -189,7 +189,7 @@ namespace Zendedex.Agent.Util
                         // can never turn the bit on.
                         if ((metadata | ENUM_Bookmarked) == metadata)
                         {
-                            (row.DataBoundItem as DataRowView)["Metadata"] = (int)(metadata ^ ENUM_Bookmarked);
+                            (row.DataBoundItem as DataRowView)["Metadata"] = metadata ^ ENUM_Bookmarked;
                         }
                     }
                 }
@@ -323,11 +323,11 @@ namespace Zendedex.Agent.Util
                     int metadata = (int)(row.DataBoundItem as DataRowView)["Metadata"];
                     if ((metadata | ENUM_ParentFollowed) == metadata)
                     {
-                        (row.DataBoundItem as DataRowView)["Metadata"] = (int)(metadata ^ ENUM_ParentFollowed);
+                        (row.DataBoundItem as DataRowView)["Metadata"] = metadata ^ ENUM_ParentFollowed;
                     }
                     if ((metadata | ENUM_ProcessFollowed) == metadata)
                     {
-                        (row.DataBoundItem as DataRowView)["Metadata"] = (int)(metadata ^ ENUM_ProcessFollowed);
+                        (row.DataBoundItem as DataRowView)["Metadata"] = metadata ^ ENUM_ProcessFollowed;
                     }
                 }
                 dataGrid.Refresh();
@@ -1037,7 +1037,7 @@ namespace Zendedex.Agent.Util
             {
                 logData.DefaultView.Sort = "TimeGenerated DESC";
             }
-            string refreshStatus = String.IsNullOrWhiteSpace(logFilePath) ? String.Format("Refresh: {0} secs", (int)(refreshTimer.Interval / 1000)) : "Reading: " + logFilePath;
+            string refreshStatus = String.IsNullOrWhiteSpace(logFilePath) ? String.Format("Refresh: {0} secs", refreshTimer.Interval / 1000) : "Reading: " + logFilePath;
             // The status counts rows visible after filtering against all rows held.
             lblStatus.Text = String.Format("{0} - Number of events: {1} / {2}", refreshStatus, dataGrid.Rows.GetRowCount(DataGridViewElementStates.Visible), logData.Rows.Count);
         }

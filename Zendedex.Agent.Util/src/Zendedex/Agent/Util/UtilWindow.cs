@@ -199,7 +199,7 @@ namespace Zendedex.Agent.Util
 
         private void ChangeButtonsEnabledState(bool enabled)
         {
-            InvokeOnUiThread((Action)(() =>
+            InvokeOnUiThread(() =>
             {
                 statusButton.Enabled = enabled;
                 registerButton.Enabled = enabled;
@@ -207,7 +207,7 @@ namespace Zendedex.Agent.Util
                 viewClientItemCacheButton.Enabled = enabled;
                 logViewButton.Enabled = enabled;
                 exportLogsButton.Enabled = enabled;
-            }));
+            });
         }
 
         /// <summary>
@@ -613,7 +613,7 @@ namespace Zendedex.Agent.Util
 
                 Thread.Sleep(10);
 
-                InvokeOnUiThread((Action)(() =>
+                InvokeOnUiThread(() =>
                 {
                     try
                     {
@@ -626,7 +626,7 @@ namespace Zendedex.Agent.Util
 
                         Logger.Exception(ex, "Unable to show client item cache viewer.");
                     }
-                }));
+                });
 
                 return true;
             });
@@ -640,7 +640,7 @@ namespace Zendedex.Agent.Util
 
                 Thread.Sleep(10);
 
-                InvokeOnUiThread((Action)(() =>
+                InvokeOnUiThread(() =>
                 {
                     try
                     {
@@ -653,7 +653,7 @@ namespace Zendedex.Agent.Util
 
                         Logger.Exception(ex, "Unable to show log viewer.");
                     }
-                }));
+                });
 
                 return true;
             });
