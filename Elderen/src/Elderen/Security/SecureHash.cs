@@ -76,7 +76,7 @@ namespace Elderen.Security {
         }
 
         public static string GenerateNonce() {
-            return RANDOM.Next(99).ToString().PadLeft(2, '0');
+            return RANDOM.Next(99).ToString().PadLeft(NONCE_LENGTH, '0');
         }
 
         public static DateTime RoundUp(DateTime dt, TimeSpan d) {
