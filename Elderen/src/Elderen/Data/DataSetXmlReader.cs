@@ -271,10 +271,10 @@ namespace Elderen.Data
 
                 if (xTable != null)
                 {
-                    var xsArella = xTable.Name.Namespace;
+                    var tableNamespace = xTable.Name.Namespace;
                     // Row elements must be in the same namespace as their container and carry the
                     // table's local name.
-                    foreach (var rEle in xTable.Elements(xsArella + tablename))
+                    foreach (var rEle in xTable.Elements(tableNamespace + tablename))
                     {
                         var row = table.NewRow();
 

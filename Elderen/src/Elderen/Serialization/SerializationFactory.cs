@@ -1084,7 +1084,7 @@ namespace Elderen.Serialization
 
         #region Event Methods
 
-        public static bool ResolveDataContractSerializationException(DataContractSerializationException sex)
+        public static bool ResolveDataContractSerializationException(DataContractSerializationException exception)
         {
             // Resolutions are serialized so that handlers which load assemblies do not run at the
             // same time. Two threads can still resolve the same name one after the other.
@@ -1095,7 +1095,7 @@ namespace Elderen.Serialization
                 {
                     //This "IsResolved" flag all tells us to cancel any further event handlers...
                     // threads could technically collide and have the same DataContract resolved twice.
-                    DataContractResolveEventArgs args = new DataContractResolveEventArgs(sex);
+                    DataContractResolveEventArgs args = new DataContractResolveEventArgs(exception);
                     // The handlers are called one at a time from a snapshot of the invocation
                     // list, so one handler throwing does not stop the rest, and handlers added
                     // meanwhile do not change this pass.
@@ -1109,17 +1109,17 @@ namespace Elderen.Serialization
                                 //this had to be able to resolve the type...which is may have just loaded...
                                 CheckAppDomainAssemblies();
 
-                                if (sex.ResolvedType == null && args.DataContract != null)
-                                    sex.ResolvedType = args.DataContract;
+                                if (exception.ResolvedType == null && args.DataContract != null)
+                                    exception.ResolvedType = args.DataContract;
 
-                                if (sex.ResolvedType == null)
-                                    sex.ResolvedType = GetDataContractType(sex.ActualQualifiedName.IsEmpty ? sex.RootQualifiedName : sex.ActualQualifiedName, false);
+                                if (exception.ResolvedType == null)
+                                    exception.ResolvedType = GetDataContractType(exception.ActualQualifiedName.IsEmpty ? exception.RootQualifiedName : exception.ActualQualifiedName, false);
 
                                 // Returning as soon as the exception reports resolved stops the
                                 // remaining handlers from running. A handler that returns true but
                                 // leaves it unresolved lets the next handler try.
-                                if (sex.IsResolved == true)
-                                    return sex.IsResolved;
+                                if (exception.IsResolved == true)
+                                    return exception.IsResolved;
                             }
                         }
                         catch (Exception)

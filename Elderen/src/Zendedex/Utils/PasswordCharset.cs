@@ -11,7 +11,7 @@ namespace Zendedex.Utils
     /// </summary>
     public sealed class PasswordCharset
     {
-        public PasswordCharsets Charsets => _css;
+        public PasswordCharsets Charsets => _charsetFlags;
 
         public int CharsetsCount => _charsetsCount;
 
@@ -21,12 +21,12 @@ namespace Zendedex.Utils
 
         #region Stuff
         private readonly IList<PasswordCharsetEntry> _entries;
-        private readonly PasswordCharsets _css;
+        private readonly PasswordCharsets _charsetFlags;
         private readonly int _charsetsCount;
 
         public PasswordCharset(PasswordCharsets charsets, int charsetsCount, IEnumerable<PasswordCharsetEntry> entries)
         {
-            _css = charsets;
+            _charsetFlags = charsets;
             _charsetsCount = charsetsCount;
             // The entries are copied, so later changes to the source sequence do not affect this
             // instance.
@@ -56,7 +56,7 @@ namespace Zendedex.Utils
         /// </summary>
         public static PasswordCharset GetCharset(PasswordCharsets charsets)
         {
-            var retVal = _charsets.GetOrAdd( charsets, cs =>
+            return _charsets.GetOrAdd( charsets, cs =>
             {
                 var entries = new List<PasswordCharsetEntry>();
                 Int32 csc = 0;
@@ -80,8 +80,6 @@ namespace Zendedex.Utils
 
                 return new PasswordCharset(cs, csc, entries);
             });
-
-            return retVal;
         }
 
         private static void AddCharset(char[] chars, PasswordCharsets charset, List<PasswordCharsetEntry> entries)

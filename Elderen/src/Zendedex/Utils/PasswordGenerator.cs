@@ -10,25 +10,25 @@ namespace Zendedex.Utils
         : IPasswordGenerator, IDisposable
     {
         protected readonly RNGCryptoServiceProvider _csp;
-        protected readonly PasswordCharset _pc;
+        protected readonly PasswordCharset _charset;
         protected readonly PasswordCharsets? _required;
         protected readonly int? _maxIterations;
 
         /// <summary>
-        /// required must be a subset of pc.Charsets. For example, a pool of Upper|Lower with
+        /// required must be a subset of charset.Charsets. For example, a pool of Upper|Lower with
         /// required Upper|Numbers throws. maxIterations is checked only when required is set.
         /// </summary>
-        public PasswordGenerator( PasswordCharset pc, PasswordCharsets? required, int? maxIterations )
+        public PasswordGenerator( PasswordCharset charset, PasswordCharsets? required, int? maxIterations )
         {
             _csp = new RNGCryptoServiceProvider();
 
-            _pc = pc ?? throw new ArgumentNullException( nameof( pc ) );
+            _charset = charset ?? throw new ArgumentNullException( nameof( charset ) );
             _required = required;
             _maxIterations = maxIterations;
 
             if( required.HasValue )
             {
-                if( (pc.Charsets & required.Value) != required.Value )
+                if( (charset.Charsets & required.Value) != required.Value )
                 {
                     throw new ArgumentException( "The set of required charsets cannot be larger that the requested charsets", nameof( required ) );
                 }
@@ -56,7 +56,7 @@ namespace Zendedex.Utils
         {
             // The minimum is the pool's set count, not the required set count. A pool of
             // Upper|Lower|Numbers needs a length of 3 or more.
-            if( _required.HasValue && length < _pc.CharsetsCount )
+            if( _required.HasValue && length < _charset.CharsetsCount )
             {
                 throw new ArgumentException( "The password length cannot be less than the number of available character sets", nameof(length) );
             }
@@ -106,22 +106,22 @@ namespace Zendedex.Utils
             _csp.GetBytes(data);
 
             // Collects which sets appear, so Generate can compare them against the required ones.
-            PasswordCharsets pcs = PasswordCharsets.None;
-            StringBuilder retVal = new StringBuilder();
+            PasswordCharsets usedCharsets = PasswordCharsets.None;
+            StringBuilder password = new StringBuilder();
             for( int i = 0; i < data.Length; i++ )
             {
-                int idx = data[i] % _pc.Count;
+                int idx = data[i] % _charset.Count;
 
-                var pce = _pc[idx];
+                var entry = _charset[idx];
 
-                retVal.Append( pce.Char );
-                pcs |= pce.Charset;
+                password.Append( entry.Char );
+                usedCharsets |= entry.Charset;
             }
 
             return new PasswordGenerationResult
             {
-                Charsets = pcs,
-                Password = retVal.ToString()
+                Charsets = usedCharsets,
+                Password = password.ToString()
             };
         }
     }
@@ -135,10 +135,8 @@ namespace Zendedex.Utils
 
         public virtual IPasswordGenerator Create( PasswordCharsets charsets, PasswordCharsets? requiredCharsets = null, int? maxIterations = null )
         {
-            var pc = PasswordCharset.GetCharset( charsets );
-            var retVal = new PasswordGenerator( pc, requiredCharsets, maxIterations );
-
-            return retVal;
+            var charset = PasswordCharset.GetCharset( charsets );
+            return new PasswordGenerator( charset, requiredCharsets, maxIterations );
         }
     }
 }
