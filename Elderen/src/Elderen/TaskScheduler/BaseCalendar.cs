@@ -51,7 +51,7 @@ namespace Elderen.TaskScheduler
         /// are inclusive, you will respectively get times between 10am-11am weekdays 
         /// only.
         /// 
-        /// Times are also tested for inclusion in the order WeeklyCalendar, MonthlyCalendar, AnnuallyCalendar.
+        /// Times are also tested for inclusion in the order WeeklyCalendar, MonthlyCalendar, YearlyCalendar.
         /// </summary>
         public ICalendar InnerCalendar
         {

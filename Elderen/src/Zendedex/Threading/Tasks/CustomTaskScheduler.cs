@@ -82,7 +82,7 @@ namespace Zendedex.Threading.Tasks
 		}
 
 		/// <summary>
-		/// Instantiates a new instance of the CustomScheduler class with the number of threads set to
+		/// Instantiates a new instance of the CustomTaskScheduler class with the number of threads set to
 		/// four per processor, at most 32.
 		/// </summary>
 		public CustomTaskScheduler()
