@@ -358,10 +358,10 @@ namespace Elderen.Agent.ApplicationControl
                         var updatedItems = new List<ClientItem>();
 
                         // refresh my client itemcollction
-                        var rcis = _cim.RefreshClientItems();
-                        if (rcis != null)
+                        var refreshedItems = _cim.RefreshClientItems();
+                        if (refreshedItems != null)
                         {
-                            updatedItems.AddRange(rcis);
+                            updatedItems.AddRange(refreshedItems);
                         }
                         // there is a race condition where the client item collection refreshes while
                         // the repo is still refreshing. Keep going until they all get updated.
@@ -370,12 +370,12 @@ namespace Elderen.Agent.ApplicationControl
                         while (refreshedClientItems > 0 && attempts < 10)
                         {
                             attempts++;
-                            var iis = _cim.UpdateNeededClientItems();
-                            refreshedClientItems = iis?.Count ?? 0;
+                            var neededItems = _cim.UpdateNeededClientItems();
+                            refreshedClientItems = neededItems?.Count ?? 0;
                             Logger.Info($"ACS Refresh Client Items: Received {refreshedClientItems} updates on attempt {attempts}");
                             if (refreshedClientItems > 0)
                             {
-                                updatedItems.AddRange(iis);
+                                updatedItems.AddRange(neededItems);
                             }
                         }
 
@@ -617,8 +617,8 @@ namespace Elderen.Agent.ApplicationControl
         {
             try
             {
-                var deliver = AgentResolver.Current.Resolve<IDisplayXamlActionProcessor>();
-                deliver.SaveDisplayXamlActions(actionItems);
+                var displayXamlActionProcessor = AgentResolver.Current.Resolve<IDisplayXamlActionProcessor>();
+                displayXamlActionProcessor.SaveDisplayXamlActions(actionItems);
             }
             catch (Exception ex)
             {
@@ -664,8 +664,8 @@ namespace Elderen.Agent.ApplicationControl
 
         private void ExportXamlActions(ICollection<ClientItem> updatedActions)
         {
-            var deliver = AgentResolver.Current.Resolve<IDisplayXamlActionProcessor>();
-            deliver.SaveDisplayXamlActions(updatedActions);
+            var displayXamlActionProcessor = AgentResolver.Current.Resolve<IDisplayXamlActionProcessor>();
+            displayXamlActionProcessor.SaveDisplayXamlActions(updatedActions);
         }
 
         /// <summary>

@@ -537,7 +537,7 @@ namespace Elderen.Agent.ApplicationControl
         {
             try
             {
-                var impi = new UserMessage
+                var userMessage = new UserMessage
                 {
                     Identity = new WindowsIdentity(new IntPtr(userHandle)),
                     SessoinId = sessionId,
@@ -546,7 +546,7 @@ namespace Elderen.Agent.ApplicationControl
                     Icon = nIcon,
                     Timeout = nTimeout,
                 };
-                Task.Factory.StartNew(NotifyUserMessageState, impi);
+                Task.Factory.StartNew(NotifyUserMessageState, userMessage);
             }
             catch (Exception ex)
             {
