@@ -36,7 +36,7 @@ namespace Elderen.Agent.Inventory
 
             try
             {
-                var (role, name) = NetApi.GetDomainOrWorkgroup2();
+                var (role, name) = NetApi.GetDomainOrWorkgroup();
                 domainRole = role;
                 domainName = name;
             }

@@ -23,7 +23,7 @@ namespace Elderen.Win32.Win32Native
 		/// The join status of this computer and the name of its domain or workgroup. Throws a
 		/// Win32Exception when the call fails.
 		/// </summary>
-		public static (NetJoinStatus Status, string Name) GetDomainOrWorkgroup2()
+		public static (NetJoinStatus Status, string Name) GetDomainOrWorkgroup()
 		{
 			var result = NetGetJoinInformation(null, out var nameBuffer, out var status);
 			if (result != NERR_Success)

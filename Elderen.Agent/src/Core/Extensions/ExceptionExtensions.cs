@@ -5,18 +5,18 @@ using System.Reflection;
 
 namespace Elderen.Agent.Core.Extensions
 {
-    public static class ExceptionExtensions2
+    public static class ExceptionExtensions
     {
         /// <summary>
         /// Matches ex itself, then unwraps TargetInvocationException and single-item
         /// AggregateException. With checkAllInnerExceptions it also walks the whole InnerException
         /// chain.
         /// </summary>
-        public static bool IsExceptionOfType2<T>(this Exception ex, bool checkAllInnerExceptions, out T tex) where T : Exception
+        public static bool IsExceptionOfType<T>(this Exception ex, bool checkAllInnerExceptions, out T match) where T : Exception
         {
             if (ex is T texException)
             {
-                tex = texException;
+                match = texException;
                 return true;
             }
 
@@ -25,7 +25,7 @@ namespace Elderen.Agent.Core.Extensions
             {
                 // The unwrapped exception is checked with the deep search off. A null inner
                 // exception yields false.
-                return IsExceptionOfType2(targetInvocationException.InnerException, out tex);
+                return IsExceptionOfType(targetInvocationException.InnerException, out match);
             }
 
             // An aggregate with several inners is not unwrapped here. Only the deep search below
@@ -33,26 +33,26 @@ namespace Elderen.Agent.Core.Extensions
             if (ex is AggregateException aggregateException &&
                 aggregateException.InnerExceptions.Count == 1)
             {
-                return IsExceptionOfType2(aggregateException.InnerExceptions[0], out tex);
+                return IsExceptionOfType(aggregateException.InnerExceptions[0], out match);
             }
 
             if (checkAllInnerExceptions && ex.InnerException != null)
             {
-                return IsExceptionOrAnyInnerOfType2(ex.InnerException, out tex);
+                return IsExceptionOrAnyInnerOfType(ex.InnerException, out match);
             }
 
-            tex = null;
+            match = null;
             return false;
         }
 
-        public static bool IsExceptionOfType2<T>(this Exception ex, out T tex) where T : Exception
+        public static bool IsExceptionOfType<T>(this Exception ex, out T match) where T : Exception
         {
-            return IsExceptionOfType2(ex, false, out tex);
+            return IsExceptionOfType(ex, false, out match);
         }
 
-        public static bool IsExceptionOrAnyInnerOfType2<T>(this Exception ex, out T tex) where T : Exception
+        public static bool IsExceptionOrAnyInnerOfType<T>(this Exception ex, out T match) where T : Exception
         {
-            return IsExceptionOfType2(ex, true, out tex);
+            return IsExceptionOfType(ex, true, out match);
         }
     }
 }
