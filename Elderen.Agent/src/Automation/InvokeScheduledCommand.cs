@@ -124,10 +124,10 @@ namespace Elderen.Agent.Automation
                             (RemoteScheduledClientCommandContract)clientItems
                                 .GetRawClientItem(ItemId).InnerContract;
                     }
-                    catch (Exception onx)
+                    catch (Exception ex)
                     {
                         throw new Exception(string.Format("Failed to get ScheduledCommand {0} because of exception {1}",
-                            ItemId, onx.Message), onx);
+                            ItemId, ex.Message), ex);
                     }
 
                     try
@@ -147,11 +147,11 @@ namespace Elderen.Agent.Automation
                                 theScheduledCommand.ClientCommandId));
                         }
                     }
-                    catch (Exception onx)
+                    catch (Exception ex)
                     {
                         throw new Exception(
                             string.Format("Failed to get ClientCommand {1} for scheduled action {0} because of exception {2}",
-                            theScheduledCommand.ItemId, theScheduledCommand.ClientCommandId, onx.Message), onx);
+                            theScheduledCommand.ItemId, theScheduledCommand.ClientCommandId, ex.Message), ex);
                     }
                 }
                 catch (Exception)
@@ -271,9 +271,9 @@ namespace Elderen.Agent.Automation
                         // stop the run.
                         dispatcher.SetExecutionPolicy(ExecutionPolicy.Bypass, ExecutionPolicyScope.Process);
                     }
-                    catch (Exception onx)
+                    catch (Exception ex)
                     {
-                        Logger.Exception(onx, System.Diagnostics.TraceEventType.Verbose, "Failed to set Execution policy");
+                        Logger.Exception(ex, System.Diagnostics.TraceEventType.Verbose, "Failed to set Execution policy");
                     }
 
                     dispatcher.ImportModule("Elderen.Agent");
@@ -364,9 +364,9 @@ namespace Elderen.Agent.Automation
 
                 Logger.Verbose("Completed scheduled command {0}", ItemId);
             }
-            catch (Exception onx)
+            catch (Exception ex)
             {
-                Logger.Exception(onx, "Failed invoking scheduled command {0}", ItemId);
+                Logger.Exception(ex, "Failed invoking scheduled command {0}", ItemId);
                 throw;
             }
             finally
