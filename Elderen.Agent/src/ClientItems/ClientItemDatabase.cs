@@ -75,7 +75,7 @@ namespace Elderen.Agent.ClientItems
             _writeLock.Wait();
             try
             {
-                using (var connection = GetConnection2())
+                using (var connection = GetConnection())
                 {
                     using (var cmd = connection.CreateCommand())
                     {
@@ -258,7 +258,7 @@ namespace Elderen.Agent.ClientItems
             {
                 // Runs without the write lock, but the unknown-item insert and request writes
                 // below still write on this connection.
-                using (var connection = GetConnection2())
+                using (var connection = GetConnection())
                 using (var dr = GetClientItem(itemId, connection))
                 {
                     // Lookup existing client item
@@ -488,7 +488,7 @@ Limit 1
             _writeLock.Wait();
             try
             {
-                using (var connection = GetConnection2())
+                using (var connection = GetConnection())
                 {
                     using (var transaction = connection.BeginTransaction())
                     {
@@ -657,7 +657,7 @@ Values(@itemId, @ds)
             _writeLock.Wait();
             try
             {
-                using (var connection = GetConnection2())
+                using (var connection = GetConnection())
                 {
                     using (var transaction = connection.BeginTransaction())
                     {
@@ -800,14 +800,14 @@ VALUES
         }
 
 
-        internal ClientItemDatabaseConnection GetConnection2() => GetConnection2(false);
+        internal ClientItemDatabaseConnection GetConnection() => GetConnection(false);
 
         /// <summary>
         /// Opens a configured connection, creating the database when the file is missing and moving
         /// the file aside and recreating it when it is corrupt. With checkForCorruption it also
         /// runs integrity_check and ensures the schema.
         /// </summary>
-        internal ClientItemDatabaseConnection GetConnection2(bool checkForCorruption)
+        internal ClientItemDatabaseConnection GetConnection(bool checkForCorruption)
         {
             SQLiteConnection sqlCon = null;
             try
@@ -1059,7 +1059,7 @@ VALUES
         /// </summary>
         public List<Guid> GetClientItemsUpdateRequiredList()
         {
-            using (var connection = GetConnection2())
+            using (var connection = GetConnection())
             {
                 using (var dr = GetClientItemsUpdateRequired(connection))
                 {
@@ -1075,7 +1075,7 @@ VALUES
             try
             {
                 int nrows;
-                using (var connection = GetConnection2())
+                using (var connection = GetConnection())
                 using (var cmd = connection.CreateCommand())
                 {
                     cmd.CommandText = string.Format($@"INSERT OR REPLACE INTO ClientPassword(Guid, PasswordHash, Password, LastModified) VALUES (@userId, @passwordHash, @encPwd, datetime('now','localtime'))");
@@ -1117,7 +1117,7 @@ VALUES
         {
             try
             {
-                using (var connection = GetConnection2())
+                using (var connection = GetConnection())
                 using (var cmd = connection.CreateCommand())
                 {
                     cmd.CommandText = string.Format($@"SELECT PasswordHash from ClientPassword WHERE Guid=@userId");
@@ -1146,7 +1146,7 @@ VALUES
         {
             try
             {
-                using (var connection = GetConnection2())
+                using (var connection = GetConnection())
                 using (var cmd = connection.CreateCommand())
                 {
                     cmd.CommandText = string.Format($@"SELECT Password from ClientPassword WHERE Guid=@userId");

@@ -573,7 +573,7 @@ namespace Elderen.Agent.ClientItems
                     var clientItemHashes = new Dictionary<Guid, ClientItemDigest>();
                     DateTimeOffset? dtLastModified;
 
-                    using (var conn = ClientDb.GetConnection2(true))
+                    using (var conn = ClientDb.GetConnection(true))
                     using (var reader = updateAll ? ClientDb.GetClientItems(conn) : ClientDb.GetClientItems(categoryId, conn))
                     {
                         while (reader.Read())
@@ -616,7 +616,7 @@ namespace Elderen.Agent.ClientItems
         public IDictionary<Guid, ClientItem> GetItemsByType(Guid typeId)
         {
             var itemIds = new List<Guid>();
-            using (var conn = ClientDb.GetConnection2())
+            using (var conn = ClientDb.GetConnection())
             using (var reader = ClientDb.GetClientItems(typeId, conn))
             {
                 while (reader.Read())

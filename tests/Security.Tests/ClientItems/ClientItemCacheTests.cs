@@ -53,7 +53,7 @@ namespace Security.Tests.ClientItems
 			Assert.Equal(item.Xml, read.Xml);
 			Assert.Equal(TypeId, read.TypeId);
 			Assert.Equal(ClassId, read.ClientClassId);
-			using (var connection = _cache.Manager.ClientDb.GetConnection2())
+			using (var connection = _cache.Manager.ClientDb.GetConnection())
 			using (var reader = _cache.Manager.ClientDb.GetClientItems(TypeId, connection))
 			{
 				Assert.True(reader.Read());
@@ -68,7 +68,7 @@ namespace Security.Tests.ClientItems
 			Assert.True(_cache.Manager.ClientDb.SetClientItems(new[] { item }, true));
 
 			string detached;
-			using (var connection = _cache.Manager.ClientDb.GetConnection2())
+			using (var connection = _cache.Manager.ClientDb.GetConnection())
 			{
 				detached = _cache.Manager.ClientDb.GetDetachedSignatures(item.ItemId, connection);
 			}
@@ -114,7 +114,7 @@ namespace Security.Tests.ClientItems
 			Store("<Setting xmlns=\"urn:g1\" />", "hash-C");
 			File.WriteAllBytes(_cache.Path, new byte[4096]);
 
-			using (_cache.Manager.ClientDb.GetConnection2(true))
+			using (_cache.Manager.ClientDb.GetConnection(true))
 			{
 			}
 

@@ -60,7 +60,7 @@ namespace Zendedex.Agent.Util
             var dataTable = BuildSchemaTable();
             var db = new ClientItemDatabase(_clientItemManager.GetDatabaseLocation());
 
-            using (var clientItemDatabaseConnection = db.GetConnection2())
+            using (var clientItemDatabaseConnection = db.GetConnection())
             {
                 foreach (var entry in UtilConstants.Categories)
                 {

@@ -1228,7 +1228,7 @@ namespace Zendedex.Agent.Util
             try
             {
                 ClientItemDatabase _clientItemDatabase = new ClientItemDatabase(_clientItemManager.GetDatabaseLocation());
-                using (ClientItemDatabaseConnection _clientItemDbConnection = _clientItemDatabase.GetConnection2())
+                using (ClientItemDatabaseConnection _clientItemDbConnection = _clientItemDatabase.GetConnection())
                 {
                     using (SQLiteDataReader reader = _clientItemDatabase.GetClientItems(_clientItemDbConnection))
                     {

@@ -303,7 +303,7 @@ namespace Zendedex.Agent.Util
 
             DateTime? mostRecentLastModified;
 
-            using (var conn = db.GetConnection2())
+            using (var conn = db.GetConnection())
             {
                 mostRecentLastModified = db.GetMostRecentLastModified(conn)?.LocalDateTime;
             }
@@ -939,7 +939,7 @@ namespace Zendedex.Agent.Util
 
                 AddResultText($"Checking client items, please wait.");
 
-                using (var conn = db.GetConnection2())
+                using (var conn = db.GetConnection())
                 using (var reader = db.GetClientItems(conn))
                 {
                     while (reader.Read())
