@@ -908,8 +908,8 @@ namespace Zendedex.Agent.Util
                     var updatePoliciesGuid = Guid.Parse("6527b022-f19f-4326-87d9-c2d5c2f5f443");
                     var updatePoliciesInternetGuid = Guid.Parse("0ab71c1f-fa14-4759-997a-2dd128bdf361");
 
-                    var hasUpdateAppliPolicies = applicablePolicies.FirstOrDefault(ap => ap.PolicyId.Equals(updatePoliciesGuid) || ap.PolicyId.Equals(updatePoliciesInternetGuid));
-                    if (hasUpdateAppliPolicies == null)
+                    var updatePolicy = applicablePolicies.FirstOrDefault(ap => ap.PolicyId.Equals(updatePoliciesGuid) || ap.PolicyId.Equals(updatePoliciesInternetGuid));
+                    if (updatePolicy == null)
                     {
                         AddResultText("Update applicable policies scheduled policy is missing. Forcing update of policies.", "yellow");
 
@@ -921,9 +921,9 @@ namespace Zendedex.Agent.Util
 
                         applicablePolicies = client.GetApplicablePolicies();
 
-                        hasUpdateAppliPolicies = applicablePolicies.FirstOrDefault(ap => ap.PolicyId.Equals(updatePoliciesGuid) || ap.PolicyId.Equals(updatePoliciesInternetGuid));
+                        updatePolicy = applicablePolicies.FirstOrDefault(ap => ap.PolicyId.Equals(updatePoliciesGuid) || ap.PolicyId.Equals(updatePoliciesInternetGuid));
 
-                        if (hasUpdateAppliPolicies == null)
+                        if (updatePolicy == null)
                         {
                             AddResultText("Update applicable policies scheduled policy is still missing. This will prevent the agent from automatically update.", "red");
                         }
