@@ -260,11 +260,11 @@ namespace Elderen.Agent.LocalSecurity.Automation
                             {
                                 try
                                 {
-                                    var randomizeCommand = AgentResolver.Current.Resolve<IRandomizePasswordCommandHandler>();
+                                    var randomizePasswordHandler = AgentResolver.Current.Resolve<IRandomizePasswordCommandHandler>();
 
                                     // A null target ID is passed, and the resource ID stands in as
                                     // the policy ID.
-                                    randomizeCommand.RandomizePassword(
+                                    randomizePasswordHandler.RandomizePassword(
                                         name,
                                         rid,
                                         didAccountCheck && passwordRandomizationOptions.RequireChangeAuthorization,
