@@ -146,7 +146,7 @@ namespace Elderen.Agent.LocalSecurity.Automation
 
                         var passwordRandomizationOptions = provResourceContract?.InitialPasswordRandomizationOptions;
                         var userAccountLookup = AgentResolver.Current.Resolve<IUserAccountLookup>();
-                        var userAccountLookup2 = AgentResolver.Current.Resolve<IUserAccountLookup2>();
+                        var accountNameLookup = AgentResolver.Current.Resolve<IAccountNameLookup>();
                         var rid = provResourceContract.RelativeId;
                         var name = provResourceContract.AccountName;
                         // True only when a lookup confirmed an existing local account before
@@ -162,7 +162,7 @@ namespace Elderen.Agent.LocalSecurity.Automation
                             {
                                 try
                                 {
-                                    name = userAccountLookup2.GetAccountName(rid);
+                                    name = accountNameLookup.GetAccountName(rid);
                                     didAccountCheck = true;
                                 }
                                 catch

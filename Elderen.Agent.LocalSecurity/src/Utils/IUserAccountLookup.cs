@@ -10,7 +10,7 @@ namespace Elderen.Agent.LocalSecurity.Utils
     /// <summary>
     /// Reverse mapping, from a relative ID back to the account name.
     /// </summary>
-    public interface IUserAccountLookup2    {
+    public interface IAccountNameLookup    {
         string GetAccountName(int LocalAccountRID);
     }
 }

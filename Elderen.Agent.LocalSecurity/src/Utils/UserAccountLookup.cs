@@ -6,8 +6,8 @@ using System.Security.Principal;
 namespace Elderen.Agent.LocalSecurity.Utils
 {
     [Export(typeof(IUserAccountLookup))]
-    [Export(typeof(IUserAccountLookup2))]
-    public sealed class UserAccountLookup : IUserAccountLookup, IUserAccountLookup2
+    [Export(typeof(IAccountNameLookup))]
+    public sealed class UserAccountLookup : IUserAccountLookup, IAccountNameLookup
     {
         /// <summary>
         /// Translates the name to its SID and returns the last sub-authority. Any failure surfaces
