@@ -336,14 +336,14 @@ namespace Elderen.Agent.LocalSecurity.Automation
                 // used as the event XML.
                 foreach (var messageId in messageIds)
                 {
-                    var ame = new XmlEvent
+                    var evt = new XmlEvent
                               {
                                   AgentId = amsAgentId,
                                   EventXml = messageId,
                                   TargetId = DataLoading.Default,
                                   PolicyId = GetInternalItemId() ?? DataLoading.Default
                               };
-                    CoreManagementAgent.SendEvent(ame);
+                    CoreManagementAgent.SendEvent(evt);
                 }
             }
 
@@ -352,14 +352,14 @@ namespace Elderen.Agent.LocalSecurity.Automation
             {
                 // Sent updated inventory to AMS
                 var inventory = dtAgent.BuildLocalUserInventory(amsAgentId.ToString("B"));
-                var ame = new XmlEvent
+                var evt = new XmlEvent
                           {
                               AgentId = amsAgentId,
                               EventXml = inventory,
                               TargetId = DataLoading.Default,
                               PolicyId = GetInternalItemId() ?? DataLoading.Default
                           };
-                CoreManagementAgent.SendEvent(ame);
+                CoreManagementAgent.SendEvent(evt);
             }
         }
 

@@ -53,7 +53,7 @@ namespace Elderen.Agent.LocalSecurity.Automation
             var agent = new LocalSecurityAgentClass();
 
             var inventory = agent.BuildLocalUserInventory(amsAgentId.ToString("B"));
-            var ame = new XmlEvent
+            var evt = new XmlEvent
                       {
                           AgentId = amsAgentId,
                           EventXml = inventory,
@@ -61,7 +61,7 @@ namespace Elderen.Agent.LocalSecurity.Automation
                           PolicyId = GetInternalItemId() ?? _targetId ?? DataLoading.Default
                       };
 
-            CoreManagementAgent.SendEvent(ame);
+            CoreManagementAgent.SendEvent(evt);
         }
     }
 }
