@@ -203,7 +203,7 @@ namespace Elderen.Agent.FileInventory.Managers
             {
                 if ( DownloadStatus.Failed == status.Status )
                 {
-                    ProcessSecurityCatalogActionInstallDownloadFailed( info, di.Id );
+                    ProcessSecurityCatalogActionInstallDownloadFailed( info, di );
                 }
                 else if ( DownloadStatus.Completed == status.Status )
                 {
@@ -250,15 +250,14 @@ namespace Elderen.Agent.FileInventory.Managers
             }
         }
 
-        private void ProcessSecurityCatalogActionInstallDownloadFailed( SecurityCatalogInfo info, Guid downloadId )
+        private void ProcessSecurityCatalogActionInstallDownloadFailed( SecurityCatalogInfo info, DownloadInfo di )
         {
-            Logger.Info( "Download {0} for catalog \"{1}\" failed, will retry.", downloadId, info.Name );
+            Logger.Info( "Download {0} for catalog \"{1}\" failed, will retry.", di.Id, info.Name );
                 
             // This will effectively cause a retry.
             _storage.DeleteSecurityCatalogDownloadId( info.Name );
 
-            DownloadInfo di = _downloadManager.GetDownload( downloadId );
-            if ( null != di && !string.IsNullOrEmpty( di.Target ) && File.Exists( di.Target ) )
+            if ( !string.IsNullOrEmpty( di.Target ) )
             {
                 File.Delete( di.Target );
             }
