@@ -585,6 +585,11 @@ namespace Elderen.Agent.Management
             {
                 return true;
             }
+            // Only chain errors may be passed over; a missing certificate or a name mismatch is refused.
+            if ((sslPolicyErrors & ~System.Net.Security.SslPolicyErrors.RemoteCertificateChainErrors) != 0)
+            {
+                return false;
+            }
             if ((sslPolicyErrors & System.Net.Security.SslPolicyErrors.RemoteCertificateChainErrors) != 0)
             {
                 if (GetValidateServerCertificateChain() && chain != null)
