@@ -14,8 +14,8 @@ namespace Zendedex.Tms.FileInventory.MachO
 
         /// <summary>
         /// Walks the load commands to LC_CODE_SIGNATURE, reads the big-endian super-blob at its
-        /// file offset, and returns the bytes of the blob with magic 0xFADE0C01. Returns null when
-        /// the file is missing, is not Mach-O, has no such command, or a read fails.
+        /// file offset, and returns the bytes of the CMS signature wrapper blob (magic 0xFADE0B01).
+        /// Returns null when the file is missing, is not Mach-O, has no such command, or a read fails.
         /// </summary>
         public byte[] GetEmbeddedDigitalSignatureForExecutable(string fullFilePath)
         {
@@ -87,15 +87,15 @@ namespace Zendedex.Tms.FileInventory.MachO
                             return null;
                         }
 
-                        if (magicValue == 0xFADE0C01)
+                        if (magicValue == 0xFADE0B01)
                         {
-                            // The size read here is taken as the number of bytes that follow the
-                            // eight-byte blob header already consumed.
+                            // The blob's length counts its eight-byte header, which has been read.
                             if (!Deserialization.TryGetNextUInt(fs, true, out var signatureSize))
                             {
                                 Logger.Warning("Error parsing signature blob's size for file '" + fullFilePath + "'. Possible parsing logic flaw.");
                                 return null;
                             }
+                            signatureSize -= 8;
 
                             if (signatureSize > int.MaxValue || signatureSize > fs.Length - fs.Position)
                             {
