@@ -40,7 +40,7 @@ namespace Elderen.Agent.GroupPolicy.Handlers
         public static IGroupPolicyAction ApplyValue(RegistryKey policyKey, string elementKey, string elementName, RegistryValueKind valueKind, object value, bool? isSoft)
         {
             var regKey = GetEffectiveKey(policyKey, elementKey);
-            if (isSoft.HasValue && isSoft.Value && !string.IsNullOrEmpty(elementName) && regKey.GetValueKind(elementName) != RegistryValueKind.Unknown)
+            if (isSoft.HasValue && isSoft.Value && !string.IsNullOrEmpty(elementName) && regKey.GetValue(elementName) != null)
             {
                 return null;
             }
