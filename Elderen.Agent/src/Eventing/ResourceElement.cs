@@ -29,9 +29,8 @@ namespace Elderen.Agent.Eventing
 		{
 			get
 			{
-				// Empty until the type has been set through this instance. Reading never creates
-				// the element.
-				if(_resourceTypeEle == null)
+				// Empty while the element holds no type. Reading never creates the element.
+				if(_resourceTypeEle == null && Element?.Element("resourceTypeGuid") == null)
 				{
 					return Guid.Empty;
 				}

@@ -5,6 +5,7 @@ using System.Management.Automation;
 using Elderen.Agent.ApplicationControl;
 using Elderen.Agent.ApplicationControl.Interop;
 using Elderen.Agent.ApplicationControl.Services;
+using Elderen.Agent.Eventing;
 using Elderen.Agent.Logging;
 using Security.Tests.ClientItems;
 using Xunit;
@@ -83,6 +84,16 @@ namespace Security.Tests.ApplicationControl
 			Assert.Equal(new[] { "a.exe", "b.exe" }, db.GetEventsToReport(third).Select(e => e.FilePath));
 			Assert.Equal(3, db.DeleteEventsToReport(second) + db.DeleteEventsToReport(third));
 			Assert.Empty(db.GetEventsToReport(Guid.NewGuid()));
+		}
+
+		[Fact]
+		public void AResourceLookedUpAgainReadsItsStoredType()
+		{
+			var type = Guid.NewGuid();
+			var evt = new InventoryEvent();
+			evt.AddResource("AQI=", type);
+
+			Assert.Equal(type, evt.GetResource("AQI=").Resource.ResourceTypeId);
 		}
 	}
 }
