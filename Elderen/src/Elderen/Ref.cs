@@ -28,7 +28,8 @@ namespace Elderen
     {
         /// <summary>
         /// Lets callers print a possibly null box without a null check; a null box renders as
-        /// "{null}".
+        /// "{null}". Call it as RefExtensions.ToString(box): with instance syntax the box's own
+        /// ToString is chosen, which throws on a null box.
         /// </summary>
         public static string ToString<T>(this Ref<T> _this)
         {
